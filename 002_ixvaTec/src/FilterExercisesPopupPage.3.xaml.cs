@@ -1,0 +1,88 @@
+using System.CodeDom.Compiler;
+using FFImageLoading.Forms;
+using FFImageLoading.Svg.Forms;
+using Rg.Plugins.Popup.Pages;
+using Syncfusion.XForms.ComboBox;
+using Xamarin.Forms;
+
+namespace ixvaTec
+{
+	public partial class FilterExercisesPopupPage : PopupPage
+	{
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private Grid GridMain;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private Grid HeaderLayout;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private Label Header;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private XFNumericUpDownEntry.Shared.ImageButton BtnBackupAzure;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private Label TotalExercises;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private StackLayout SlFiltersMain;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private StackLayout slFilters;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private SfComboBox PcrCategories;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private SfComboBox PcrEquipments;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private SfComboBox pcrFoce;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private SfComboBox pcrMechanic;
+		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
+		private Syncfusion.SfRangeSlider.XForms.SfRangeSlider RangeSlider;
+
+		private void __InitComponentRuntime() {
+			global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::ixvaTec.FilterExercisesPopupPage));
+			GridMain = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid>(this, "GridMain");
+			HeaderLayout = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid>(this, "HeaderLayout");
+			Header = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>(this, "Header");
+			BtnBackupAzure = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::XFNumericUpDownEntry.Shared.ImageButton>(this, "BtnBackupAzure");
+			TotalExercises = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>(this, "TotalExercises");
+			SlFiltersMain = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>(this, "SlFiltersMain");
+			slFilters = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>(this, "slFilters");
+			PcrCategories = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.XForms.ComboBox.SfComboBox>(this, "PcrCategories");
+			PcrEquipments = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.XForms.ComboBox.SfComboBox>(this, "PcrEquipments");
+			pcrFoce = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.XForms.ComboBox.SfComboBox>(this, "pcrFoce");
+			pcrMechanic = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.XForms.ComboBox.SfComboBox>(this, "pcrMechanic");
+			RangeSlider = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.SfRangeSlider.XForms.SfRangeSlider>(this, "RangeSlider");
+		}
+
+		private View CreateCategoryItemView()
+		{
+			var layout = new StackLayout
+			{
+				InputTransparent = true,
+				Orientation = StackOrientation.Horizontal
+			};
+
+			var image = new SvgCachedImage
+			{
+				Aspect = Aspect.AspectFit,
+				ErrorPlaceholder = (ImageSource)new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("resource://ixvaTec.Images.Categories.core.svg")
+			};
+			image.SetBinding(CachedImage.SourceProperty, "imageurl");
+			object imageStyle;
+			if (!Resources.TryGetValue("FilterImgStyle", out imageStyle) && Application.Current != null)
+				Application.Current.Resources.TryGetValue("FilterImgStyle", out imageStyle);
+			image.Style = imageStyle as Style;
+			layout.Children.Add(image);
+
+			var label = new Label
+			{
+				Margin = new Thickness(20, 0, 0, 0),
+				FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+				HorizontalOptions = LayoutOptions.FillAndExpand,
+				HorizontalTextAlignment = TextAlignment.Start,
+				TextColor = Color.Black,
+				VerticalTextAlignment = TextAlignment.Center
+			};
+			label.SetBinding(Label.TextProperty, "name");
+			layout.Children.Add(label);
+
+			return layout;
+		}
+	}
+}

@@ -1,0 +1,15 @@
+namespace ixvaTec.Droid {
+    
+    
+    /// <summary>
+    ///  Designer generated resource class.
+    /// </summary>
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Android.Build.Tasks", "13.2.0.99")]
+    public partial class Resource
+    {
+        static Resource()
+        {
+             global::Android.Runtime.ResourceIdManager.UpdateIdValues();
+        }
+    }
+}
