@@ -45,6 +45,11 @@ namespace PopupEssentials
 
         }
 
+        public Dialogs(string message, INavigation navigation = null)
+        {
+            _ = Initialize(message, navigation);
+        }
+
         private async Task Initialize(string message, INavigation navigation = null, EventHandler<bool> OnProgressStopped = null)
         {
 

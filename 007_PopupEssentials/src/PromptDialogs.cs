@@ -29,6 +29,8 @@ namespace PopupEssentials
             {
                 // Unsubscribe on close so a reused page cannot call into this finished prompt.
                 popupPage.CallbackEvent -= sender_CallbackEvent;
+                // Closing without Save releases the wait too, with the empty result.
+                waitHandle.Set();
             };
             await PushNewPopup(popupPage);
             // Subscribed only after the push completes, so a callback raised during the push is

@@ -29,10 +29,14 @@ namespace Fitness.Shared.Database
         private const string HeaderValue = "<functions-key>";
         private const string IapHeaderValue = "<iap-functions-key>";
 
-        private const string CoreApiUrl = "https://core-api.example/api/";
-        private const string SyncApiUrl = "https://sync-api.example/api/";
-        private const string IapUrl = "https://iap-api.example/api/";
-        private const string ServiceUrl3 = "https://service-api.example/api/";
+        private static string CoreApiUrl => ApiUrl("https://core-api.example/api/", "core");
+        private static string SyncApiUrl => ApiUrl("https://sync-api.example/api/", "sync");
+        private static string IapUrl => ApiUrl("https://iap-api.example/api/", "iap");
+        private static string ServiceUrl3 => ApiUrl("https://service-api.example/api/", "service");
+
+        // When set, IXVATEC_API_URL replaces the four base addresses: one server, each API under its own path.
+        private static string ApiUrl(string given, string name) =>
+            Environment.GetEnvironmentVariable("IXVATEC_API_URL") is string url ? $"{url.TrimEnd('/')}/{name}/api/" : given;
 
         // The string that to append to the Urls
         public string Parameter
