@@ -75,7 +75,8 @@ class UserData
     static string User(HttpContext c)
     {
         var header = c.Request.Headers.Authorization.ToString();
-        return header.StartsWith("Bearer ") && header.Length > 7 ? header[7..] : null;
+        // The sign-in stand-in's id token is "<account id>.<random>": the account id is the user.
+        return header.StartsWith("Bearer ") && header.Length > 7 ? header[7..].Split('.')[0] : null;
     }
 
     // The client may append its last catalogue parameter ("/1/en") to the query, so only the leading digits count.

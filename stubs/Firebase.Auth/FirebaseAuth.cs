@@ -153,7 +153,8 @@ namespace Firebase.Auth
 
             internal FirebaseAuthLink SignIn(string oauthAccessToken)
             {
-                var token = Guid.NewGuid().ToString();
+                // The id token starts with the account id, which the backend stand-in reads as the user.
+                var token = User.LocalId + "." + Guid.NewGuid().ToString("N");
                 byToken[token] = this;
                 return new FirebaseAuthLink { FirebaseToken = token, OauthAccessToken = oauthAccessToken, User = User.Copy() };
             }
