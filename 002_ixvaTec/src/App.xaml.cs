@@ -404,6 +404,17 @@ namespace ixvaTec
 
         }
 
+        // Counts this start in the rating record that the rate-us prompt reads.
+        private static async Task AddNewSession()
+        {
+            using (var db = new AkavacheDB())
+            {
+                var rating = await db.Get<RatingModal>(nameof(RatingModal)) ?? new RatingModal { FirstSession = DateTime.Now };
+                rating.session_count++;
+                await db.Save(rating, nameof(RatingModal));
+            }
+        }
+
         private async Task NavigateTo<T>(T workout)
         {
             IFreshNavigationService navService = FreshIOC.Container.Resolve<IFreshNavigationService>(NavigationContainerNames.DefaultNavigationServiceName);

@@ -21,7 +21,7 @@ namespace ixvaTec
 
         public Command CreateExerciseCommand => new Command(async () =>
         {
-            EventComponent.TrackEvent();
+            EventComponent.TrackEvent(nameof(CreateExerciseCommand));
             // A false result sends the user to the upgrade screen instead of creation.
             if (await LicenseComponent.CheckIfTrialAndReturnMessage(type: PageType.pagename.Exercise))
                 await CoreMethods.PushPageModel<CreateExercisePageModel>(ExerciseCategoryId > 0 ? new Exercise

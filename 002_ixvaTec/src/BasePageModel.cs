@@ -1,10 +1,6 @@
-using ixvaTec.Base;
-using ixvaTec.BasePageModels;
-using ixvaTec.CustomPopups;
 using ixvaTec.Database;
 using ixvaTec.Models;
 using Fitness.Shared.Database;
-using Fitness.Shared.Database.Interfaces;
 using Fitness.Shared.Database.Model;
 using PopupEssentials;
 using Rg.Plugins.Popup.Pages;
@@ -15,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using ixvaTec.Components;
-using ixvaTec.Models.Navigation;
 using Fitness.Shared.Helpers;
 using Fitness.Shared.Resx;
 using System.Threading;

@@ -130,7 +130,7 @@ namespace ixvaTec
                         CrossSAServices.SendSetInfo($"{SelectedSetLog.SetNumber}/{CurrentWorkoutLogExerciseMapping.WorkoutLogSetMappings.Count}",
                             SetComponent.GetSetTypePrefix(SelectedSetLog.SetTypeId),
                             SelectedSetLog.SetTypeId == 1,
-                            SelectedSetLog.AmountExec, SelectedSetLog.Weight, WorkoutLog.WeightUnitId == (int)Enums.Units.WeightUnit.lbs ? " lbs" : " kg", CurrentWorkoutLogExerciseMapping.Exerciseid);
+                            SelectedSetLog.AmountExec, SelectedSetLog.Weight, WorkoutLog.WeightUnitId == (int)Enums.WeightUnit.Pounds ? " lbs" : " kg", CurrentWorkoutLogExerciseMapping.Exerciseid);
                 }).ConfigureAwait(false);
         }
 
@@ -855,7 +855,7 @@ namespace ixvaTec
                 }).ToList();
         }
 
-        public virtual (List<ExerciseImage>, List<ExerciseGif>) GetImages(bool nextExercise = false) => new ValueTuple<List<ExerciseImage>, List<ExerciseGif>>(new List<ExerciseImage>(), new List<ExerciseGif>());
+        public virtual (List<ExerciseImage> exerciseImage, List<ExerciseGif> exerciseGif) GetImages(bool nextExercise = false) => new ValueTuple<List<ExerciseImage>, List<ExerciseGif>>(new List<ExerciseImage>(), new List<ExerciseGif>());
 
         private string totalCaloriesBurnt = "0 kcal";
 

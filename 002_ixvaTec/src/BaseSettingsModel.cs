@@ -17,7 +17,6 @@ using Fitness.Shared.Helpers;
 using Fitness.Shared.Resx;
 using Fitness.Shared.Database.Model.Shared;
 using ixvaTec.Authentication;
-using ixvaTec.Social;
 using ixvaTec.Database.Azure;
 using FreshMvvm;
 using Fitness.Shared.Components;
@@ -30,7 +29,6 @@ using Syncfusion.Compression.Pdf;
 using Xamarin.Forms.PancakeView;
 using ixvaTec.Database;
 using Newtonsoft.Json;
-using ixvaTec.Social.Google;
 using Firebase.Auth;
 using Plugin.XFInAppBilling;
 using Microsoft.AppCenter.Crashes;
@@ -377,7 +375,7 @@ namespace ixvaTec
                 // 453.592 kg.
                 tempWeight = result.WorkoutLogSetMappings?.Count > 0 ? result.WorkoutLogSetMappings
                           .Where(s => s.IsCompleted)
-                          ?.Sum(s => s.AmountExec * (s.WeightUnitId == (int)Enums.WeightUnit.Kilograms ? s.Weight : s.Weight * 0.453592)) : 0;
+                          .Sum(s => s.AmountExec * (s.WeightUnitId == (int)Enums.WeightUnit.Kilograms ? s.Weight : s.Weight * 0.453592)) : 0;
             }
             else
             {
@@ -385,7 +383,7 @@ namespace ixvaTec
                 // as kilograms and converted, e.g. 5 reps × 50 kg = 5 × 50 × 2.20462 = 551.155 lb.
                 tempWeight = result.WorkoutLogSetMappings?.Count > 0 ? result.WorkoutLogSetMappings
                           .Where(s => s.IsCompleted)
-                          ?.Sum(s => s.AmountExec * (s.WeightUnitId == (int)Enums.WeightUnit.Pounds ? s.Weight : s.Weight * 2.20462)) : 0;
+                          .Sum(s => s.AmountExec * (s.WeightUnitId == (int)Enums.WeightUnit.Pounds ? s.Weight : s.Weight * 2.20462)) : 0;
 
             }
             totalWeight += (tempWeight);

@@ -48,11 +48,12 @@ namespace ixvaTec
 		public BodyFatPopupPage ()
 		{
 			InitializeComponent ();
+            BindingContext = new BodyFatPopupPageModel();
         }
 
         public async void CloseClick(object sender, EventArgs e)
         {
-            OnCloseButtonTapped();
+            await Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync(true);
         }
 
         private void InitializeComponent()

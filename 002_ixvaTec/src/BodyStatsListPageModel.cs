@@ -136,7 +136,7 @@ namespace ixvaTec
             }
 
             // allBodyStatsList is still null here if loading threw or the store returned null.
-            await ixvaTecDB.AutoSyncAzureData(BodyStatsUpdate: allBodyStatsList, canSync: false, syncType: 4);
+            await ixvaTecDB.AutoSyncAzureData(cacheBodyStats: allBodyStatsList, type: 4);
 
         }
 
@@ -152,7 +152,7 @@ namespace ixvaTec
                 await SyncService.SendDeletedData<BodyStats, SyncObj>(null, true);
 
                 // An empty list is passed on as null, not as an empty list.
-                if (await SyncService.SyncCachesToAzure(AllBodyStats?.Count > 0 ? AllBodyStats.ToList() : null, canSync: canSync, onlyLocal: true, cancelToken: cancellationTokenSource.Token))
+                if (await SyncService.SyncCachesToAzure<BodyStats, SyncObj>(AllBodyStats?.Count > 0 ? AllBodyStats.ToList() : null, canSync: canSync, isPushOnly: true, ct: cancellationTokenSource.Token))
                 {
                     await GetData();
                     success = true;
@@ -263,7 +263,7 @@ namespace ixvaTec
             {
                 // Metric units use 200 and every other unit system uses 500. This also applies
                 // when no preferences are loaded.
-                NumericalAxisMax = AkavacheDB.UserPreferences?.UnitSystemId == (int)UnitSystem.Metric ? 200 : 500;
+                NumericalAxisMax = AkavacheDB.UserPreferences?.UnitSystemId == (int)Enums.UnitSystem.Metric ? 200 : 500;
             }
             // The axis gets five intervals. For example, 200 gives 40, 500 gives 100, body fat 100
             // gives 20, and BMI 50 gives 10.

@@ -1,14 +1,11 @@
 using PopupEssentials;
 using ixvaTec.Database;
-using Fitness.Shared.Interfaces;
 using Fitness.Shared.Resx;
 using ixvaTec.Components;
-using ixvaTec.ViewModels;
 using Fitness.Shared.Database.Model;
 using Fitness.Shared.Components;
 using Fitness.Shared.Helpers;
 using Fitness.Shared.Models;
-using Fitness.Shared.ViewModels;
 using FreshMvvm;
 using SkiaSharp;
 using Syncfusion.SfDataGrid.XForms;

@@ -1,20 +1,11 @@
 using Fitness.Shared.Resx;
-using ixvaTec.ViewModels.Purchase;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BuyProPage : BaseModalPage
     {
-        #region ctors
-        public BuyProPage()
-        {
-            InitializeComponent();
-        }
-        #endregion 
-
         #region product template
         /// <summary>
         /// Builds the visual for one product card; the returned Frame binds to Description, Name,

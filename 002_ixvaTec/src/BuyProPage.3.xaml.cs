@@ -12,7 +12,7 @@ namespace ixvaTec
 
             var txtSubsInfo = new Label
             {
-                Style = (Style)LookupResource("txtStyle"),
+                Style = (Style)FindResource("txtStyle"),
                 Text = "SubsInfo".Translate()
             };
             layout.Children.Add(txtSubsInfo);
@@ -23,18 +23,6 @@ namespace ixvaTec
             layout.Children.Add(terms);
 
             return layout;
-        }
-
-        object LookupResource(string key)
-        {
-            // Page resources win over application resources with the same key; with neither
-            // holding the key the result is null, so the cast to Style yields a null style and the
-            // label keeps default styling.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
         }
     }
 }

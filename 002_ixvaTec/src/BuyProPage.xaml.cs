@@ -2,8 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 using Syncfusion.XForms.Buttons;
-using ixvaTec.Core;
-using ixvaTec.Custom;
 
 
 namespace ixvaTec

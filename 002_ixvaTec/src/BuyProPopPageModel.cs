@@ -8,7 +8,6 @@ using Fitness.Shared.Helpers;
 using Fitness.Shared.Resx;
 using FreshMvvm;
 using ixvaTec.Pages;
-using ixvaTec.Pages.Dialogs;
 using Plugin.XFInAppBilling;
 using PopupEssentials;
 using Xamarin.Forms;
@@ -156,7 +155,7 @@ namespace ixvaTec
 
             try
             {
-                IapProducts = await iapComponent.GetProductPrices(productIds.ToArray());
+                IapProducts = await iapComponent.GetProductPrices(productIds.ToArray(), new string[0], ItemType.Product);
                 FixProductName();
                 GetIapProducts(BuyProRQ?.productid);
             }
@@ -194,7 +193,7 @@ namespace ixvaTec
                 {
                      "sub_monthly2","sub_annual2","sub_3months2","sub_6months2"
                 };
-                IapProducts = await iapComponent.GetProductPrices(productIds.ToArray(),itemType:ItemType.Subscription,subscriptionProducts:subsProductIds.ToArray());
+                IapProducts = await iapComponent.GetProductPrices(productIds.ToArray(), subsProductIds.ToArray(), ItemType.Subscription);
                 if (IapProducts == null || IapProducts.Count == 0)
                 {
                     await HandleProblem();

@@ -1,28 +1,12 @@
 using FFImageLoading.Svg.Forms;
-using Fitness.Shared.Abstractions;
-using Fitness.Shared.DtoModels;
-using Fitness.Shared.DtoModels.PurchaseModels;
 using Plugin.XFInAppBilling;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BuyProPage : BaseModalPage
 	{
-        /// <summary>
-        /// Modal purchase page listing subscription offers; each row is built in code rather than
-        /// XAML.
-        /// </summary>
-        public BuyProPage()
-        {
-            __InitComponentRuntime();
-            // DataTemplate calls the factory once per realized row, so every row gets its own grid
-            // and bindings.
-            listSubs.ItemTemplate = new DataTemplate(CreateSubscriptionItemView);
-        }
-
         /// <summary>
         /// Columns: name fills the remaining width, the sale badge and the price stack size to
         /// their content. Star must stay first so long names wrap instead of pushing the price off

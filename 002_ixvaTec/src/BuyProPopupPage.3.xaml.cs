@@ -1,5 +1,4 @@
 using Fitness.Shared;
-using ixvaTec.ViewModels.Purchase;
 using Plugin.XFInAppBilling;
 using Rg.Plugins.Popup.Pages;
 using System;

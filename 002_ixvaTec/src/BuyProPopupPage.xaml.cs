@@ -9,9 +9,12 @@ namespace ixvaTec
 {
     public partial class BuyProPage : BaseModalPage
     {
+        private SvgCachedImage btnClose;
+        private SfListView listSubs;
+
         private void InitializeComponent()
         {
-            var appColorToButtonConverter = new AppColorToButtonConverter();
+            var appColorToButtonConverter = new PopupEssentials.Converters.AppColorToButtonConverter();
             var freeTrialConverter = new FreeTrialConverter();
             var trialVisibilityConverter = new TrialVisibilityConverter();
             var resources = new ResourceDictionary();
@@ -97,11 +100,7 @@ namespace ixvaTec
             labelTrialStyle.Setters.Add(new Setter { Property = View.VerticalOptionsProperty, Value = LayoutOptions.CenterAndExpand });
             resources.Add("LabelTrialStyle", labelTrialStyle);
 
-            ((IDataTemplate)priceTemplate).LoadTemplate = new zk
-            {
-                parentValues = new object[] { priceTemplate, resources, this },
-                root = this
-            }.LoadDataTemplate;
+            ((IDataTemplate)priceTemplate).LoadTemplate = CreateSubscriptionItemView;
             resources.Add("PriceTemplate", priceTemplate);
 
             SetBinding(TitleProperty, new Binding("name"));
@@ -136,7 +135,7 @@ namespace ixvaTec
             subscriptionList.SelectionMode = Syncfusion.ListView.XForms.SelectionMode.Single;
             subscriptionList.VerticalOptions = LayoutOptions.FillAndExpand;
 
-            ((IDataTemplate)headerTemplate).LoadTemplate = new zl
+            ((IDataTemplate)headerTemplate).LoadTemplate = new PurchaseOptionsTemplate
             {
                 parentValues = new object[] { headerTemplate, subscriptionList, rootLayout, this },
                 root = this
@@ -146,18 +145,10 @@ namespace ixvaTec
             spanLayout.SpanCount = (int)ByIdiom(2, 1, 1);
             subscriptionList.LayoutManager = spanLayout;
 
-            ((IDataTemplate)itemTemplate).LoadTemplate = new zm
-            {
-                parentValues = new object[] { itemTemplate, subscriptionList, rootLayout, this },
-                root = this
-            }.LoadDataTemplate;
+            ((IDataTemplate)itemTemplate).LoadTemplate = LoadProductTemplate;
             subscriptionList.ItemTemplate = itemTemplate;
 
-            ((IDataTemplate)footerTemplate).LoadTemplate = new zn
-            {
-                parentValues = new object[] { footerTemplate, subscriptionList, rootLayout, this },
-                root = this
-            }.LoadDataTemplate;
+            ((IDataTemplate)footerTemplate).LoadTemplate = LoadDataTemplate;
             subscriptionList.FooterTemplate = footerTemplate;
 
             rootLayout.Children.Add(subscriptionList);

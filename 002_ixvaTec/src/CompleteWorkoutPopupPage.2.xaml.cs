@@ -1,6 +1,4 @@
 using Fitness.Shared;
-using Fitness.Shared.ViewModels;
-using Fitness.Shared.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;

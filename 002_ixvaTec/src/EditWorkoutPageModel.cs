@@ -12,7 +12,6 @@ using FFImageLoading.Svg.Forms;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using Syncfusion.XForms.BadgeView;
-using ixvaTec.Controls;
 using ixvaTec.Helpers;
 using FFImageLoading.Config;
 using FFImageLoading;

@@ -7,13 +7,9 @@ namespace ixvaTec
     using System.CodeDom.Compiler;
 
     using Fitness.Shared.Database.Model;
-    using ixvaTec.Helpers.Code.Extensions;
     using ixvaTec.Helpers.Controls;
     using ixvaTec.Pages.ContentViews.Shared;
-    using ixvaTec.Pages.Exercise;
-    using ixvaTec.Resx;
     using ixvaTec.Helpers.Models;
-    using ixvaTec.Pages.IxvaTec;
     using Xamarin.Essentials;
 
     public partial class ExerciseDetailPage : TabbedPage

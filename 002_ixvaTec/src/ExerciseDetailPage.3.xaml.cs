@@ -6,11 +6,6 @@ namespace ixvaTec
 {
     public partial class ExerciseDetailPage : TabbedPage
     {
-        public ExerciseDetailPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the row template for one exercise: a round order badge on the left and the
         /// wrapped exercise name on the right, with a divider row beneath spanning both columns.

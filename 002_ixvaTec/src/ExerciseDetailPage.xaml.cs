@@ -16,6 +16,7 @@ namespace ixvaTec
 
         public ExerciseDetailPage()
         {
+            Resources.Add("ExerciseItemTemplate", CreateExerciseItemTemplate());
             InitializeComponent();
         }
 

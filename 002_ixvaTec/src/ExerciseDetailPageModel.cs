@@ -1,6 +1,6 @@
 using Fitness.Shared.Components;
 using Fitness.Shared.Database.Akavache;
-using Fitness.Shared.Database.AkavacheDB;
+using static Fitness.Shared.Database.AkavacheDB;
 using Fitness.Shared.Database.Model;
 using Fitness.Shared.Helpers;
 using Fitness.Shared.Resx;

@@ -208,7 +208,7 @@ namespace ixvaTec
                 infoFilter += "* " + AppRes.CreateExercise + Environment.NewLine;
 
                 // display form info
-                await PromptDialogs.PushNewPopup(new InfoPopupPage(inputInfo: infoFilter, outputInfo: infoFav));
+                await PromptDialogs.PushNewPopup(new InfoPopupPage(rightUpText: infoFilter, middleText: infoFav));
                 PopupIsActive = true;
             }
         }

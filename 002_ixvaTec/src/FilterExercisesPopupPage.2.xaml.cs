@@ -164,12 +164,7 @@ namespace ixvaTec
             PcrCategories.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedExerciseCategory", BindingMode.TwoWay));
             PcrCategories.Watermark = Translate("All");
             var categoryTemplate = new DataTemplate();
-            var categoryTemplateLoader = new CategoryTemplateLoader
-            {
-                parentValues = new object[] { categoryTemplate, PcrCategories, slFilters, scrollView, SlFiltersMain, GridMain, this },
-                root = this
-            };
-            ((IDataTemplate)categoryTemplate).LoadTemplate = categoryTemplateLoader.LoadDataTemplate;
+            ((IDataTemplate)categoryTemplate).LoadTemplate = CreateCategoryItemView;
             PcrCategories.ItemTemplate = categoryTemplate;
             slFilters.Children.Add(PcrCategories);
 
@@ -181,7 +176,7 @@ namespace ixvaTec
             PcrEquipments.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedEquipment", BindingMode.TwoWay));
             PcrEquipments.Watermark = Translate("All");
             var equipmentTemplate = new DataTemplate();
-            var equipmentTemplateLoader = new EquipmentTemplateLoader
+            var equipmentTemplateLoader = new ys
             {
                 parentValues = new object[] { equipmentTemplate, PcrEquipments, slFilters, scrollView, SlFiltersMain, GridMain, this },
                 root = this

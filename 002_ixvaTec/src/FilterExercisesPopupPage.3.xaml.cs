@@ -34,22 +34,6 @@ namespace ixvaTec
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private Syncfusion.SfRangeSlider.XForms.SfRangeSlider RangeSlider;
 
-		private void __InitComponentRuntime() {
-			global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(global::ixvaTec.FilterExercisesPopupPage));
-			GridMain = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid>(this, "GridMain");
-			HeaderLayout = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Grid>(this, "HeaderLayout");
-			Header = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>(this, "Header");
-			BtnBackupAzure = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::XFNumericUpDownEntry.Shared.ImageButton>(this, "BtnBackupAzure");
-			TotalExercises = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.Label>(this, "TotalExercises");
-			SlFiltersMain = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>(this, "SlFiltersMain");
-			slFilters = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.StackLayout>(this, "slFilters");
-			PcrCategories = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.XForms.ComboBox.SfComboBox>(this, "PcrCategories");
-			PcrEquipments = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.XForms.ComboBox.SfComboBox>(this, "PcrEquipments");
-			pcrFoce = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.XForms.ComboBox.SfComboBox>(this, "pcrFoce");
-			pcrMechanic = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.XForms.ComboBox.SfComboBox>(this, "pcrMechanic");
-			RangeSlider = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.SfRangeSlider.XForms.SfRangeSlider>(this, "RangeSlider");
-		}
-
 		private View CreateCategoryItemView()
 		{
 			var layout = new StackLayout

@@ -7,6 +7,9 @@ namespace ixvaTec
     {
 		private sealed partial class ys
 		{
+			internal object[] parentValues;
+			internal object root;
+
 			internal object LoadDataTemplate ()
 			{
 				// Whole row ignores touches, so taps reach the list item beneath rather than the

@@ -1,7 +1,6 @@
 using FFImageLoading.Forms;
 using Fitness.Shared.Resx;
 using ixvaTec.Helpers.Controls;
-using ixvaTec.WizardPages.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

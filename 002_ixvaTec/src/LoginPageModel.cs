@@ -9,7 +9,6 @@ using PopupEssentials.Settings;
 using Xamarin.Forms;
 using ixvaTec.Authentication;
 using ixvaTec.ResDics;
-using ixvaTec.Social;
 
 namespace ixvaTec
 {

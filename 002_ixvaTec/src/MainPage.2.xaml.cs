@@ -1,7 +1,7 @@
 using FFImageLoading.Forms;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using static Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 using ixvaTec.Pages.ContentViews.Shared;
 using ixvaTec.ResDics;
 using Fitness.Shared.Convertors;
@@ -30,7 +30,7 @@ namespace ixvaTec
         /// </summary>
         private void InitializeComponent()
         {
-            Title = AppResources.Dashboard;
+            Title = AppRes.Dashboard;
             On<Xamarin.Forms.PlatformConfiguration.iOS>().SetUseSafeArea(true);
             NavigationPage.SetHasNavigationBar(this, false);
             this.Resources = new ResourceDictionary();
@@ -141,7 +141,7 @@ namespace ixvaTec
                 new Label
                 {
                     Style = Resources["LblMainButtonsStyle"] as Style,
-                    Text = AppResources.TrackWorkout,
+                    Text = AppRes.TrackWorkout,
                 }, 0, 3, 1, 2);
             _main.Children.Add(
                 new SvgCachedImage
@@ -158,7 +158,7 @@ namespace ixvaTec
                 new Label
                 {
                     Style = Resources["LblMainButtonsStyle"] as Style,
-                    Text = AppResources.Progress,
+                    Text = AppRes.Progress,
                 }, 1, 3);
             _main.Children.Add(
                 new SvgCachedImage
@@ -174,7 +174,7 @@ namespace ixvaTec
                 new Label
                 {
                     Style = Resources["LblMainButtonsStyle"] as Style,
-                    Text = AppResources.MuscleMap,
+                    Text = AppRes.MuscleMap,
                 }, 0, 3);
             _main.Children.Add(
                 new SvgCachedImage
@@ -190,7 +190,7 @@ namespace ixvaTec
                 new Label
                 {
                     Style = Resources["LblMainButtonsStyle"] as Style,
-                    Text = AppResources.WorkoutWizard,
+                    Text = AppRes.WorkoutWizard,
                 }, 2, 3);
 
             _absoluteLayout.Children.Add(_main, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
@@ -208,7 +208,7 @@ namespace ixvaTec
                new Label
                {
                    Style = Resources["TitleStyle"] as Style,
-                   Text = AppResources.GoalText
+                   Text = AppRes.GoalText
                });
 
             ActivityIndicator _goalsActivityIndicator = new ActivityIndicator()
@@ -257,7 +257,7 @@ namespace ixvaTec
                     new Label
                     {
                         Style = Resources["TitleStyle"] as Style,
-                        Text = AppResources.RecomendedWorkouts,
+                        Text = AppRes.RecomendedWorkouts,
                     },
                     new Label()
                     {
@@ -288,7 +288,7 @@ namespace ixvaTec
                     new Label
                     {
                         Style = Resources["TitleStyle"] as Style,
-                        Text = AppResources.Programs,
+                        Text = AppRes.Programs,
                     },
                     new Label()
                     {
@@ -319,7 +319,7 @@ namespace ixvaTec
                     new Label
                     {
                         Style = Resources["TitleStyle"] as Style,
-                        Text = AppResources.CompletedWorkoutLogs,
+                        Text = AppRes.CompletedWorkoutLogs,
                     },
                     new Label()
                     {

@@ -4,7 +4,6 @@ using FreshMvvm;
 using Xamarin.Forms;
 using ixvaTec.Helpers;
 using System.Linq;
-using Fitness.Shared.Api;
 using Fitness.Shared.Models;
 using System.Collections.Generic;
 using Xamarin.Essentials;

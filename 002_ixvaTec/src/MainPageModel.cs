@@ -1,7 +1,6 @@
 using Fitness.Shared.Components;
 using Fitness.Shared.Database;
 using Fitness.Shared.Database.Akavache;
-using Fitness.Shared.Database.GraphQL;
 using Fitness.Shared.Database.Model;
 using Fitness.Shared.Database.Model.Shared;
 using Fitness.Shared.Resx;
@@ -11,7 +10,6 @@ using ixvaTec.Database;
 using ixvaTec.Database.Azure;
 using ixvaTec.Helpers;
 using ixvaTec.Models.Sync;
-using ixvaTec.Services;
 using Newtonsoft.Json.Linq;
 using PopupEssentials;
 using System;

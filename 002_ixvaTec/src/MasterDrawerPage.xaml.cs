@@ -2,7 +2,6 @@ using System;
 using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syncfusion.SfComboBox.XForms;
 
 namespace ixvaTec
 {

@@ -1,3 +1,4 @@
+using Fitness.Shared.Components;
 using Fitness.Shared.Database;
 using Fitness.Shared.Database.Akavache;
 using Fitness.Shared.Database.Model;

@@ -1,6 +1,4 @@
 using Akavache;
-using Fitness.Shared.Models.Enums;
-using ixvaTec.Components.PopupPages;
 using ixvaTec.Pages;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;

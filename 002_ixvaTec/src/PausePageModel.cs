@@ -5,15 +5,12 @@ namespace ixvaTec
     using System.Collections.ObjectModel;
     using System.Linq;
     using System.Threading.Tasks;
-    using Fitness.Shared.Abstract;
     using Fitness.Shared.Components;
     using Fitness.Shared.Database;
     using Fitness.Shared.Database.Akavache;
-    using Fitness.Shared.Database.FireBase;
     using Fitness.Shared.Database.Model;
     using Fitness.Shared.Helpers;
     using Fitness.Shared.Resx;
-    using Fitness.Shared.Tools;
     using myNotifications;
     using ixvaTec.Components;
     using ixvaTec.Database;

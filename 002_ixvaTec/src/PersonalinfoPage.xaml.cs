@@ -23,8 +23,8 @@ namespace ixvaTec
             {
                 Setters =
                 {
-                    new Setter { Property = HorizontalOptionsProperty, Value =LayoutOptions.FillAndExpand},
-                    new Setter { Property = VerticalOptionsProperty, Value =LayoutOptions.Start},
+                    new Setter { Property = View.HorizontalOptionsProperty, Value =LayoutOptions.FillAndExpand},
+                    new Setter { Property = View.VerticalOptionsProperty, Value =LayoutOptions.Start},
                     new Setter { Property = XFNumericUpDownEntry.NumericUpDownEntry.MaxValueProperty, Value = 500 },
 
                 }

@@ -9,7 +9,6 @@ using Xamarin.Forms;
 using PopupEssentials;
 using ixvaTec.Components;
 using Rg.Plugins.Popup.Services;
-using ixvaTec.Messages;
 using Fitness.Shared.Components;
 using Firebase.Auth;
 
@@ -41,7 +40,7 @@ namespace ixvaTec
                 {
                     // An empty or whitespace entry, including a cancelled prompt, shows an error
                     // toast instead of calling Firebase.
-                    var settings = PopupStyles.GetPromptSettings(AppRes.Password, isPassword: false, settings: null);
+                    var settings = PopupStyles.GetPromptSettings(AppRes.Password, isPassword: false, keyboard: null);
                     var passwordResult = await PromptDialogs.ShowAsync<string>(AppRes.ChangePassword, AppRes.Cancel, AppRes.ChangePassword, settings);
 
                     if (!string.IsNullOrWhiteSpace(passwordResult))

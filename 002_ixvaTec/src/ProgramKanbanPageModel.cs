@@ -11,7 +11,6 @@ using Fitness.Shared.Helpers;
 using Fitness.Shared.Resx;
 using ixvaTec.Database;
 using ixvaTec.Helpers.Models;
-using ixvaTec.PageModels.Base;
 using Syncfusion.SfKanban.XForms;
 using Xamarin.Forms;
 

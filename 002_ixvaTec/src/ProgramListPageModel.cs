@@ -225,7 +225,7 @@ namespace ixvaTec
                 if (await SyncService.SyncCachesToAzure<Program, SyncObj>(
                     this.AllPrograms?.Count > 0 ?
                     this.AllPrograms.Where(w => w.programWorkoutMappings?.Count > 0).ToList()
-                    : null, canSync: canSync, cancellationTasks: cancellationTokenSource.Token)
+                    : null, canSync: canSync, ct: cancellationTokenSource.Token)
                     )
                 {
                     // Local data is reloaded after a successful sync so the list shows what came

@@ -1,7 +1,6 @@
 using Fitness.Shared.Components;
 using Fitness.Shared.Resx;
 using ixvaTec.Helpers.Controls;
-using ixvaTec.Helpers.ViewModels;
 using Syncfusion.SfKanban.XForms;
 using Microsoft.AppCenter.Analytics;
 

@@ -1,7 +1,5 @@
 using Fitness.Shared.Components;
 using Fitness.Shared.Helpers;
-using Fitness.Shared.PageModels;
-using ixvaTec.Pages.Models.Popups;
 using System;
 using FreshMvvm;
 using Xamarin.Forms;

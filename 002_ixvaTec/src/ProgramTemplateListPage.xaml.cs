@@ -123,12 +123,12 @@ namespace ixvaTec
             Resources["lblStyle"] = nameLabelStyle;
         }
 
-        public ProgramTemplateListPageModel vm { get; set; }
+        public BaseProgramsPageModel vm { get; set; }
         protected override bool OnBackButtonPressed()
         {
             try
             {
-                vm = (ProgramTemplateListPageModel)BindingContext;
+                vm = (BaseProgramsPageModel)BindingContext;
 
                 if (vm != null)
                     Device.BeginInvokeOnMainThread(async () =>

@@ -6,7 +6,6 @@ using Fitness.Shared.Database.Model;
 using Fitness.Shared.Resx;
 using Fitness.Shared.Components;
 using System.Collections.ObjectModel;
-using Fitness.Shared.Utils;
 using NavigationRegisterer.Services;
 using System.Linq;
 using NavigationRegisterer.Attributes;

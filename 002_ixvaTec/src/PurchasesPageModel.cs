@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Fitness.Shared.Resx;
-using Fitness.Shared.Interfaces;
 using ixvaTec.Components;
 using Fitness.Shared.Database.Model;
 using Xamarin.Forms;
@@ -41,7 +40,7 @@ namespace ixvaTec
         {
             // The licence is checked even when the app is already pro, so a lapsed subscription is
             // picked up here.
-            await VerifyLicense(verifyOnlyWhenFreeVersion:false);
+            await VerifyLicense(verifyFullVersion: true);
             // A fresh list is made on every load, so repeated restores do not add duplicate
             // entries.
             Purchases = new List<Purchase>();

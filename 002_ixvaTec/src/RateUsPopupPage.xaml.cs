@@ -7,7 +7,6 @@ using Fitness.Shared.Database.Model;
 using Fitness.Shared.Helpers;
 using Fitness.Shared.Resx;
 using ixvaTec.Database;
-using ixvaTec.Services;
 using PopupEssentials;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;

@@ -1,6 +1,5 @@
 using Fitness.Shared.Resx;
 using FreshMvvm;
-using ixvaTec.Controles;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -92,7 +92,7 @@ namespace ixvaTec
 
                 // Using Help Popup
                 await PromptDialogs.PushNewPopup(new InfoPopupPage(
-                    customText: HelpText),
+                    middleText: HelpText),
                     this.Navigation);
             }
         }

@@ -111,7 +111,7 @@ namespace ixvaTec
         void Schedule_VisibleDatesChangedEvent(object sender, VisibleDatesChangedEventArgs args)
         {
             //this code is for getting the month and year displayed in View
-            List<q<int, List<int>>> groups = args.visibleDates.GroupBy(d => d.Month, d => d.Year, (key, g) => new q<int, List<int>>(key, g.ToList())).OrderByDescending(g => g.year.Count()).ToList();
+            List<(int month, List<int> year)> groups = args.visibleDates.GroupBy(d => d.Month, d => d.Year, (key, g) => (month: key, year: g.ToList())).OrderByDescending(g => g.year.Count()).ToList();
             // The month shown is the one owning the most visible dates, so the leading and
             // trailing days of neighbouring months in a month grid never win; groups[0].year[0] is
             // that month's year.
@@ -411,7 +411,7 @@ namespace ixvaTec
                 // The flag is saved before the popup is pushed, so even a popup that fails to open
                 // is not shown automatically again.
                 iPopup.Schedules = true;
-                await akavacheDB.Save(iPopup);
+                await akavacheDB.Save(iPopup, "InfoPopup");
 
                 string strPopupContent =
                     "* " + AppRes.InfoDeleteAllSchedules + Environment.NewLine;

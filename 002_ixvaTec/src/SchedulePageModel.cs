@@ -10,9 +10,6 @@ using ixvaTec.Components;
 using ixvaTec.Database;
 using ixvaTec.Helpers.Controls;
 using ixvaTec.Helpers.Models;
-using ixvaTec.PageModels.Program;
-using ixvaTec.PageModels.Workouts.Templates;
-using ixvaTec.Services;
 using PopupEssentials;
 using Rg.Plugins.Popup.Pages;
 using Syncfusion.SfSchedule.XForms;
@@ -766,9 +763,9 @@ namespace ixvaTec
         async Task ShowWorkouts(bool isCustom)
         {
             if (isCustom)
-                await CoreMethods.PushPageModel<ixvaTec.PageModels.Workouts.WorkoutListPageModel>(true);
+                await CoreMethods.PushPageModel<WorkoutListPageModel>(true);
             else
-                await CoreMethods.PushPageModel<ixvaTec.PageModels.Workouts.Templates.WorkoutTemplatesPageModel>(true);
+                await CoreMethods.PushPageModel<WorkoutTemplatesPageModel>(true);
         }
 
         public async Task ShowWorkout(CustomAppointment customAppointment)
@@ -804,9 +801,9 @@ namespace ixvaTec
         private async Task ShowPrograms(bool isCustom)
         {
             if (isCustom)
-                await CoreMethods.PushPageModel<ixvaTec.PageModels.Programs.ProgramListPageModel>(true, false);
+                await CoreMethods.PushPageModel<ProgramListPageModel>(true, false);
             else
-                await CoreMethods.PushPageModel<PageModels.Programs.Templates.ProgramTemplateListPageModel>(true, false);
+                await CoreMethods.PushPageModel<ProgramTemplateListPageModel>(true, false);
         }
         #endregion
     }

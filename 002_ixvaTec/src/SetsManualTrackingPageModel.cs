@@ -72,7 +72,7 @@ namespace ixvaTec
             {
                 WeightFormat = formattedString + Fitness.Shared.Resx.AppRes.lbsSign;
             }
-            var currentCulture = await Settings.GetLocale();
+            await Settings.GetLocale();
             RaisePropertyChanged(nameof(WeightFormat));
             var setTypes = await db.GetAllSetTypesAsync();
             SetTypes = setTypes;

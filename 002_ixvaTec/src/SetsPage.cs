@@ -12,6 +12,8 @@ namespace ixvaTec
     {
         private sealed partial class ajh
         {
+            internal SetsPage root;
+
             /// <summary>
             /// Builds one set row: name, reps-or-time entry and set-type picker in row 0, a
             /// separator, the tappable rest time in row 2, and a closing separator. Each call
@@ -43,7 +45,7 @@ namespace ixvaTec
 
                 // Page-level bindings use the list's BindingContext as their source, because each
                 // row's own BindingContext is a single set item.
-                object listSets = root.FindByName<object>("listSets");
+                object listSets = root.listSets;
 
                 // The whole row is disabled while the page context reports IsReadOnly, through the
                 // inverse converter. If the converter resource is missing, FindResource returns

@@ -7,13 +7,13 @@ using Xamarin.Forms;
 using Syncfusion.ListView.XForms;
 using FFImageLoading.Transformations;
 using Fitness.Shared.Resx;
-using Fitness.Shared.Classes;
-using Fitness.Shared.Constants;
 using Fitness.Shared.Convertors;
-using PopupEssentials.Abstractions;
-using ixvaTec.StaticData;
+using Fitness.Shared.Components;
+using Fitness.Shared.Database.Model;
+using ixvaTec.Pages.ContentViews.Shared;
+using PopupEssentials;
+using PopupEssentials.Models;
 using Xamarin.Essentials;
-using SkiaSharp;
 using Rg.Plugins.Popup.Extensions;
 
 using DeviceInfo = Xamarin.Essentials.DeviceInfo;
@@ -38,8 +38,8 @@ namespace ixvaTec
         /// Each call casts BindingContext to SetsPageModel. It is null until the context is set,
         /// which IsLocked depends on.
         /// </summary>
-        private SetsPage vm => BindingContext as SetsPageModel;
-        private bool IsLocked => vm.Workout.IsLocked;
+        private SetsPageModel vm => BindingContext as SetsPageModel;
+        private bool IsLocked => vm.Workout.isLocked == true;
         public SetsPage()
 		{
             InitializeComponent();
@@ -157,9 +157,25 @@ namespace ixvaTec
             Content = Popup;
         }
 
+        object LoadSwipeSetTemplate()
+        {
+            // The band behind a swiped set; SwipeEnded runs the remove or repeat command.
+            var grid = new Grid { Style = (Style)Resources["GrdSwapStyle"] };
+            grid.SetDynamicResource(BackgroundColorProperty, "backgroundColor");
+            return grid;
+        }
+
+        object LoadGroupHeaderTemplate() => new ViewCell { View = new _workoutGroupHeader() };
+
+        object LoadSetItemTemplate() => new ajh { root = this }.LoadDataTemplate();
+
+        public void entRepsCompleted(object sender, EventArgs e)
+        {
+        }
+
         void ScrollRows_Changed(System.Object sender, Syncfusion.ListView.XForms.ScrollStateChangedEventArgs e)
         {
-            InvokeAction(() =>
+            Device.BeginInvokeOnMainThread(() =>
             {
                 // Off Android, selection is reset to the scroll event's OldItems on the main
                 // thread after the scroll state changes. Android skips this step.
@@ -171,134 +187,42 @@ namespace ixvaTec
                 else btnAdd.IsVisible = false;
             });
         }
-        void listSets_ItemHolding(System.Object sender, Syncfusion.ListView.XForms.ItemHoldingEventArgs e)
+        async void listSets_ItemHolding(System.Object sender, Syncfusion.ListView.XForms.ItemHoldingEventArgs e)
         {
-            InvokeAction(() =>
+            // Holding a set does nothing while the workout is locked.
+            if (IsLocked) return;
+            var myData = e.ItemData as WorkoutSetMapping;
+            if (myData == null) return;
+
+            // The first row gets only Remove and Repeat; every other row also gets Up Set and
+            // Down Set.
+            var actions = new List<Actions> { new Actions { Name = "Remove" }, new Actions { Name = "Repeat" } };
+            if (e.RowIndex != 0)
             {
-                // Holding a set does nothing while the workout is locked.
-                if (IsLocked) return;
-                Color collection;
+                actions.Add(new Actions { Name = "Up Set" });
+                actions.Add(new Actions { Name = "Down Set" });
+            }
 
-                collection = Color.Transparent;
-                (listSets.Parent as AbsoluteLayout).BackgroundColor = collection;
-
-                var myData = (e.ItemData as MyEntities.WorkoutSetMapping);
-
-                PopupViewModel content;
-                PopupUserControl popup;
-
-
-                // The first row gets only Remove and Repeat; every other row also gets Up Set and
-                // Down Set.
-                if (e.RowIndex == 0)
-                {
-                    content = new PopupViewModel
-                    {
-                        Key = 1,
-                        AllChoises = new List<PopupChoise>
-                            { new PopupChoise { Text = "Remove", Key = "remove", Color = "#F44336" },
-                              new PopupChoise { Text = "Repeat", Key = "done", Color = "#03A9F4" }
-                            },
-                    };
-                }
-                else
-                {
-                    content = new PopupViewModel
-                    {
-                        Key = 1,
-                        AllChoises = new List<PopupChoise>
-                            { new PopupChoise { Text = "Remove", Key = "remove", Color = "#F44336" },
-                              new PopupChoise { Text = "Repeat", Key = "done", Color = "#03A9F4" },
-                              new PopupChoise { Text = "Up Set", Key = "up", Color = "#228B22" },
-                              new PopupChoise { Text = "Down Set", Key = "down", Color = "#FF8C00" }
-                            },
-                    };
-                }
-
-                popup = new PopupUserControl(@"Would you like to ...?        ", content);
-                StackLayout contentLayer = null;
-                
-                // The popup reports the user's choice by raising PropertyChanged for "Key". The
-                // handler runs the matching command and then clears the layout background again.
-                popup.PropertyChanged += (senders, eventss) =>
-                {
-                    if (eventss.PropertyName == "Key")
-                    {
-                        if (contentLayer != null)
-                        {
-                            contentLayer.ClearValue(StackLayout.BackgroundColorProperty);
-                            contentLayer.SetValue(StackLayout.BackgroundColorProperty, Color.FromRgba(255, 255, 255, 0.8));
-                        }
-
-                        switch (popup.Key)
-                        {
-                            case "remove":
-                                vm.SetSwipedCommand.Execute(myData);
-                                break;
-                            case "done":
-                                // Repeat needs an item to copy, so a hold on something other than
-                                // a WorkoutSetMapping does nothing.
-                                if (myData == null) return;
-                                vm.ReuseSetCommand.Execute(myData);
-                                break;
-                            case "down":
-                                // Moving a set down is ignored when it is already set number 1.
-                                if (myData.SetNumber == 1) return;
-                                vm.SetDownCommand.Execute(myData);
-                                break;
-                            case "up":
-                                // Moving a set up is ignored once its set number reaches the count
-                                // of the workout's set mappings, so it cannot pass the last set.
-                                if (myData.SetNumber >= vm.Workout.WorkoutSetMappings.Count) return;
-                                vm.SetUpCommand.Execute(myData);
-                                break;
-                        }
-
-                        Color collectionss = Color.Transparent;
-
-                        (listSets.Parent as AbsoluteLayout).BackgroundColor = collectionss;
-
-                        return;
-                    }
-                };
-
-                // The template's ContentLayer exists only once the popup is shown, so the lookup
-                // is queued on the main thread from Appearing. The captured contentLayer stays
-                // null until then, and the choice handler checks for that.
-                popup.Appearing += (senders, eventss) =>
-                {
-                    Device.BeginInvokeOnMainThread(() =>
-                    {
-                        contentLayer = (popup.ControlTemplate.FindTemplateChild("ContentLayer") as StackLayout);
-                        if (contentLayer != null)
-                        {
-                            contentLayer.ClearValue(StackLayout.BackgroundColorProperty);
-                            contentLayer.SetValue(StackLayout.BackgroundColorProperty, Color.FromRgba(255, 255, 255, 0.8));
-                        }
-                    });
-                };
-                
-
-                // Popup width by idiom: tablet 420, Default, Unsupported or TV 320, anything else
-                // (phones, desktop, watch) 380.
-                if (Device.Idiom == TargetIdiom.Tablet) Popup.WidthRequest = 420;
-                else if (Device.Idiom == TargetIdiom.Default || Device.Idiom == TargetIdiom.Unsupported || Device.Idiom == TargetIdiom.TV) Popup.WidthRequest = 320;
-                else Popup.WidthRequest = 380;
-
-                // The popup is added on top of the list inside the same AbsoluteLayout that holds
-                // listSets and the add button.
-                Popup.Children.Add(popup);
-            });
+            switch (await PromptDialogs.DisplayActionSheet(actions))
+            {
+                case "Remove":
+                    vm.RemoveSetCmd.Execute(myData);
+                    break;
+                case "Repeat":
+                    vm.ReuseSetCommand.Execute(myData);
+                    break;
+                case "Down Set":
+                    // Moving a set down is ignored when it is already set number 1.
+                    if (myData.SetNumber > 1) vm.SetDownCommand.Execute(myData);
+                    break;
+                case "Up Set":
+                    // Moving a set up is ignored once it is the last set.
+                    if (myData.SetNumber < vm.WorkoutSetMappings.Count) vm.SetUpCommand.Execute(myData);
+                    break;
+            }
         }
 
-
-        private void Setting_ButtonClicked(object sender, EventArgs e)
-        {
-            Navigation.PushPopupAsync(new DateTimePopup(), true);
-        }
-
-        
-        private void listSets_SwipeEnded(Object sender, SwipeEndedEventArgs e)
+        private void listSets_SwipeEnded(Object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
             // Swipes are ignored while the workout is locked, though the list itself still allows
             // swiping.
@@ -310,13 +234,13 @@ namespace ixvaTec
                 // and Repeat choices of the hold popup.
                 if (e.SwipeDirection == Syncfusion.ListView.XForms.SwipeDirection.Left)
                 {
-                    var myData = (e.ItemData as MyEntities.WorkoutSetMapping);
+                    var myData = (e.ItemData as WorkoutSetMapping);
 
-                    vm.SetSwipedCommand.Execute(myData);
+                    vm.RemoveSetCmd.Execute(myData);
                 }
                 else if (e.SwipeDirection == Syncfusion.ListView.XForms.SwipeDirection.Right)
                 {
-                    var myData = (e.ItemData as MyEntities.WorkoutSetMapping);
+                    var myData = (e.ItemData as WorkoutSetMapping);
                     if (myData == null) return;
                     (sender as SfListView).SelectedItem = null;
 
@@ -327,7 +251,7 @@ namespace ixvaTec
             catch (Exception ex)
             {
                 // Errors from the swipe commands are logged without ending the page.
-                MyStaticMethods.ErrLog(ex.Message, this, false);
+                ExceptionComponent.Report(ex);
             }
         }
 

@@ -1,11 +1,9 @@
 using Akavache;
 using Fitness.Shared.Components;
+using Fitness.Shared.Database;
 using Fitness.Shared.Database.Model;
-using Fitness.Shared.Database.Model.Enums;
 using Fitness.Shared.Database.Model.Shared;
-using Fitness.Shared.Enums;
 using Fitness.Shared.Resx;
-using Fitness.Shared.Resx.Interface;
 using FreshMvvm;
 using ixvaTec.Database;
 using ixvaTec.Pages;
@@ -157,6 +155,33 @@ namespace ixvaTec
                });
             }
         }
+        public Command ReuseSetCommand => new Command<WorkoutSetMapping>(async (obj) => await ReuseSet(obj));
+        public Command SetUpCommand => new Command<WorkoutSetMapping>(async (obj) => await MoveSet(obj, 1));
+        public Command SetDownCommand => new Command<WorkoutSetMapping>(async (obj) => await MoveSet(obj, -1));
+
+        // A copy of the set (type, amount, weight, rest) becomes the last set of every current
+        // exercise, as CreateSets adds one.
+        async Task ReuseSet(WorkoutSetMapping obj)
+        {
+            var setNumber = WorkoutSetMappings.Max(w => w.SetNumber) + 1;
+            foreach (var mapping in ActiveWorkoutExerciseMappings)
+                mapping.WorkoutSetMappings.Add(new WorkoutSetMapping { SetNumber = setNumber, SetTypeId = obj.SetTypeId, AmountExec = obj.AmountExec, Weight = obj.Weight, WeightUnitId = obj.WeightUnitId, RestTimeInSecs = obj.RestTimeInSecs });
+            await new AkavacheDB().SaveAsync<Workout>(this.Workout, this.Workout.Key);
+            GetExerciseSets();
+        }
+
+        // The set swaps numbers with the next one (step 1) or the previous one (step -1) in every
+        // current exercise.
+        async Task MoveSet(WorkoutSetMapping obj, int step)
+        {
+            var setNumber = obj.SetNumber;
+            foreach (var mapping in ActiveWorkoutExerciseMappings)
+                foreach (var set in mapping.WorkoutSetMappings.Where(s => s.SetNumber == setNumber || s.SetNumber == setNumber + step).ToList())
+                    set.SetNumber = set.SetNumber == setNumber ? setNumber + step : setNumber;
+            await new AkavacheDB().SaveAsync<Workout>(this.Workout, this.Workout.Key);
+            GetExerciseSets();
+        }
+
         public async Task<bool> DeleteSet(WorkoutSetMapping obj)
         {
             // The loading popup is shown before the null check, so a null argument returns with

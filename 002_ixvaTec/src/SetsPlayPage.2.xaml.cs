@@ -1,5 +1,3 @@
-using Fitness.Models;
-using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Services;
 using System;
 using Xamarin.Forms;
@@ -7,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SetsPlayPage : ContentPage
     {
         /// <summary>

@@ -1,10 +1,8 @@
 using FFImageLoading.Svg.Forms;
-using Fitness.Shared.BindingModels;
 using Fitness.Shared.Components;
 using Fitness.Shared.Database;
 using Fitness.Shared.Database.Akavache;
 using Fitness.Shared.Database.Model;
-using Fitness.Shared.Databinding;
 using Fitness.Shared.Resx;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;

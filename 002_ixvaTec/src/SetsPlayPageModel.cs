@@ -14,7 +14,6 @@ using Fitness.Shared.Database;
 using Fitness.Shared.Database.Akavache;
 using Fitness.Shared.Database.Model;
 using Fitness.Shared.Database.Model.Shared;
-using Fitness.Shared.Extensions;
 using Fitness.Shared.Helpers;
 using Fitness.Shared.Helpers.File;
 using Fitness.Shared.Resx;
@@ -24,7 +23,6 @@ using ixvaTec.Components;
 using ixvaTec.Database;
 using ixvaTec.Helpers;
 using ixvaTec.Pages;
-using ixvaTec.Services;
 using PopupEssentials;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -568,6 +566,8 @@ namespace ixvaTec
             SelectedSetLog = ActiveWorkoutLogSetMapping;
         }
 
+        public bool IsEverythingCompleted { get; set; }
+
         /// <summary>
         /// This adds one set to each exercise at the current display order. The new set copies the
         /// amount and type of that exercise's last set, or 8 reps when it has none. Its number is
@@ -759,7 +759,7 @@ namespace ixvaTec
                             // The popup is not pushed again if a timer popup is already open.
                             if (!PopupNavigation.Instance.PopupStack.Any(p => p is TimerPopup))
                             {
-                                var popup = new TimerPopup(ts, IsWatchConnected, speech, ActiveWorkoutLogExerciseMappings, true, isSuperSet ? 15 : 10, true, WorkoutLog: WorkoutLog);
+                                var popup = new TimerPopup(ts, IsWatchConnected, speech, ActiveWorkoutLogExerciseMappings, true, isSuperSet ? 15 : 10, true, workoutLog: WorkoutLog);
                                 popup.Disappearing += async (sender, e) => { await ExecuteSet(true); };
                                 await PromptDialogs.PushNewPopup(popup);
                             }
@@ -879,7 +879,7 @@ namespace ixvaTec
                         NotificationComponent.ShowToast(text, true, "#00b200");
                         if (AkavacheDB.UserPreferences.IsSpeechEnabled && bestSet.Weight > 0)
                         {
-                            await text.TextToSpeech();
+                            await SetExecutionComponent.TextToSpeech(text);
                         }
                     }
                 }

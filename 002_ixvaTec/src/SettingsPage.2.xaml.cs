@@ -1,19 +1,11 @@
-using ixvaTec.Pages.Shop;
-using ixvaTec.Services;
-using ixvaTec.Services.Callback;
-using ixvaTec.Services.FilterPage;
-using ixvaTec.ViewModels;
 using Syncfusion.ListView.XForms;
 using Syncfusion.XForms.ComboBox;
-using System.Diagnostics;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using XFNumericUpDownEntry;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages\\User\\SettingsPage.xaml")]
     public partial class SettingsPage : ContentPage
     {
 
@@ -21,9 +13,6 @@ namespace ixvaTec
         {
             InitializeComponent();
             ApplyBindings();
-            // The cast needs BindingContext to already be a SettingsPageModel here, after
-            // InitializeComponent; otherwise "as" yields null and this line throws.
-            btnFilter.Command = (BindingContext as SettingsPageModel).ButtonFilterCommand;
         }
 
         /// <summary>

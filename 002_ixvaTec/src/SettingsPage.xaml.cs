@@ -13,11 +13,6 @@ namespace ixvaTec
     {
         public SettingsPageModel vm { get; set; }
 
-        public SettingsPage()
-        {
-            InitializeComponent();
-        }
-
         void SizedLayout()
         {
             switch (Device.Idiom)

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Fitness.Shared.Components;
-using Fitness.Shared.Custom_Renderer;
 using Fitness.Shared.Database;
 using Fitness.Shared.Database.Akavache;
 using Fitness.Shared.Database.Model;
-using Fitness.Shared.Helpers.Controls;
 using Fitness.Shared.Helpers.File;
 using Fitness.Shared.Resx;
 using ixvaTec.Components;
@@ -466,7 +464,7 @@ namespace ixvaTec
                                 }
                                 await db.Save(restored, "CacheExerciseFavs");
                                 // Exercises are refreshed after the favourites list changes.
-                                await db.UpdateExercisesWithFavoriteAndRating();
+                                await db.UpdateExercisesWithFavoriteAndRating(null, true);
                                 break;
 
                             case List<EntityRating> ratings:            

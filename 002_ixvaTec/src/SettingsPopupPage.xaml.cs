@@ -1,4 +1,3 @@
-using Fitness.Shared.Database.Models;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
@@ -6,7 +5,6 @@ using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ixvaTec.ViewModels;
 
 namespace ixvaTec
 {
@@ -20,7 +18,7 @@ namespace ixvaTec
             InitializeComponent();
 
             // The view model always opens in free mode and never loads incremental or drop data.
-            BindingContext = viewModel = new PreWorkoutPopupPageModel(isFree: true, workout: workout, workoutLog: workoutLog, isSettingsOnly: isSettingsOnly, isLoadIncremental: false, isLoadDrops: false, programLogKey: programLogKey, workoutScheduleKey: workoutScheduleKey);
+            BindingContext = viewModel = new PreWorkoutPopupPageModel(isSettingsPage: true, workout: workout, workoutLog: workoutLog, isSettingsOnly: isSettingsOnly, isWorkoutLog: false, isSetMode: false, programLogKey: programLogKey, workoutScheduleKey: workoutScheduleKey);
 
             var suffixString = "";
             restTimeNumericUpDown.SuffixString = suffixString + Fitness.Shared.Resx.AppRes.SecSignLong;

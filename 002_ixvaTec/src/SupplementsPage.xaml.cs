@@ -1,5 +1,4 @@
 using System;
-using ixvaTec.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Fitness.Shared;

@@ -6,17 +6,10 @@ using System.Threading.Tasks;
 
 using Fitness.Shared.Components;
 using Fitness.Shared.Database.Akavache;
-using Fitness.Shared.Database.Ef;
 using Fitness.Shared.Database.Model;
-using Fitness.Shared.Database.Model.ActivityLog;
-using Fitness.Shared.Database.Model.RealmDto;
 using Fitness.Shared.Database.Model.Shared;
-using Fitness.Shared.Database.Realm;
-using Fitness.Shared.Database.Realm.Model;
 using Fitness.Shared.Resx;
 
-using ixvaTec.PageModels.ActivityLog;
-using ixvaTec.Services;
 
 
 

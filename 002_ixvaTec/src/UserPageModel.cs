@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using ixvaTec.Interfaces;
 using Xamarin.Forms;
 using System.Collections.Generic;
 using Xamarin.Essentials;

@@ -12,6 +12,27 @@ namespace ixvaTec
 {
     public partial class UserProgressPage : ContentPage
     {
+        private UserProgressPage myUserProgressPage;
+        private StackLayout SlMain;
+        private StackLayout slInner;
+        private SfSegmentedControl segmentedControl;
+        private SvgCachedImage btnPrev;
+        private SvgCachedImage btnNext;
+        private Label lblDateRange;
+        private SfRadioButton rbExercises;
+        private SfRadioButton rbMuscles;
+        private SfRadioButton rbWorkout;
+        private SfRadioGroup rbStatsby;
+        private SfRadioButton rbWeightLifted;
+        private SfRadioButton rbTotalTime;
+        private SfRadioButton rbOneRepMax;
+        private SfRadioButton rbHeaviestSet;
+        private SfDataGrid dataGrid;
+        private BoxView box1;
+        private Label lblChartInfo;
+        private _chartControl chartGraph;
+        private _chartPieControl chartPie;
+
         /// <summary>
         /// Builds the page in code; page resources are set before StaticResource lookups, which
         /// fall back to application resources, else null.
@@ -56,7 +77,7 @@ namespace ixvaTec
             var resources = new ResourceDictionary();
             resources.MergedDictionaries.Add(new ModalStyles());
             resources.Add("InverseBooleanConvertor", new InverseBooleanConvertor());
-            resources.Add("AppColorToButtonConverter", new AppColorToButtonConverter());
+            resources.Add("AppColorToButtonConverter", new PopupEssentials.Converters.AppColorToButtonConverter());
             Resources = resources;
 
             Title = Translate("Progress", true);

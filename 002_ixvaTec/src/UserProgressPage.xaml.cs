@@ -7,13 +7,9 @@ using FFImageLoading.Work;
 using Fitness.Shared;
 using Fitness.Shared.Components;
 using Fitness.Shared.Helpers;
-using Fitness.Shared.Interfaces;
 using Fitness.Shared.Models;
 using Fitness.Shared.Resx;
-using Fitness.Shared.ViewModels;
-using ixvaTec.Pages.BottomSheets;
 using ixvaTec.Pages.ContentViews.Shared;
-using ixvaTec.ViewModels;
 using Syncfusion.SfDataGrid.XForms;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Essentials;
@@ -112,7 +108,7 @@ namespace ixvaTec
         /// Resets the range to the period that contains today whenever the period type changes.
         /// After this, the next/prev buttons step relative to that range.
         /// </summary>
-        private async void segmentedControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private async void segmentedControl_SelectionChanged(object sender, Syncfusion.XForms.Buttons.SelectionChangedEventArgs e)
         {
             try
             {

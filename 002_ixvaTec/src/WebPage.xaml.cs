@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ixvaTec.Helpers;
-using ixvaTec.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

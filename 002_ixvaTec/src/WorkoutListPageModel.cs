@@ -117,7 +117,7 @@ namespace ixvaTec
                .ToList() : null;
 
                 if (await SyncService
-                    .SyncCachesToAzure<Workout, SyncObj>(localList, canSync, true, true, false, cancellationToken: cts.Token))
+                    .SyncCachesToAzure<Workout, SyncObj>(localList, canSync, true, true, false, ct: cts.Token))
                 {
                     //2. Get what were deleted and pull down from azure
                     #region Get What Was Deleted And Pull Down From Azure
@@ -131,7 +131,7 @@ namespace ixvaTec
                         // The sync window starts at the newest local DateCreatedLocal. With no
                         // local list it starts one month before now.
                         pulledItems = await SyncService.PullPartialItemsAsync<Workout, SyncObj>(localList, localList?.Count > 0 ? localList.Max(s => s.DateCreatedLocal) : DateTime.UtcNow.AddMonths(-1),
-                            tableName, isDeleteCache: true, pageNo: pageNo, hasMoreItems: true);
+                            tableName, pullAll: true, pageNo: pageNo, canSync: canSync);
                         if (pulledItems?.Count > 0)
                         {
                             syncList.AddRange(pulledItems);

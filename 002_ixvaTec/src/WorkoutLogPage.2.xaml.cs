@@ -52,7 +52,7 @@ namespace ixvaTec
             var resources = new ResourceDictionary();
             resources.MergedDictionaries.Add(new SwapStyles());
             resources.Add("SwipeWorkoutTemplate", new DataTemplate(LoadSwipeWorkoutTemplate));
-            resources.Add("AppColorToButtonConverter", new AppColorToButtonConverter());
+            resources.Add("AppColorToButtonConverter", new PopupEssentials.Converters.AppColorToButtonConverter());
             resources.Add("InverseBooleanConvertor", new InverseBooleanConvertor());
             Resources = resources;
 
@@ -138,8 +138,8 @@ namespace ixvaTec
             var dataSource = new Syncfusion.DataSource.DataSource();
             dataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor { PropertyName = "DisplayOrder" });
             list.SetValue(SfListView.DataSourceProperty, dataSource);
-            list.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
-            list.RightSwipeTemplate = new DataTemplate(LoadRightSwipeTemplate);
+            list.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+            list.RightSwipeTemplate = CreateDeleteSwipeTemplate();
             list.LayoutManager = new LinearLayout();
             content.Children.Add(list);
 

@@ -1,16 +1,8 @@
 using FFImageLoading.Svg.Forms;
-using Fitness.Shared.DTOs;
 using Fitness.Shared.Resx;
-using Fitness.Shared.ViewModels.Workout;
 using FreshMvvm;
-using ixvaTec.Common.ViewModel;
-using ixvaTec.Helpers.Common;
 using ixvaTec.Models;
 using ixvaTec.Pages.ContentViews.Shared;
-using ixvaTec.Pages.General;
-using ixvaTec.Pages.Shared;
-using ixvaTec.Services;
-using Syncfusion.SfListView.XForms;
 using Xamarin.Forms;
 using XFNumericUpDownEntry.Shared;
 
@@ -18,21 +10,45 @@ namespace ixvaTec
 {
     public partial class WorkoutLogPage : ContentPage
     {
-        public WorkoutLogPage()
-        {
-            var viewModel = FreshIOC.Container.Resolve<WorkoutPageViewModel>();
-            // The view model is set before InitializeComponent so XAML bindings resolve against it
-            // on first load.
-            BindingContext = viewModel;
-            InitializeComponent();
+        #region Templates
 
-            // These assignments need InitializeComponent to have run first, since the list field
-            // comes from the XAML.
-            list.RightSwipeTemplate = CreateDeleteSwipeTemplate();
-            list.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+        /// <summary>
+        /// The left swipe view (it was WorkoutLogPage.xaml): edit sets and alternative exercise,
+        /// each icon over its caption, the commands read from the list's BindingContext.
+        /// </summary>
+        private object LoadSwipeWorkoutTemplate()
+        {
+            var grid = new Grid { Style = FindStyle("GrdSwapStyle") };
+            grid.SetDynamicResource(VisualElement.BackgroundColorProperty, "backgroundColor");
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+            grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(2, GridUnitType.Star) });
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+
+            var editSets = CreateSwipeIcon("resource://Fitness.Shared.Images.Icons.info.svg?assembly=Fitness.Shared", "BindingContext.OnEditSets");
+            editSets.SetBinding(SvgCachedImage.ReplaceStringMapProperty, new Binding("BindingContext.IsCompleteButtonVisible",
+                converter: (IValueConverter)Resources["AppColorToButtonConverter"], converterParameter: "#d0d0d0;#FFFFFF", source: list));
+            grid.Children.Add(editSets, 0, 0);
+            grid.Children.Add(new Label { Style = FindStyle("LblSwapStyle"), Text = Localize("EditSets") }, 0, 1);
+            grid.Children.Add(CreateSwipeIcon("resource://ixvaTec.Images.Icons.swap.svg", "BindingContext.OnReplaceExercise"), 1, 0);
+            grid.Children.Add(new Label { Style = FindStyle("LblSwapStyle"), Text = Localize("Alternative") }, 1, 1);
+            return grid;
         }
 
-        #region Templates
+        private SvgCachedImage CreateSwipeIcon(string source, string commandPath)
+        {
+            var image = new SvgCachedImage
+            {
+                Margin = new Thickness(0, 2),
+                Source = (ImageSource)new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString(source),
+                Style = FindStyle("ImgSwapStyle")
+            };
+            var tap = new TapGestureRecognizer();
+            tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(commandPath, source: list));
+            tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
+            image.GestureRecognizers.Add(tap);
+            return image;
+        }
 
         private DataTemplate CreateDeleteSwipeTemplate()
         {

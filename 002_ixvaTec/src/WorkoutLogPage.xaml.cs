@@ -1,7 +1,6 @@
 using Fitness.Shared.Components;
 using Fitness.Shared.Database.Akavache;
 using Fitness.Shared.Database.Model.Shared;
-using ixvaTec.Component.MultiUse;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.ListView.XForms;
 using System;
@@ -11,8 +10,6 @@ using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Fitness.Shared.Components.Model;
-using ixvaTec.Component.MySql;
 using Syncfusion.ListView.XForms.Control.Helpers;
 using XFNumericUpDownEntry.Shared;
 using ixvaTec.Pages.ContentViews.Shared;
@@ -414,7 +411,7 @@ namespace ixvaTec
         {
             isSwiping = true;
         }
-        void List_SwipeEnded(object sender, SwipeEndedEventArgs e)
+        void List_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
             isSwiping = false;
             // Swipe distance that counts as a delete: 250 on phones, 300 on tablets, 350

@@ -10,13 +10,10 @@ using Fitness.Shared.Components;
 using Fitness.Shared.Helpers;
 using PopupEssentials;
 using PopupEssentials.Models;
-using PopupEssentials.PopupPages;
 using ixvaTec.Components;
-using ixvaTec.Resources;
 using Fitness.Shared.Resx;
 using ixvaTec.ResDics;
 using System.Collections.ObjectModel;
-using PopupEssentials.PageModels;
 using Fitness.Shared.Models;
 using ixvaTec.Database;
 

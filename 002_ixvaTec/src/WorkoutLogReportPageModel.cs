@@ -18,9 +18,7 @@ using System.Collections.ObjectModel;
 using ixvaTec.Helpers.Models;
 using Syncfusion.SfChart.XForms;
 using System.ComponentModel;
-using ixvaTec.Database.Model;
 using Newtonsoft.Json;
-using Fitness.Shared.Database.AzureAPI;
 
 namespace ixvaTec
 {
@@ -330,7 +328,7 @@ namespace ixvaTec
                     {
                         // Only working sets add to the rep total, while every set, warm-ups
                         // included, adds to TotalSets.
-                        TotalReps = TotalReps + exerciseMapping.WorkoutLogSetMappings.Where(s => s.SetTypeId == (int)AppConstantEnums.SetType.working).Sum(s => s.AmountExec);
+                        TotalReps = TotalReps + exerciseMapping.WorkoutLogSetMappings.Where(s => s.SetTypeId == (int)SetTypes.Normal).Sum(s => s.AmountExec);
                     }
                     exerciseMapping.SetCount = exerciseMapping.WorkoutLogSetMappings.Count();
                     totalWeightLifted = GetTotalWeightInUnitSystem(totalWeightLifted, exerciseMapping);

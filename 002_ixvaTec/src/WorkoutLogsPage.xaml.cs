@@ -32,7 +32,7 @@ namespace ixvaTec
                     InitializeComponent();
                     // Subscribed or non-free users get a 50 bottom margin on the add button; free
                     // unsubscribed users keep the uniform 10 that the XAML also sets.
-                    if (Settings.IsSubscribed || !Settings.IsFreeVersion)
+                    if (Fitness.Shared.Helpers.Settings.IsSubscribed || !Fitness.Shared.Helpers.Settings.IsFreeVersion)
                     {
                         btnAdd.Margin = new Thickness(10, 10, 10, 50);
                     }

@@ -15,7 +15,8 @@ using Fitness.Shared.Components;
 using Fitness.Shared.Helpers;
 using ixvaTec.Models.Sync;
 using System.Threading;
-using Fitness.Shared.Helpers.FormsApp;
+using ixvaTec.Database.Azure;
+using PopupEssentials;
 
 namespace ixvaTec
 {
@@ -395,19 +396,19 @@ namespace ixvaTec
                 {
                     // Deletions are sent before the local logs are synced and pulled, so logs
                     // deleted here are not pulled back in.
-                    _ = await ixvaTecDB.SendDeletedData<WorkoutLog, SyncObj>();
+                    _ = await SyncService.SendDeletedData<WorkoutLog, SyncObj>(null, true);
                     // Only logs with at least one exercise mapping are sent to the sync. When
                     // WorkoutLogs is empty this is null, not an empty list, and the pull below
                     // then falls back to its one-month start date.
                     var localWorkoutlogs = WorkoutLogs?.Count > 0 ? WorkoutLogs.Where(w => w.workoutLogExerciseMappings?.Count > 0).ToList() : null;
-                    isSuccess = await ixvaTecDB.SyncCachesToAzure(localWorkoutlogs, canSync, true, true, false, Cts.Token);
+                    isSuccess = await SyncService.SyncCachesToAzure<WorkoutLog, SyncObj>(localWorkoutlogs, canSync, true, true, false, Cts.Token);
                     if (isSuccess)
                     {
                         //Pull All WorkoutLogs
                         var tableName = AppRes.TableNameWorkoutLogs;
                         var pageNo = 1;
                         var counter = 0;
-                        int? Count = await ixvaTecDB.GetTotalCount(tableName);
+                        int? Count = await SyncService.GetTotalCount(tableName);
                         Dialogs.LoadingPage.TitleText = string.Format("0/{0} {1}", Count, AppRes.WorkoutLog);
 
                         List<WorkoutLog> items;
@@ -416,7 +417,7 @@ namespace ixvaTec
                             // The pull starts from the newest DateCreatedLocal among the local
                             // logs. With no local logs it starts one month before the current UTC
                             // time.
-                            items = await ixvaTecDB.PullPartialItemsAsync<WorkoutLog, SyncObj>(localWorkoutlogs, localWorkoutlogs?.Count > 0 ? localWorkoutlogs.Max(s => s.DateCreatedLocal) :
+                            items = await SyncService.PullPartialItemsAsync<WorkoutLog, SyncObj>(localWorkoutlogs, localWorkoutlogs?.Count > 0 ? localWorkoutlogs.Max(s => s.DateCreatedLocal) :
                             DateTime.UtcNow.AddMonths(-1), tableName, true, pageNo, true, Cts.Token);
                             if (items?.Count > 0)
                             {
@@ -470,7 +471,7 @@ namespace ixvaTec
                             // the delete failed.
                             deletedWorkout.deleted = true;
                             await GetData();
-                            _ = Task.Run(() => ixvaTecDB.SendDeletedData<WorkoutLog, SyncObj>(deletedWorkout)).ConfigureAwait(false);
+                            _ = Task.Run(() => SyncService.SendDeletedData<WorkoutLog, SyncObj>(deletedWorkout)).ConfigureAwait(false);
                         }
                         return true;
                     }

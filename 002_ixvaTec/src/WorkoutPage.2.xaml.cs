@@ -12,6 +12,20 @@ namespace ixvaTec
 {
     public partial class WorkoutPage : TabbedPage
     {
+        private WorkoutPage ixvaTecPage;
+        private ToolbarItem Save;
+        private ToolbarItem Schedule;
+        private ToolbarItem btnHelp;
+        private StackLayout slWorkout;
+        private _workoutInfoHeader ucWorkoutInfoHeader;
+        private SfListView list;
+        private StackLayout slTrack;
+        private Label lblTrack;
+        private FabButton btnTrack;
+        private FabButton btnAdd;
+        private StackLayout slDescription;
+        private _workoutDescription cwDetails;
+
         /// <summary>
         /// Builds the two-tab page in code; items bound without an explicit source resolve against
         /// the page's BindingContext, so it must expose every bound name.
@@ -83,7 +97,7 @@ namespace ixvaTec
             tabResources.MergedDictionaries.Add(new SwapStyles());
             var swipeWorkoutTemplate = new DataTemplate(LoadSwipeWorkoutTemplate);
             tabResources.Add("SwipeWorkoutTemplate", swipeWorkoutTemplate);
-            tabResources.Add("AppColorToButtonConverter", new AppColorToButtonConverter());
+            tabResources.Add("AppColorToButtonConverter", new PopupEssentials.Converters.AppColorToButtonConverter());
             var tabInverseBooleanConvertor = new InverseBooleanConvertor();
             tabResources.Add("InverseBooleanConvertor", tabInverseBooleanConvertor);
             tabWorkout.Resources = tabResources;
@@ -128,8 +142,8 @@ namespace ixvaTec
             var dataSource = new Syncfusion.DataSource.DataSource();
             dataSource.GroupDescriptors.Add(new Syncfusion.DataSource.GroupDescriptor { PropertyName = "DisplayOrder" });
             list.DataSource = dataSource;
-            list.GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
-            list.RightSwipeTemplate = new DataTemplate(LoadSwipeRightTemplate);
+            list.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+            list.RightSwipeTemplate = CreateDeleteSwipeTemplate();
             list.LayoutManager = new LinearLayout();
             absoluteLayout.Children.Add(list);
 

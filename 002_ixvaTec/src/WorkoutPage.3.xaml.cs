@@ -1,22 +1,6 @@
 using Fitness.Shared;
-using Fitness.Shared.Api;
-using Fitness.Shared.Api.Due_Date;
-using Fitness.Shared.Api.Exercises;
-using Fitness.Shared.Api.GetExercises;
-using Fitness.Shared.Api.GetWorkout;
-using Fitness.Shared.Api.GetWorkout.ExerciseLists;
-using Fitness.Shared.Api.GetWorkout.ExerciseLists.UsedWeight;
-using Fitness.Shared.Api.GetWorkoutTrack;
-using Fitness.Shared.Api.PostResult;
-using Fitness.Shared.Api.Result_Workout;
-using Fitness.Shared.Api.ScheduleApi;
 using ixvaTec.Pages.ContentViews.Shared;
 using ixvaTec.Helpers.Controls;
-using ixvaTec.Pages.ContentViews.Result_Page;
-using ixvaTec.Pages.ContentViews.Workout_Page;
-using ixvaTec.Pages.ContentViews.Workout_Page._1Rm;
-using ixvaTec.Pages.ContentViews.Workout_Page.ListImages;
-using ixvaTec.Pages.Result;
 using Plugin.myToolTip.Core;
 using Syncfusion.ListView.XForms;
 using System.Net.Http;
@@ -25,15 +9,9 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using static Fitness.Shared.Api.Exercises.Exercise1RM;
 
 namespace ixvaTec {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class WorkoutPage : Xamarin.Forms.TabbedPage {
-		public WorkoutPage() {
-			InitializeComponent();
-		}
-
 		/// <summary>
 		/// Builds the swipe view for one item: a coloured two-row grid, icon over label, rows split
 		/// 2:1 so the icon takes two thirds of the height.

@@ -1,12 +1,17 @@
 namespace ixvaTec {
 	public partial class WorkoutPage {
+		object LoadSwipeWorkoutTemplate() => new ajm { parentValues = new object[] { Children[0], this }, root = this }.LoadDataTemplate();
+
 		private sealed partial class ajm {
+			internal object[] parentValues;
+			internal WorkoutPage root;
+
 			/// <summary>
 			/// Builds one row: icons on a 2* row, captions on a 1* row beneath, giving the icons
 			/// two thirds of the height. Column 0 is edit sets, column 1 is swap.
 			/// </summary>
 			internal object LoadDataTemplate() {
-				object list=FindList();
+				object list=FindList() ?? root.list;
 				Xamarin.Forms.Grid grid=new Xamarin.Forms.Grid();
 				// A dynamic resource, so the row background follows theme changes made after the
 				// template is built.

@@ -1,4 +1,3 @@
-using Com.OneSignal;
 using System;
 using System.Linq;
 using System.Reflection;
@@ -152,7 +151,7 @@ namespace ixvaTec
             isSwiping = true;
         }
 
-        private void list_SwipeEnded(object sender, SwipeEndedEventArgs e)
+        private void list_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
             isSwiping = false;
             // Swipe threshold grows with device size: 250 on phones, 300 on tablets, 350

@@ -9,7 +9,6 @@ namespace ixvaTec
     using Fitness.Shared.Database;
     using Fitness.Shared.Database.Model;
     using Fitness.Shared.Helpers;
-    using Fitness.Shared.Interfaces;
     using Fitness.Shared.Resx;
     using ixvaTec.Database;
 
@@ -476,7 +475,7 @@ namespace ixvaTec
                 // Mappings are grouped by DisplayOrder; each group's SetCount is taken from its
                 // first mapping only.
                 var exercisesList = this.WorkoutExercises
-                                  .GroupBy(grp => grp.DisplayOrder,
+                                  .GroupBy(grp => grp.DisplayOrder).Select(
                                           (grp) => new WorkoutExercisesGrouped
                                           {
                                               DisplayOrder = grp.Key,

@@ -11,7 +11,6 @@ using Syncfusion.DataSource;
 using ixvaTec.Pages.ContentViews.Shared;
 using Fitness.Shared.Components;
 using Fitness.Shared.Resx;
-using Fitness.Shared.LocalModels;
 using Syncfusion.XForms.Buttons;
 using Fitness.Shared.Helpers;
 using Fitness.Shared.Database.Model;

@@ -85,7 +85,7 @@ namespace ixvaTec
 				// The flag is saved before the popup is pushed, so a failed push still counts as
 				// shown.
 				d.WorkoutTemplates = true;
-				await db.Save(d);
+				await db.Save(d, "InfoPopup");
 
 				var info2 = "* " + Fitness.Shared.Resx.AppRes.InfoSwipeToSchedule;
 

@@ -5,11 +5,7 @@ using Fitness.Shared.Helpers;
 using Xamarin.Forms;
 using ixvaTec.Pages.ContentViews.Shared;
 using Xamarin.Forms;
-using Fitness.Shared.ViewModels;
-using Fitness.Shared.ViewModels.Pages;
-using Fitness.Shared.BaseModels;
 using FreshMvvm;
-using ixvaTec.Pages.Dialogs;
 using Fitness.Shared.Components;
 
 namespace ixvaTec

@@ -14,9 +14,13 @@ using Xamarin.Forms.Xaml;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class cwExerciseSearch : ContentView
     {
+        private cwExerciseSearch mycwExerciseSearch;
+        private Grid grdSuperSet;
+        private SfListView ListSuperSetExercises;
+        private SfListView listExercises;
+
         /// <summary>
         /// Picks a size per device idiom; any idiom not listed, such as desktop or watch, gets the
         /// "other" value.
@@ -75,7 +79,7 @@ namespace ixvaTec
             resources.Add("BoolToTextConvertor", new BoolToTextConvertor());
             resources.Add("FavoriteConvertor", new FavoriteConvertor());
             resources.Add("ThumbnailConvertor", new thumbnailConvertor());
-            resources.Add("AppColorToButtonConverter", new AppColorToButtonConverter());
+            resources.Add("AppColorToButtonConverter", new PopupEssentials.Converters.AppColorToButtonConverter());
 
             double microLabelSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label));
 
@@ -157,12 +161,10 @@ namespace ixvaTec
                 }
             });
 
-            var dataTemplateLoader = new DataTemplateLoader { root = this };
-            var dataTemplate = new DataTemplate(dataTemplateLoader.LoadDataTemplate);
-            dataTemplateLoader.parentValues = new object[] { dataTemplate, resources, this };
+            var dataTemplate = new DataTemplate(CreateExerciseTemplate);
             resources.Add("DataTemplate", dataTemplate);
 
-            var emptyNewTemplateLoader = new EmptyNewTemplateLoader { root = this };
+            var emptyNewTemplateLoader = new NewItemTemplate { root = this };
             var emptyNewTemplate = new DataTemplate(emptyNewTemplateLoader.LoadDataTemplate);
             emptyNewTemplateLoader.parentValues = new object[] { emptyNewTemplate, resources, this };
             resources.Add("EmptyNewTemplate", emptyNewTemplate);
@@ -249,22 +251,12 @@ namespace ixvaTec
             exerciseList.Swiping += ListView_Swiping;
             exerciseList.VerticalOptions = LayoutOptions.FillAndExpand;
 
-            var leftSwipeTemplateLoader = new LeftSwipeTemplateLoader { root = this };
-            var leftSwipeTemplate = new DataTemplate(leftSwipeTemplateLoader.LoadDataTemplate);
-            leftSwipeTemplateLoader.parentValues = new object[] { leftSwipeTemplate, exerciseList, rootLayout, this };
-            exerciseList.LeftSwipeTemplate = leftSwipeTemplate;
-
-            var rightSwipeTemplateLoader = new RightSwipeTemplateLoader { root = this };
-            var rightSwipeTemplate = new DataTemplate(rightSwipeTemplateLoader.LoadDataTemplate);
-            rightSwipeTemplateLoader.parentValues = new object[] { rightSwipeTemplate, exerciseList, rootLayout, this };
-            exerciseList.RightSwipeTemplate = rightSwipeTemplate;
+            exerciseList.LeftSwipeTemplate = CreateDetailsSwipeTemplate();
+            exerciseList.RightSwipeTemplate = CreateFavoriteSwipeTemplate();
 
             exerciseList.LayoutManager = new GridLayout { SpanCount = (int)ByIdiom(1, 1, 2, 2) };
 
-            var exerciseItemTemplateLoader = new ExerciseItemTemplateLoader { root = this };
-            var exerciseItemTemplate = new DataTemplate(exerciseItemTemplateLoader.LoadDataTemplate);
-            exerciseItemTemplateLoader.parentValues = new object[] { exerciseItemTemplate, exerciseList, rootLayout, this };
-            exerciseList.ItemTemplate = exerciseItemTemplate;
+            exerciseList.ItemTemplate = new DataTemplate(CreateExerciseItemView);
 
             rootLayout.Children.Add(exerciseList);
 

@@ -1,30 +1,20 @@
 using Fitness.Shared.Components;
 using Fitness.Shared.Database.Model;
-using Fitness.Shared.Handles;
-using Fitness.Shared.PageViews;
-using Fitness.Shared.ViewModels;
 using Syncfusion.ListView.XForms;
-using ixvaTec.PopUp;
-using SkiaSharp;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Essentials;
-using Fitness.Shared.Components.GridComponentMaker;
-using TransformationHelper;
 using System.Linq.Expressions;
-using Xamarin.Forms.Markup;
 using Xamarin.Forms.Shapes;
 using FFImageLoading;
 using static Xamarin.Forms.Xaml.XamlResourceIdAttribute;
 using Plugin.myToolTip;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfRating.XForms;
-using static Fitness.Shared.Handles.BMacros;
 using Rg.Plugins.Popup.Services;
-using Fitness.Shared.PageViews.PopUp;
 using System.Runtime.CompilerServices;
 using XamFormsAnimations;
 
@@ -38,7 +28,7 @@ namespace ixvaTec
         /// superset strip. Returns the row, or null when the sender is not an SfListView or no such
         /// row is found; errors are reported, not thrown.
         /// </summary>
-        public async Task<ListViewItem> GetAnimation(object sender, Exercise item)
+        public async Task<ListViewItem> GetListViewItem(object sender, Exercise item)
         {
             ListViewItem listViewItem = null;
             try
@@ -89,7 +79,7 @@ namespace ixvaTec
         /// Puts a row back to no offset and full scale while it is hidden, so the 100 ms reset is
         /// not seen.
         /// </summary>
-        private async Task GetAnimation(ListViewItem listViewItem)
+        private async Task RemoveAnimation(ListViewItem listViewItem)
         {
             try
             {

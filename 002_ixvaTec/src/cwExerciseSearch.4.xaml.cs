@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class cwExerciseSearch : ContentView
     {
         private View CreateExerciseTemplate()

@@ -1,8 +1,5 @@
 using FFImageLoading.Forms;
-using Fitness.Shared.Entities;
-using ixvaTec.Extentions;
 using ixvaTec.Models;
-using ixvaTec.Services;
 using Microsoft.AppCenter.Analytics;
 using Newtonsoft.Json;
 using Plugin.myToolTip;
@@ -16,7 +13,6 @@ using TinyIoC;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static Fitness.Shared.Entities.Enums;
 
 namespace ixvaTec
 {

@@ -16,6 +16,7 @@ namespace ixvaTec
             /// LoadDataTemplate runs, since a null array throws on the first lookup.
             /// </summary>
             internal object[] parentValues;
+            internal cwExerciseSearch root;
 
             internal object LoadDataTemplate()
             {

@@ -10,25 +10,9 @@ using Xamarin.Forms.Xaml;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class cwExerciseSearch : ContentView
     {
         public event EventHandler OnSelectItem  =  delegate{ };
-
-        public cwExerciseSearch()
-        {
-            InitializeComponent();
-        }
-
-        private object FindResource(string key)
-        {
-            // A key in this view's own Resources wins over the application-wide one. If neither
-            // has the key, the indexer on Application.Current.Resources throws rather than
-            // returning null.
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
 
         /// <summary>
         /// Builds one row card in code; each call returns a new view tree, and its bindings resolve

@@ -12,7 +12,7 @@ using Syncfusion.ListView.XForms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using VM = ixvaTec.Pages.ContentViews.BaseExerciseSearchPageModel;
+using VM = ixvaTec.BaseExerciseSearchPageModel;
 
 
 
@@ -160,7 +160,7 @@ namespace ixvaTec
             ListViewItem listViewItem = null;
             try
             {
-                listViewItem = await GetListViewItem();
+                listViewItem = await GetListViewItem(sender, item);
             }
             finally
             {

@@ -122,7 +122,7 @@ namespace ixvaTec
 
 
 
-        private void listWorkouts_SwipeEnded(object sender, SwipeEndedEventArgs e)
+        private void listWorkouts_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
             // These limits match the SwipeOffset values set per idiom in the XAML. Phone is 250,
             // tablet 300 and any other idiom 350.

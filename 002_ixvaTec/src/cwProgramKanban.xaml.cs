@@ -1,7 +1,5 @@
 using Fitness.Shared.Components;
 using ixvaTec.Helpers.Models;
-using ixvaTec.Pages.ContentPages;
-using ixvaTec.Pages.Shared;
 using Syncfusion.SfKanban.XForms;
 using System;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Fitness.Shared.Database.Helpers;
 using Fitness.Shared.Database.Model;
 using Fitness.Shared;
 using Syncfusion.ListView.XForms;
@@ -68,7 +67,7 @@ namespace ixvaTec
             }
         }
 
-        private void ListView_SwipeEnded(object sender, SwipeEndedEventArgs e)
+        private void ListView_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
             this.isSwiping = false;
             var swipeOffSet = Device.Idiom == TargetIdiom.Phone ? 250 : Device.Idiom == TargetIdiom.Tablet ? 300 : 350;

@@ -6,15 +6,6 @@ namespace ixvaTec {
     /// </summary>
     public partial class cwSetsManual : global::Xamarin.Forms.ContentView {
         
-        private void __InitComponentRuntime() {
-            global::Xamarin.Forms.Xaml.Extensions.LoadFromXaml(this, typeof(cwSetsManual));
-            mycwSetsManual = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.ContentView>(this, "mycwSetsManual");
-            GroupHeaderTemplate = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.DataTemplate>(this, "GroupHeaderTemplate");
-            MainLayout = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Xamarin.Forms.AbsoluteLayout>(this, "MainLayout");
-            listSets = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::Syncfusion.ListView.XForms.SfListView>(this, "listSets");
-            btnAdd = global::Xamarin.Forms.NameScopeExtensions.FindByName<global::XFNumericUpDownEntry.Shared.ImageButton>(this, "btnAdd");
-        }
-        
         /// <summary>
         /// Builds a fresh grid, image and label each time the list asks for a swipe view, so no
         /// view instance is shared between rows.

@@ -6,7 +6,6 @@ using Syncfusion.ListView.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using static Fitness.Shared.Constants;
 
 namespace ixvaTec {
     public partial class cwSetsManual : ContentView {

@@ -1,45 +1,22 @@
 using System;
 using ixvaTec;
-using ixvaTec.Data;
-using ixvaTec.Data.Models;
-using ixvaTec.Features;
-using ixvaTec.Features.AI;
 using Syncfusion.ListView.XForms;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using ixvaTec.Pages.Workout;
-using ixvaTec.Pages.Popup;
-using ixvaTec.Pages.Popups.Chart;
 using Fitness.Shared;
 using Fitness.Shared.Helpers;
 using Fitness.Shared.Resx;
 using FFImageLoading.Transformations;
-using ixvaTec.Features.AI.Managers;
 using Newtonsoft.Json;
 using XFNumericUpDownEntry;
 using PancakeView = Xamarin.Forms.PancakeView.PancakeView;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class cwSetsManual : ContentView
     {
-
-        #region startup
-
-        public cwSetsManual()
-        {
-            InitializeComponent();
-            // The view is its own binding context, so the exercise label's
-            // "BindingContext.SelectedSetLog..." path resolves against this view.
-            this.BindingContext = this;
-
-
-        }
-       
-        #endregion
 
         #region set editor
 

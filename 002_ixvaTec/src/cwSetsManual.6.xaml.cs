@@ -8,11 +8,13 @@ using FFImageLoading.Svg.Forms;
 namespace ixvaTec
 {
   [XamlFilePath("Pages\\ContentViews\\cwSetsManual.xaml")]
-  [XamlCompilation(XamlCompilationOptions.Compile)]
   public partial class cwSetsManual : ContentView
   {
     private sealed partial class xs
     {
+      internal object[] parentValues;
+      internal cwSetsManual root;
+
       /// <summary>
       /// Builds one row of the sets list: set summary with a completed overlay, the rest time
       /// between two thin separators. Each call returns a new tree, so rows never share views.
@@ -75,7 +77,7 @@ namespace ixvaTec
         imgDone.HeightRequest = 36.0;
         imgDone.HorizontalOptions = LayoutOptions.Center;
         imgDone.SetBinding(SvgCachedImage.ReplaceStringMapProperty, new Binding("IsCompleted", converter: (IValueConverter)FindResource("AppColorToButtonConverter")));
-        imgDone.SetValue(CachedImage.SourceProperty, new ImageSourceConverter().ConvertFromInvariantString("resource://ixvaTec.Images.Icons.done.svg"));
+        imgDone.SetValue(CachedImage.SourceProperty, new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("resource://ixvaTec.Images.Icons.done.svg"));
         imgDone.VerticalOptions = LayoutOptions.Center;
         imgDone.WidthRequest = 36.0;
         completedGrid.Children.Add(imgDone);
@@ -97,7 +99,7 @@ namespace ixvaTec
         // The row's BindingContext is the set, so the command comes from the list's context
         // through "listSets"; the set itself is passed as the parameter. If the lookup returns
         // null, the binding has no source.
-        tapRestTime.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.RestTimeCommand", source: FindByName("listSets")));
+        tapRestTime.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.RestTimeCommand", source: FindByName("listSets") ?? root.listSets));
         tapRestTime.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
         restTimeLayout.GestureRecognizers.Add(tapRestTime);
 
@@ -107,7 +109,7 @@ namespace ixvaTec
         imgRestTime.HorizontalOptions = LayoutOptions.EndAndExpand;
         // This icon loads from another assembly, so the resource URI names that assembly
         // explicitly.
-        imgRestTime.SetValue(CachedImage.SourceProperty, new ImageSourceConverter().ConvertFromInvariantString("resource://Fitness.Shared.Images.Icons.stopclock.svg?Assembly=Fitness.Shared"));
+        imgRestTime.SetValue(CachedImage.SourceProperty, new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("resource://Fitness.Shared.Images.Icons.stopclock.svg?Assembly=Fitness.Shared"));
         imgRestTime.WidthRequest = Device.Idiom == TargetIdiom.Phone ? 16.0 : 24.0;
         restTimeLayout.Children.Add(imgRestTime);
 

@@ -4,10 +4,8 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Fitness.Shared.Models;
-using Fitness.Shared.ViewModels;
 using Xamarin.Essentials;
 using Fitness.Shared.Helpers;
-using Fitness.Shared.Business;
 using Fitness.Shared;
 using Fitness.Shared.Convertors;
 using Syncfusion.ListView.XForms;
@@ -15,32 +13,8 @@ using Syncfusion.DataSource;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class cwSetsManual : ContentView
     {
-        #region Public Attributes
-
-        /// <summary>
-        /// Registers SelectedSetLog as a bindable property so it can be a binding target, with null
-        /// as the default.
-        /// </summary>
-        public static readonly BindableProperty SelectedSetLogProperty =
-            BindableProperty.Create("SelectedSetLog", typeof(SetLogs), typeof(cwSetsManual), null);
-
-        public SetLogs SelectedSetLog
-        {
-            get
-            {
-                return (SetLogs)GetValue(SelectedSetLogProperty);
-            }
-            set
-            {
-                SetValue(SelectedSetLogProperty, value);
-            }
-        }
-
-        #endregion
-
         private cwSetsManual mycwSetsManual;
         private DataTemplate GroupHeaderTemplate;
         private AbsoluteLayout MainLayout;
@@ -57,17 +31,17 @@ namespace ixvaTec
             var resources = new ResourceDictionary();
             resources.MergedDictionaries.Add(new ResDics.SwapStyles());
 
-            var swipeSetTemplate = new DataTemplate(LoadSwipeSetTemplate);
+            var swipeSetTemplate = CreateSwipeTemplate();
             resources.Add("SwipeSetTemplate", swipeSetTemplate);
             resources.Add("CultureTextConverter", new CultureTextConverter());
-            resources.Add("AppColorToButtonConverter", new AppColorToButtonConverter());
+            resources.Add("AppColorToButtonConverter", new PopupEssentials.Converters.AppColorToButtonConverter());
             resources.Add("SetLogInfoConvertor", new SetLogInfoConvertor());
             resources.Add("RepsOrTimeConvertorLog", new RepsOrTimeConvertorLog());
             resources.Add("BoolToImageConverter", new BoolToImageConverter());
             resources.Add("RestTimeConverter", new RestTimeConverter());
             resources.Add("InverseBooleanConvertor", new InverseBooleanConvertor());
 
-            GroupHeaderTemplate = new DataTemplate(LoadGroupHeaderTemplate);
+            GroupHeaderTemplate = CreateGroupHeaderTemplate();
             resources.Add("GroupHeaderTemplate", GroupHeaderTemplate);
 
             mycwSetsManual = this;
@@ -113,9 +87,9 @@ namespace ixvaTec
             dataSource.GroupDescriptors.Add(new GroupDescriptor { PropertyName = "SetNumber" });
             listSets.DataSource = dataSource;
 
-            listSets.HeaderTemplate = new DataTemplate(LoadHeaderTemplate);
+            listSets.HeaderTemplate = new DataTemplate(CreateSetEditorView);
             listSets.LayoutManager = new LinearLayout();
-            listSets.ItemTemplate = new DataTemplate(LoadItemTemplate);
+            listSets.ItemTemplate = new DataTemplate(new xs { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
             MainLayout.Children.Add(listSets);
 
             btnAdd = new XFNumericUpDownEntry.Shared.ImageButton();
@@ -130,30 +104,6 @@ namespace ixvaTec
             MainLayout.Children.Add(btnAdd);
 
             Content = MainLayout;
-        }
-
-        private void listSets_ItemHolding(object sender, ItemHoldingEventArgs e)
-        {
-            // The handler returns at once and the haptic call runs on a pool thread. The task is
-            // never awaited, so any exception it throws goes unobserved.
-            Task.Run(async () =>
-            {
-                HapticFeedback.Perform(HapticFeedbackType.LongPress);
-            });
-        }
-
-        private void listSets_PropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            if (e.PropertyName == SfListView.LeftSwipeOffsetProperty.PropertyName)
-            {
-                var container = this.listSets.GetVisualContainer();
-                var view = container.FindChildView<StackLayout>();
-            }
-            else if (e.PropertyName == SfListView.RightSwipeOffsetProperty.PropertyName)
-            {
-                var container = this.listSets.GetVisualContainer();
-                var view = container.FindChildView<StackLayout>();
-            }
         }
     }
 }

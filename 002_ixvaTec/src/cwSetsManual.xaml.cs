@@ -6,8 +6,6 @@ using Xamarin.Forms.Xaml;
 using Syncfusion.ListView.XForms;
 using Fitness.Shared.Components;
 using Fitness.Shared.Database.Akavache;
-using Fitness.Shared.Common;
-using Fitness.Shared.Models.Api;
 using Fitness.Shared.Resx;
 
 namespace ixvaTec
@@ -92,6 +90,7 @@ namespace ixvaTec
         /// </summary>
         private async void listSets_ItemHolding(object sender, Syncfusion.ListView.XForms.ItemHoldingEventArgs e)
         {
+            Xamarin.Essentials.HapticFeedback.Perform(Xamarin.Essentials.HapticFeedbackType.LongPress);
             // The page model is taken from BindingContext on first use when it was not assigned.
             if (vm == null)
             {

@@ -6,9 +6,6 @@ using FreshMvvm;
 using Fitness.Shared;
 using FFImageLoading.Forms;
 
-using ixvaTec.Classes;
-using ixvaTec.Pages.Workout;
-using ixvaTec.Pages.PopupPages.AlertPopup.SimplePopup;
 
 
 

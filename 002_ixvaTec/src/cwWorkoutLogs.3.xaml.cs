@@ -5,11 +5,6 @@ namespace ixvaTec
 {
     public partial class cwWorkoutLogs : ContentView
     {
-        public cwWorkoutLogs()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the swipe panel for one row; each call creates fresh views so rows never share a
         /// gesture recognizer.
@@ -59,6 +54,54 @@ namespace ixvaTec
                 }
             };
             return grid;
+        }
+
+        /// <summary>
+        /// The group header (it was cwWorkoutLogs.xaml): the expand icon, the year or week title and
+        /// the group's count of workouts, coloured and aligned by the group's level.
+        /// </summary>
+        object LoadGroupHeaderTemplate()
+        {
+            var headerConverter = (IValueConverter)Resources["YearWeekGroupHeaderConverter"];
+            var grid = new Grid();
+            grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(30) });
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+            grid.ColumnDefinitions.Add(new ColumnDefinition());
+            grid.SetBinding(VisualElement.BackgroundColorProperty, new Binding("Level", converter: headerConverter));
+
+            var normalImage = new FFImageLoading.Svg.Forms.SvgCachedImage
+            {
+                HeightRequest = 30,
+                WidthRequest = 30,
+                HorizontalOptions = LayoutOptions.Center,
+                VerticalOptions = LayoutOptions.Center
+            };
+            normalImage.SetBinding(FFImageLoading.Forms.CachedImage.SourceProperty, new Binding("IsExpand", converter: (IValueConverter)Resources["BoolToImageConverter"]));
+            grid.Children.Add(normalImage, 0, 0);
+
+            var title = new Label
+            {
+                FontAttributes = FontAttributes.Bold,
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+                TextColor = Color.Black,
+                VerticalTextAlignment = TextAlignment.Center
+            };
+            title.SetBinding(Label.FormattedTextProperty, new Binding("Key", converter: headerConverter));
+            title.SetBinding(Label.HorizontalTextAlignmentProperty, new Binding("Level", converter: headerConverter));
+            grid.Children.Add(title, 1, 0);
+
+            var countLabel = new Label { FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)), TextColor = Color.Gray };
+            countLabel.SetBinding(Label.TextProperty, "Count");
+            var count = new StackLayout
+            {
+                Padding = new Thickness(0, 0, 20, 0),
+                HorizontalOptions = LayoutOptions.EndAndExpand,
+                Orientation = StackOrientation.Horizontal,
+                VerticalOptions = LayoutOptions.Center,
+                Children = { countLabel, new Label { FontSize = countLabel.FontSize, TextColor = Color.Gray, Text = Translate("Workouts") } }
+            };
+            grid.Children.Add(count, 2, 0);
+            return new ViewCell { View = grid };
         }
     }
 }

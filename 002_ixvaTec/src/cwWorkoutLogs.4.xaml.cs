@@ -1,5 +1,4 @@
 using FreshMvvm;
-using ixvaTec.ViewModels.ContentViews;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using FreshMvvm;
 using ixvaTec.Models;
-using ixvaTec.Services;
 using Syncfusion.Data;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

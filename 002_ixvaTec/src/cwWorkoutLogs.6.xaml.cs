@@ -3,81 +3,14 @@ using Fitness.Shared.Models;
 using Fitness.Shared.Resx;
 using ixvaTec.Helpers.Controls;
 using ixvaTec.ResDics;
-using ixvaTec.ViewModels;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace ixvaTec
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class cwWorkoutLogs : ContentView
     {
-        public cwWorkoutLogs()
-        {
-            // Style values are computed before InitializeComponent, so anything the XAML or
-            // templates look up from those calculations already exists when the markup is loaded.
-            InitialSyleCalc();
-
-            InitializeComponent();
-        }
-
-
-        #region view model 
-        /// <summary>
-        /// Cast of BindingContext; this is null when no context is set, and throws
-        /// InvalidCastException if the context is some other type.
-        /// </summary>
-        public WorkoutLogsViewModel vm { get { return (WorkoutLogsViewModel)BindingContext; } }
-        #endregion
-
-        #region  standard control properties 
-        /// <summary>
-        /// The owning type given here is cwWorkoutLog, not this class. A change to declaringType
-        /// alters which type the property is registered against.
-        /// </summary>
-        public static readonly BindableProperty PaddingPanelProperty = BindableProperty.Create(
-                                                            propertyName: "PaddingPanel",
-                                                            returnType: typeof(Thickness),
-                                                            defaultValue: new Thickness(),
-                                                            propertyChanged: OnPaddingPanelPropertyChanged,
-                                                            declaringType: typeof(cwWorkoutLog));
-
-        private static void OnPaddingPanelPropertyChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-        }
-
-        public Thickness PaddingPanel
-        {
-            get { return (Thickness)GetValue(PaddingPanelProperty); }
-            set { SetValue(PaddingPanelProperty, value); }
-        }
-        #endregion
-
-        #region Bindable Properties
-        /// <summary>
-        /// The owning type here is ItemListView. The command takes the tapped WorkoutLog as its
-        /// parameter.
-        /// </summary>
-        public static readonly BindableProperty ItemSelectedCommandProperty = BindableProperty.Create(
-                                                            propertyName: nameof(ItemSelectedCommand),
-                                                            returnType: typeof(Command<WorkoutLog>),
-                                                            defaultValue: null,
-                                                            propertyChanged: OnItemSelectedCommandPropertyChanged,
-                                                            declaringType: typeof(ItemListView) );
-
-
-        private static void OnItemSelectedCommandPropertyChanged(BindableObject bindable, object oldValue, object newValue)
-        {
-        }
-
-        public Command<WorkoutLog> ItemSelectedCommand
-        {
-            get { return (Command<WorkoutLog>)GetValue(ItemSelectedCommandProperty); }
-            set { SetValue(ItemSelectedCommandProperty, value); }
-        }
-        #endregion
-
         #region workout log item template
         /// <summary>
         /// Builds one workout card. Every binding is relative to the item's BindingContext, so the

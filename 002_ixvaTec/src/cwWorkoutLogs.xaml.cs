@@ -38,7 +38,7 @@ namespace ixvaTec
             }
         }
 
-        private void ListView_SwipeEnded(Object sender, SwipeEndedEventArgs e)
+        private void ListView_SwipeEnded(Object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
             isSwiping = false;
             int size = (Xamarin.Forms.Device.Idiom == TargetIdiom.Phone) ? 250 : (Xamarin.Forms.Device.Idiom == TargetIdiom.Tablet) ? 300 : 350;

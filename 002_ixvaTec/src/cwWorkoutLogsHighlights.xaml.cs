@@ -19,7 +19,7 @@ namespace ixvaTec
 			ListWorkouts = listWorkouts;
 		}
 
-		private void listWorkouts_SwipeEnded(object sender, SwipeEndedEventArgs e)
+		private void listWorkouts_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
 		{
 			var delta = Device.Idiom == TargetIdiom.Phone ? 250 :
 					Device.Idiom == TargetIdiom.Tablet ? 300 : 350;

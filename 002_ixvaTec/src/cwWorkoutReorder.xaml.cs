@@ -258,7 +258,7 @@ namespace ixvaTec
 
         private void dataGrid_GridViewCreated(object sender, GridViewCreatedEventArgs e)
         {
-            listWorkoutExercises.GridStyle = new Helpers.Controls.SwipeStyle();
+            listWorkoutExercises.GridStyle = new Helpers.Controls.CustomGridStyle();
         }
     }
 }

@@ -70,7 +70,7 @@ namespace ixvaTec
         /// <summary>
         /// Resets the swipe once it has gone past the swipe offset
         /// </summary>
-        private void listWorkouts_SwipeEnded(object sender, SwipeEndedEventArgs e)
+        private void listWorkouts_SwipeEnded(object sender, Syncfusion.ListView.XForms.SwipeEndedEventArgs e)
         {
             // Constants
             var swipeValue = Device.Idiom == TargetIdiom.Phone ? 250 : Device.Idiom == TargetIdiom.Tablet ? 300 : 350;

@@ -3,7 +3,6 @@ using Syncfusion.ListView.XForms;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Fitness.Shared.ViewModels;
 using Fitness.Shared.Database.Model;
 
 namespace ixvaTec

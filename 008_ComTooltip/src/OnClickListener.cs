@@ -1,5 +1,4 @@
 using Android.Runtime;
-using Android.Views;
 using Android.Widget;
 using Com.Tooltip;
 

@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms on Android: Forms.Init makes the app run headless, with the main thread
-// a loop that runs what BeginInvokeOnMainThread and Device.StartTimer hand it.
+// a loop that runs what BeginInvokeOnMainThread and Device.StartTimer hand it, and page dialogs answered
+// from a queue of scripted answers (cancelled when it is empty, as no one taps on this phone).
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -28,8 +29,24 @@ namespace Xamarin.Forms
             Device.Info = new HeadlessDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, HeadlessResources>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(DialogAnswers, Page.AlertSignalName, (page, args) =>
+            {
+                LastAlert = args;
+                args.SetResult(DialogAnswers.TryDequeue(out var answer) && (answer is bool accept ? accept : Equals(answer, args.Accept)));
+            });
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(DialogAnswers, Page.ActionSheetSignalName, (page, args) =>
+                args.SetResult(DialogAnswers.TryDequeue(out var answer) ? answer as string : args.Cancel));
+            MessagingCenter.Subscribe<Page, PromptArguments>(DialogAnswers, Page.PromptSignalName, (page, args) =>
+                args.SetResult(DialogAnswers.TryDequeue(out var answer) ? answer as string : null));
             IsInitialized = true;
         }
+
+        // Test hook: the answers to the dialogs the app shows next, in order: for an alert true/false (or the text of
+        // the button tapped), for an action sheet the text of the button tapped, for a prompt the text typed.
+        public static ConcurrentQueue<object> DialogAnswers { get; } = new ConcurrentQueue<object>();
+
+        // Test hook: the last alert shown (its Title, Message, Accept and Cancel).
+        public static AlertArguments LastAlert { get; private set; }
 
         /// <summary>
         /// Runs queued main-thread work on the calling thread until condition holds or timeout passes.
@@ -144,7 +161,7 @@ namespace Xamarin.Forms
 
     class HeadlessStorage : IIsolatedStorageFile
     {
-        static readonly string root = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "isolated");
+        static readonly string root = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData, System.Environment.SpecialFolderOption.Create), "isolated");
         static string Full(string path) => Path.Combine(root, path);
 
         public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));

@@ -11,12 +11,12 @@ namespace ixvaTec.Components
 {
     public class LicenseComponent
     {
-        public static async Task<bool> CheckIfTrialAndReturnMessage(int count, PageType.pagename page)
+        public static async Task<bool> CheckIfTrialAndReturnMessage(int count = 0, PageType.pagename type = default)
         {
             var success = true;
             if (Settings.IsFreeVersion && !Settings.IsSubscribed)
             {
-                switch (page)
+                switch (type)
                 {
                     case PageType.pagename.CreateEditSelectProgram:
                     case PageType.pagename.CreateEditSelectWorkout:

@@ -85,7 +85,7 @@ namespace ixvaTec.Components
         public static async Task<List<PurchaseResult>> RestorePurchasesAsync(bool showWarning, IPageModelCoreMethods coreMethods)
         {
             var iapComponent = new IapComponent(coreMethods);
-            var purchases = await iapComponent.GetAllPurchases(showWarning);
+            var purchases = await iapComponent.GetAllPurchases(showWarning, ItemType.Product);
             if (purchases?.Count > 0)
             {
                 using (var db = new ixvaTecDB(downloadRemoteContent: false))
@@ -130,7 +130,7 @@ namespace ixvaTec.Components
             }
             else if (purchase.Sku.StartsWith("proversion"))
             {
-                await iapComponent.SavePurchase(isFreeVersion: true, isSubscribed: false);
+                await iapComponent.SavePurchase(isFullVersion: true, isSubscribed: false);
             }
             else
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ixvaTec.Database.Akavache;
 using Fitness.Shared.Components;
 using Fitness.Shared.Database.Model;
-using Fitness.Shared.Database.Repository;
 using Fitness.Shared.Helpers;
 
 namespace ixvaTec.Components

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using Fitness.Shared.Database.Model;
-using Fitness.Shared.Exercise;
 using Fitness.Shared.Components;
 using Fitness.Shared.Resx;
 using Xamarin.Forms;

@@ -3,8 +3,6 @@ using System.Globalization;
 using Fitness.Shared.Resx;
 using Xamarin.Forms;
 using FreshMvvm;
-using Fitness.Shared.Interfaces;
-using Fitness.Shared.Exercise;
 
 namespace ixvaTec.Convertors
 {

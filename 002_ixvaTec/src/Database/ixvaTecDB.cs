@@ -23,7 +23,7 @@ namespace ixvaTec.Database
         #region Constructors
         #endregion
 
-        public ixvaTecDB(bool isAsync = false)
+        public ixvaTecDB(bool downloadRemoteContent = false)
         {
             Dispose(false);
         }
@@ -104,7 +104,7 @@ namespace ixvaTec.Database
 
             // Every path, including deletions, is gated by SyncService.AllowSync; a refusal
             // returns false with nothing sent.
-            if (!await SyncService.AllowSync())
+            if (!await SyncService.AllowSync(false))
                 return false;
 
             // A failure while sending deletions is reported and swallowed, so the typed upload

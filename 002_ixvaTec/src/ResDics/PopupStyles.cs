@@ -1,6 +1,5 @@
 using Fitness.Shared.Helpers;
 using ixvaTec.Helpers;
-using PopupEssentials.Animations;
 using PopupEssentials.Models;
 using PopupEssentials.Settings;
 using Xamarin.Forms;

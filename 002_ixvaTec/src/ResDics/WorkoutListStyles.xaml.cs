@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace ixvaTec.ResDics {
-    [XamlFilePath("ResDics\\WorkoutListStyles.xaml")]
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class WorkoutListStyles : global::Xamarin.Forms.ResourceDictionary {
         public WorkoutListStyles() {

@@ -4,7 +4,6 @@ using Android.Gms.Wearable;
 using Android.Runtime;
 using Android.Util;
 using Fitness.Shared.Components;
-using Org.Json;
 using System;
 using System.Collections.Generic;
 using System.Linq;

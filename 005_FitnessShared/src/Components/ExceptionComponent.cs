@@ -16,7 +16,7 @@ namespace Fitness.Shared.Components
         /// Caller member, file and line are filled in by the compiler at the call site. Every
         /// non-null value is JSON-serialized into the attachment.
         /// </summary>
-        public static void Report<T>(Exception ex, Dictionary<string, T> extraInfo, Severity severity = Severity.Error, [CallerMemberName] string memberName = "",
+        public static void Report<T>(this Exception ex, Dictionary<string, T> extraInfo, Severity severity = Severity.Error, [CallerMemberName] string memberName = "",
                                               [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             string attachedText = $"{severity} / Method : {memberName} / ";
@@ -51,7 +51,7 @@ namespace Fitness.Shared.Components
         /// <summary>
         /// obj is serialized only when non-null, and is otherwise shown empty after name.
         /// </summary>
-        public static void Report<T>(Exception ex, string name = null, T obj = default, Severity severity = Severity.Error, [CallerMemberName] string memberName = "",
+        public static void Report<T>(this Exception ex, string name = null, T obj = default, Severity severity = Severity.Error, [CallerMemberName] string memberName = "",
                                                [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
             string str = null;
@@ -68,6 +68,24 @@ namespace Fitness.Shared.Components
 
 
             SendException(ex, attachedText);
+        }
+
+        /// <summary>
+        /// For calls whose object gives no type to infer, such as none at all or a null.
+        /// </summary>
+        public static void Report(this Exception ex, string name = null, object obj = null, Severity severity = Severity.Error, [CallerMemberName] string memberName = "",
+                                               [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
+        {
+            Report<object>(ex, name, obj, severity, memberName, sourceFilePath, sourceLineNumber);
+        }
+
+        /// <summary>
+        /// For calls that pass only the object, e.g. ex.Report(new { WorkoutLog }).
+        /// </summary>
+        public static void Report(this Exception ex, object obj, Severity severity = Severity.Error, [CallerMemberName] string memberName = "",
+                                               [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
+        {
+            Report<object>(ex, null, obj, severity, memberName, sourceFilePath, sourceLineNumber);
         }
 
 

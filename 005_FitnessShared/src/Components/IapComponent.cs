@@ -50,7 +50,7 @@ namespace Fitness.Shared.Components
     }
 
 
-    public async Task<bool> SavePurchase(bool? isFullVersion, bool? isSubscribed, Program program, int workoutId)
+    public async Task<bool> SavePurchase(bool? isFullVersion = null, bool? isSubscribed = null, Program program = null, int workoutId = 0)
     {
       try
       {

@@ -94,6 +94,8 @@ namespace Fitness.Shared.Database
         }
 
         public static List<SetType> CacheSetTypes { get; set; }
+        public static List<MechanicType> CacheMechanicTypes { get; set; }
+        public static List<ForceType> CacheForceTypes { get; set; }
         public static List<Exercise> CacheExercises { get; set; }
         public static List<ExerciseCategory> CacheExerciseCategories { get; set; }
         public List<ProgramLog> CacheProgramLogs { get; set; }
@@ -269,7 +271,7 @@ namespace Fitness.Shared.Database
         /// </summary>
         public static void ThrowNotFound(Exception ex, string name, string text)
         {
-            ExceptionComponent.Report(ex, $"{name} text:{text}", Severity.Critical);
+            ExceptionComponent.Report(ex, $"{name} text:{text}", null, Severity.Critical);
         }
 
       

@@ -10,7 +10,6 @@ using System.Threading;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Fitness.Shared.Database.Model;
-using Fitness.Shared.Services;
 using System.Text;
 using System.Net.Http.Headers;
 using Fitness.Shared.Models.Iap;

@@ -13,7 +13,11 @@ namespace Fitness.Shared.Helpers
             Later,
             AddExercise,
             AddSet,
-            Cancel
+            Cancel,
+
+            // Other names the callers use for the same results.
+            Completed = Complete,
+            CompleteLater = Later
         }
     }
 }

@@ -21,7 +21,7 @@ namespace Fitness.Shared.Helpers
             return Math.Round(decimalValue, 2);
         }
 
-        public static double GetDouble(string value, double defaultValue)
+        public static double GetDouble(string value, double defaultValue = 0)
         {
             double doubleValue;
             try

@@ -936,7 +936,7 @@ namespace ixvaTec.Database.Azure
         private static async Task<bool> CanAutoSync()
         {
             var db = new AkavacheDB();
-            int syncFreq = (int)SyncFreq.Wifi;
+            int syncFreq = (int)Enums.SyncFreq.Wifi;
             // A free-version user without a subscription never auto-syncs.
             if (Settings.IsFreeVersion && !Settings.IsSubscribed)
             {
@@ -949,9 +949,9 @@ namespace ixvaTec.Database.Azure
             // Returns false when the frequency is Off or lower, or when the device is offline.
             // With Wifi chosen, a WiFi connection profile is required. Any other frequency above
             // Off syncs on any connection.
-            return (syncFreq > (int)SyncFreq.Off) ?
+            return (syncFreq > (int)Enums.SyncFreq.Off) ?
                                 (Settings.IsOnline() ?
-                                    syncFreq == (int)SyncFreq.Wifi ?
+                                    syncFreq == (int)Enums.SyncFreq.Wifi ?
                                         Connectivity.ConnectionProfiles.Contains(ConnectionProfile.WiFi) : true
                                         : false)
                                 : false;

@@ -24,8 +24,8 @@ namespace ixvaTec.Helpers.Controls
         /// MainHeight and MainWidth are read only inside SetUi, so changing them alone does not
         /// resize an already built map.
         /// </summary>
-        public static readonly BindableProperty MainHeightProperty = BindableProperty.Create("MainHeight", typeof(double), typeof(MuscleMapLayout), (Device.Idiom == TargetIdiom.Tablet ? 148d : Device.Idiom == TargetIdiom.Desktop ? 222d : 100d), BindingMode.OneWay);
-        public static readonly BindableProperty MainWidthProperty = BindableProperty.Create("MainWidth", typeof(double), typeof(MuscleMapLayout), (Device.Idiom == TargetIdiom.Tablet ? 74d : Device.Idiom == TargetIdiom.Desktop ? 111d : 60d), BindingMode.OneWay);
+        public static readonly BindableProperty MainHeightProperty = BindableProperty.Create("MainHeight", typeof(double), typeof(MuscleMapLayoutExercise), (Device.Idiom == TargetIdiom.Tablet ? 148d : Device.Idiom == TargetIdiom.Desktop ? 222d : 100d), BindingMode.OneWay);
+        public static readonly BindableProperty MainWidthProperty = BindableProperty.Create("MainWidth", typeof(double), typeof(MuscleMapLayoutExercise), (Device.Idiom == TargetIdiom.Tablet ? 74d : Device.Idiom == TargetIdiom.Desktop ? 111d : 60d), BindingMode.OneWay);
         private IDisposable _collectionChangedHandle;
         private AbsoluteLayout absoluteLayoutFront;
         private AbsoluteLayout absoluteLayoutBack;

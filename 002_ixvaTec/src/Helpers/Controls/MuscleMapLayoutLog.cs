@@ -2,14 +2,13 @@ using FFImageLoading.Forms;
 using Fitness.Shared.Components;
 using Fitness.Shared.Database.Akavache;
 using Fitness.Shared.Database.Model;
+using Fitness.Shared.Database.Model.Shared;
 using ixvaTec.Database;
-using ixvaTec.Helpers.TypeConverter;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using FFImageLoading.Cache;
 using System.Linq;
-using Fitness.Shared.Helpers.Controls;
 
 namespace ixvaTec.Helpers.Controls
 {
@@ -26,7 +25,7 @@ namespace ixvaTec.Helpers.Controls
         /// instance raise no change and are not shown.
         /// </summary>
         public static readonly BindableProperty ItemsSourceProperty =
-            BindableProperty.Create(nameof(ItemsSource), typeof(List<WorkoutLogExerciseMapping>), typeof(MuscleMapLayoutLog), null, propertyChanged: ItemsChanged, defaultBindingMode: BindingMode.OneWay);
+            BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable<WorkoutExerciseBase>), typeof(MuscleMapLayoutLog), null, propertyChanged: ItemsChanged, defaultBindingMode: BindingMode.OneWay);
 
         public double MainHeight
         {
@@ -53,9 +52,9 @@ namespace ixvaTec.Helpers.Controls
 
         #region Properties
 
-        public List<WorkoutLogExerciseMapping> ItemsSource
+        public IEnumerable<WorkoutExerciseBase> ItemsSource
         {
-            get => (List<WorkoutLogExerciseMapping>)GetValue(ItemsSourceProperty);
+            get => (IEnumerable<WorkoutExerciseBase>)GetValue(ItemsSourceProperty);
             set => SetValue(ItemsSourceProperty, value);
 
         }
@@ -135,7 +134,7 @@ namespace ixvaTec.Helpers.Controls
                     List<string> setsBack = new List<string>();
                     // Muscles come from the mapped exercise when it is loaded; otherwise they are
                     // read from the database by Exerciseid.
-                    foreach (WorkoutLogExerciseMapping workoutExerciseBase in ItemsSource)
+                    foreach (WorkoutExerciseBase workoutExerciseBase in ItemsSource)
                     {
                         List<Muscle> musclesList = new List<Muscle>();
                         // An exercise that is not found, or that has no muscles, adds no

@@ -197,7 +197,7 @@ namespace Fitness.Shared.Database.Akavache {
                 // concurrent requests could overwrite each other's value.
                 api.Parameter = param;
                 
-                (T data, DateTimeOffset? lastModofied) apiResult = await api.GetItemAsync<T>(action, default(Type),ct, lastModified);
+                (T data, DateTimeOffset? lastModofied) apiResult = await api.GetItemAsync<T>(action, default(string),ct, lastModified);
                 
                 //SyncInfo
                 if (apiResult.lastModofied != null) {
@@ -222,7 +222,7 @@ namespace Fitness.Shared.Database.Akavache {
             try {
                 api.Parameter = param;
                 
-                (T data, DateTimeOffset? lastModified, bool success) response = await api.GetItemsAsync<T>(action, default(Type), default, lastModified);
+                (T data, DateTimeOffset? lastModified, bool success) response = await api.GetItemsAsync<T>(action, default(string), default, lastModified);
                 
                 //SyncInfo
                 if (response.success && response.lastModified != null) {

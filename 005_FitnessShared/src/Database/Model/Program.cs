@@ -1,6 +1,6 @@
 namespace Fitness.Shared.Database.Model
 {
-    using Akavache.Sqlite3.Internal;
+    using global::Akavache.Sqlite3.Internal;
     using Fitness.Shared.Database.Model.Shared;
     using Fitness.Shared.Helpers;
     using Newtonsoft.Json;

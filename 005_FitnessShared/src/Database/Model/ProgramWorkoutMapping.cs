@@ -1,6 +1,6 @@
 namespace Fitness.Shared.Database.Model
 {
-    using Akavache.Sqlite3.Internal;
+    using global::Akavache.Sqlite3.Internal;
     using Newtonsoft.Json;
 
     /// <summary>

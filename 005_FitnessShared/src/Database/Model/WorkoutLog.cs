@@ -1,8 +1,9 @@
 using Fitness.Shared.Database.Model.Shared;
 using Fitness.Shared.Helpers;
 using System.Collections.Generic;
+using Fitness.Shared.Database.Model;
 
-namespace Fitness.Shared.Database.Model {
+namespace Fitness.Shared.Database.Akavache {
     /// <summary>
     /// A recorded workout session with its exercise mappings, mood, score and totals.
     /// </summary>

@@ -1,5 +1,4 @@
 using ixvaTec.ResDics;
-using ixvaTec.ViewModels;
 using System.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

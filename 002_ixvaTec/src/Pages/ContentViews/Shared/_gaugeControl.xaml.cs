@@ -61,7 +61,7 @@ namespace ixvaTec.Pages.ContentViews.Shared
         /// Runs on PropertyChanging, so the pulse starts just before the new countdown text is
         /// shown.
         /// </summary>
-        private async void lblPauseTimer_PropertyChanging(object sender, PropertyChangingEventArgs e)
+        private async void lblPauseTimer_PropertyChanging(object sender, Xamarin.Forms.PropertyChangingEventArgs e)
         {
             if (e.PropertyName == "Text" && this.BindingContext is PausePageModel)
             {

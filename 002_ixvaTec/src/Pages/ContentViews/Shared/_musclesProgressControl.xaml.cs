@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace ixvaTec.Pages.ContentViews.Shared {
     [XamlCompilation ( XamlCompilationOptions.Compile )]
-    [XamlFilePath ( "Pages\\ContentViews\\Shared\\_musclesProgressControl.xaml" )]
     public partial class _musclesProgressControl : ContentView {
         public _musclesProgressControl () {
             // No BindingContext is set here; bindings use the one inherited from the host.

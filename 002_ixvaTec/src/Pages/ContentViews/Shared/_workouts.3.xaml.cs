@@ -1,4 +1,3 @@
-using ixvaTec.ViewModels.Shared;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

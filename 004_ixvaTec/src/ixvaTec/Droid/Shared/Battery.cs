@@ -5,7 +5,6 @@ using Android.OS;
 using Android.Provider;
 using Fitness.Shared.Components;
 using Fitness.Shared.Helpers;
-using Fitness.Shared.Storage;
 using Xamarin.Essentials;
 
 namespace ixvaTec.Droid.Shared

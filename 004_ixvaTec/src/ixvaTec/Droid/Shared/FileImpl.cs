@@ -14,7 +14,6 @@ using Xamarin.Essentials;
 using static Android.Content.Context;
 using Android.Webkit;
 using Android.Content;
-using Android.Graphics;
 
 namespace ixvaTec.Droid.Shared
 {

@@ -1,6 +1,6 @@
 namespace Fitness.Shared.Database.Model.Shared
 {
-    using Akavache.Sqlite3.Internal;
+    using global::Akavache.Sqlite3.Internal;
     using Fitness.Shared.Resx;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Serialization;

@@ -180,5 +180,12 @@ namespace Fitness.Shared.Database.Model.Shared {
         }
         public int RepCount { get; set; }
         public int totalTimeInMins { get; set; }
+
+        /// <summary>
+        /// The set itself, for bindings that redraw the whole set when "Self" is raised.
+        /// </summary>
+        [global::Akavache.Sqlite3.Internal.Ignore]
+        [Newtonsoft.Json.JsonIgnore]
+        public WorkoutSetMappingBase Self => this;
     }
 }

@@ -9,6 +9,9 @@ namespace ixvaTec
     {
         private sealed partial class PurchaseOptionsTemplate
         {
+            internal object[] parentValues;
+            internal BuyProPage root;
+
             private const string DoneIconSource = "resource://ixvaTec.Images.Icons.done.svg";
 
             private static readonly string[] InfoTextKeys =

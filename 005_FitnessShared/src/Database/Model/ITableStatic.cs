@@ -1,0 +1,9 @@
+namespace Fitness.Shared.Database.Model
+{
+    /// <summary>
+    /// A read-only reference list entry.
+    /// </summary>
+    public interface ITableStatic
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace myNotifications
+{
+    /// <summary>
+    /// The Samsung watch connection.
+    /// </summary>
+    public interface ISAService
+    {
+        bool Send(string data);
+        bool Cancel();
+    }
+}
