@@ -28,6 +28,8 @@ using Syncfusion.Licensing;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+
 namespace ixvaTec
 {
 

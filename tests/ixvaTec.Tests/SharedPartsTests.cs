@@ -13,7 +13,7 @@ namespace ixvaTec.Tests
 {
     public class SharedPartsTests
     {
-        public SharedPartsTests() => Forms.Init(null, null);
+        public SharedPartsTests() => TestPhone.Init();
 
         static void Tap(View view)
         {

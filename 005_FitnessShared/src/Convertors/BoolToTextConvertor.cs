@@ -6,8 +6,8 @@ using Xamarin.Forms;
 namespace Fitness.Shared.Convertors
 {
     /// <summary>
-    /// Names a group whose key is the flag given as parameter; for IsBigMuscle, main or small
-    /// muscles.
+    /// The header of a group keyed by the IsBigMuscle flag: main muscles for true, small muscles
+    /// for false.
     /// </summary>
     public class BoolToTextConvertor : IValueConverter
     {
