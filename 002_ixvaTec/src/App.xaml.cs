@@ -73,7 +73,7 @@ namespace ixvaTec
                 }
                 catch (Exception ex)
                 {
-                    Report(ex, "isSaWatchConnected", isSaWatchConnected);
+                    ex.Report("isSaWatchConnected", isSaWatchConnected);
                 }
 
             }
@@ -203,7 +203,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                Report(ex, "OneSignalNotificaitonOpened crashed!", RedirectPage);
+                ex.Report("OneSignalNotificaitonOpened crashed!", RedirectPage);
             }
         }
 
@@ -266,7 +266,7 @@ namespace ixvaTec
             {
                 // On any start-up failure the user is treated as logged out.
                 Settings.IsLoggedIn = false;
-                Report(ex, $"App didn't load.Xbox={isXbox},  Amazon={isAmazonApp}", "");
+                ex.Report($"App didn't load.Xbox={isXbox},  Amazon={isAmazonApp}", "");
             }
         }
 
@@ -342,7 +342,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                Report<string>(ex, null, null, Severity.high);
+                ex.Report<string>(null, null, Severity.high);
             }
         }
 
@@ -399,7 +399,7 @@ namespace ixvaTec
                 }
                 catch (Exception ex)
                 {
-                    Report<string>(ex, null, null, Severity.high);
+                    ex.Report<string>(null, null, Severity.high);
                     // Hides the loading dialog even on failure, so it is never left on screen.
                     await Dialogs.HideLoading();
                 }
@@ -505,7 +505,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                Report<string>(ex, null, null, Severity.high);
+                ex.Report<string>(null, null, Severity.high);
 
             }
         }
@@ -528,7 +528,7 @@ namespace ixvaTec
                     }
                     catch (Exception ex)
                     {
-                        Report<string>(ex);
+                        ex.Report<string>();
                     }
 
                 }
@@ -547,7 +547,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                Report<object>(ex);
+                ex.Report<object>();
 
             }
         }

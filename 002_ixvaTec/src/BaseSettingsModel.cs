@@ -33,7 +33,6 @@ using Firebase.Auth;
 using Plugin.XFInAppBilling;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
-using CustomControls;
 
 namespace ixvaTec
 {

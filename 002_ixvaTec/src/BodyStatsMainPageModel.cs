@@ -9,7 +9,6 @@ using Fitness.Shared.Models;
 using FreshMvvm;
 using SkiaSharp;
 using Syncfusion.SfDataGrid.XForms;
-using Syncfusion.XForms.ListView;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

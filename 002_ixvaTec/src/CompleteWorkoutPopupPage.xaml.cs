@@ -37,7 +37,7 @@ namespace ixvaTec
             {
                 // A failure while building the page is reported rather than rethrown, so the popup
                 // may still open with a partial state.
-                Report(ex, "CompleteWorkout Failed", workoutLog);
+                ex.Report("CompleteWorkout Failed", workoutLog);
             }
         }
 
@@ -70,7 +70,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                Report(ex, "CompleteResult", completeResult);
+                ex.Report("CompleteResult", completeResult);
             }
         }
 

@@ -198,7 +198,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                ExceptionComponent.Report(ex, message: "SaveWorkoutLogData Failed-EditWorkoutLogpageModel", WorkoutLog);
+                ExceptionComponent.Report(ex, name: "SaveWorkoutLogData Failed-EditWorkoutLogpageModel", WorkoutLog);
                 NotificationComponent.ShowToast(AppRes.Error);
             }
         }

@@ -11,7 +11,6 @@ using Xamarin.Forms;
 using FFImageLoading.Svg.Forms;
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
-using Syncfusion.XForms.BadgeView;
 using ixvaTec.Helpers;
 using FFImageLoading.Config;
 using FFImageLoading;

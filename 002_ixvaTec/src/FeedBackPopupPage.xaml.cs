@@ -58,7 +58,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                ExceptionComponent.Report(exception: ex, customData: new System.Collections.Generic.Dictionary<string, object>() {
+                ExceptionComponent.Report(ex: ex, extraInfo: new System.Collections.Generic.Dictionary<string, object>() {
                     {"feedback",editor.Text},
                     {"rating",rating.Value}
                 });

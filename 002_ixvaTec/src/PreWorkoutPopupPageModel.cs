@@ -236,7 +236,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                ExceptionComponent.Report(ex, message: "SaveWorkoutLogData Failed", nameof(PreWorkoutPopupPageModel));
+                ExceptionComponent.Report(ex, name: "SaveWorkoutLogData Failed", nameof(PreWorkoutPopupPageModel));
 
                 await Dialogs.HideLoading(_navigation);
 

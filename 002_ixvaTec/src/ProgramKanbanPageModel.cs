@@ -530,7 +530,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                ExceptionComponent.Report(ex, nameof(programKanbanModel), programKanbanModel, nameof(sourceIndex), sourceIndex, nameof(targetIndex), targetIndex, nameof(Program), Program);
+                ExceptionComponent.Report(ex, new Dictionary<string, object> { { nameof(programKanbanModel), programKanbanModel }, { nameof(sourceIndex), sourceIndex }, { nameof(targetIndex), targetIndex }, { nameof(Program), Program } });
             }
         }
 

@@ -6,9 +6,7 @@ using Fitness.Shared.Database.Model;
 using Fitness.Shared.Resx;
 using Fitness.Shared.Components;
 using System.Collections.ObjectModel;
-using NavigationRegisterer.Services;
 using System.Linq;
-using NavigationRegisterer.Attributes;
 
 namespace ixvaTec
 {

@@ -1,3 +1,4 @@
+using XamFormsAnimations;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
@@ -100,7 +101,7 @@ namespace ixvaTec
             }
             catch (Exception e)
             {
-                Report(e, "ratetype", rateType);
+                e.Report("ratetype", rateType);
             }
         }
 
@@ -134,7 +135,7 @@ namespace ixvaTec
             }
             catch (Exception e)
             {
-                Report(e, "RateType", RateType);
+                e.Report("RateType", RateType);
             }
         }
 
@@ -210,7 +211,7 @@ namespace ixvaTec
             }
             catch (Exception e)
             {
-                Report(e, "RateType", RateType);
+                e.Report("RateType", RateType);
             }
         }
 

@@ -262,7 +262,7 @@ namespace ixvaTec
                 // Every display group is collapsed; any error while collapsing is ignored.
                 foreach (var group in listSets.DisplayGroups)
                 {
-                    group.IsExpanded = false;
+                    group.IsExpand = false;
                 }
             }
             catch

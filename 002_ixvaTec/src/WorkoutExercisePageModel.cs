@@ -273,7 +273,7 @@ namespace ixvaTec {
                     await CoreMethods.PushPageModel<SetsPageModel> (Workout, isModalPage);
                 }
             } catch (Exception ex) {
-                ex.Report(SuperSetExercises, willrethrow : false);
+                ex.Report(SuperSetExercises);
             }
         }
 

@@ -1,3 +1,4 @@
+using XamFormsAnimations;
 using Fitness.Shared.Components;
 using Fitness.Shared.Database.Akavache;
 using Fitness.Shared.Database.Model.Shared;
@@ -28,7 +29,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                var r = ExceptionComponent.Report<string>(ex, nameof(WorkoutLogPage), nameof(InitializeComponent), Fitness.Shared.Components.Severity.High);
+                ExceptionComponent.Report<string>(ex, nameof(WorkoutLogPage), nameof(InitializeComponent), Fitness.Shared.Components.Severity.High);
             }
             SizedLayout();
         }
@@ -246,7 +247,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                var r = ExceptionComponent.Report<System.Collections.ObjectModel.ObservableCollection<WorkoutLogExerciseMapping>>(ex, "WorkoutLogpage ScrollRows_Changed", vm.WorkoutExercises);
+                ExceptionComponent.Report<System.Collections.ObjectModel.ObservableCollection<WorkoutLogExerciseMapping>>(ex, "WorkoutLogpage ScrollRows_Changed", vm.WorkoutExercises);
 
             }
         }
@@ -302,7 +303,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
-                var r = ExceptionComponent.Report<System.Collections.ObjectModel.ObservableCollection<WorkoutLogExerciseMapping>>(ex, "WorkoutLogpage onappearing", vm.WorkoutExercises);
+                ExceptionComponent.Report<System.Collections.ObjectModel.ObservableCollection<WorkoutLogExerciseMapping>>(ex, "WorkoutLogpage onappearing", vm.WorkoutExercises);
             }
 
             if (vm.WorkoutExercises?.Count > 0)

@@ -45,7 +45,7 @@ namespace ixvaTec
                 {
                     // A XAML failure is reported rather than rethrown, so the page can appear
                     // without its content.
-                    ExceptionComponent.Report(ex, "XAML error", GetType().Name, Severity.Critical, LocationMember: nameof(OnAppearing));
+                    ExceptionComponent.Report(ex, "XAML error", GetType().Name, Severity.Critical, memberName: nameof(OnAppearing));
                 }
             }
 

@@ -1,3 +1,4 @@
+using XamFormsAnimations;
 using System;
 using System.Linq;
 using System.Reflection;

@@ -1,3 +1,4 @@
+using XamFormsAnimations;
 using System;
 using System.Threading.Tasks;
 using System.Linq;

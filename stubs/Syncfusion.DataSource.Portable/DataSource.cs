@@ -136,6 +136,6 @@ namespace Syncfusion.DataSource.Extensions
         public object Key { get; }
         public int Count { get; }
         public int Level { get; }
-        public bool IsExpand { get; internal set; } = true;
+        public bool IsExpand { get; set; } = true;
     }
 }

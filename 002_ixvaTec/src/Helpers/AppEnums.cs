@@ -1,6 +1,7 @@
 namespace ixvaTec
 {
-    // Ids of the lookup tables (unit systems, weight units, sync frequencies, set types, exercise categories) as the code compares them.
+    // The ids of the lookup tables (unit systems, weight units, sync frequencies, set types, exercise
+    // categories, rated entities) under the names the code compares them by.
     public static class Enums
     {
         public enum UnitSystem { Metric = 1, Imperial = 2 }

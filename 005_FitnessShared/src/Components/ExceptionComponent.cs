@@ -73,10 +73,10 @@ namespace Fitness.Shared.Components
         /// <summary>
         /// For calls whose object gives no type to infer, such as none at all or a null.
         /// </summary>
-        public static void Report(this Exception ex, string name = null, object obj = null, Severity severity = Severity.Error, [CallerMemberName] string memberName = "",
+        public static void Report(this Exception ex, string paramName = null, object param = null, Severity severity = Severity.Error, [CallerMemberName] string memberName = "",
                                                [CallerFilePath] string sourceFilePath = "", [CallerLineNumber] int sourceLineNumber = 0)
         {
-            Report<object>(ex, name, obj, severity, memberName, sourceFilePath, sourceLineNumber);
+            Report<object>(ex, paramName, param, severity, memberName, sourceFilePath, sourceLineNumber);
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Windows.Input;
 using FFImageLoading.Svg.Forms;
 using Xamarin.Forms;
@@ -5,7 +6,7 @@ using Xamarin.Forms;
 namespace XFNumericUpDownEntry.Shared
 {
     /// <summary>
-    /// An svg image that runs Command when tapped.
+    /// An svg image that runs Command and raises ItemTapped when tapped.
     /// </summary>
     public class ImageButton : SvgCachedImage
     {
@@ -18,10 +19,13 @@ namespace XFNumericUpDownEntry.Shared
             set { SetValue(CommandProperty, value); }
         }
 
+        public event EventHandler ItemTapped;
+
         public ImageButton()
         {
             var tap = new TapGestureRecognizer();
             tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(Command), source: this));
+            tap.Tapped += (sender, e) => ItemTapped?.Invoke(this, e);
             GestureRecognizers.Add(tap);
         }
     }

@@ -22,6 +22,10 @@ namespace Com.OneSignal.Core
 
         public void Initialize(string appId) { }
 
+        public void SendTag(string key, string value) { }
+
+        public System.Threading.Tasks.Task SetExternalUserId(string externalId) => System.Threading.Tasks.Task.CompletedTask;
+
         // Test hook: the user opens a push notification.
         public void OpenNotification(NotificationOpenedResult result) => NotificationWasOpened?.Invoke(result);
     }
