@@ -135,7 +135,6 @@ namespace ixvaTec
             };
             AbsoluteLayout.SetLayoutBounds(listSets, new Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(listSets, AbsoluteLayoutFlags.All);
-            listSets.SetValue(Grid.RowSpacingProperty, 5d);
             listSets.SetBinding(SfListView.ItemsSourceProperty, "WorkoutSetMappings");
             listSets.SetBinding(SfListView.SelectedItemProperty, "SelectedItem");
             listSets.ItemHolding += listSets_ItemHolding;

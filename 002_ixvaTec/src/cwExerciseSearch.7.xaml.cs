@@ -18,7 +18,7 @@ namespace ixvaTec
                 // The icon row takes two thirds of the height and the caption one third.
                 var grd = new Grid
                 {
-                    Style = (Style)Application.Current.Resources["GrdSwapStyle"],
+                    Style = (Style)Resources["GrdSwapStyle"],
                     RowDefinitions =
                     {
                         new RowDefinition { Height = new GridLength (2, GridUnitType.Star) },
@@ -37,20 +37,20 @@ namespace ixvaTec
                 grd.GestureRecognizers.Add (tap);
 
                 var img = new SvgCachedImage {
-                    Style = (Style)Application.Current.Resources["ImgSwapStyle"],
+                    Style = (Style)Resources["ImgSwapStyle"],
                     Source = (ImageSource)new FFImageLoading.Forms.ImageSourceConverter ().ConvertFromInvariantString ("resource://Fitness.Shared.Images.Icons.info.svg?assembly=Fitness.Shared"),
                 };
                 // The icon's colour map follows NameEnVisible on the list's BindingContext, so it
                 // changes with that list-wide state rather than per row.
                 img.SetBinding (SvgCachedImage.ReplaceStringMapProperty, new Binding ("BindingContext.NameEnVisible",
-                    converter: (IValueConverter)Application.Current.Resources["AppColorToButtonConverter"],
+                    converter: (IValueConverter)Resources["AppColorToButtonConverter"],
                     converterParameter: "#d0d0d0;#FFFFFF",
                     source: listExercises));
                 Grid.SetRow (img, 0);
                 grd.Children.Add (img);
 
                 var lbl = new Label {
-                    Style = (Style)Application.Current.Resources["LblSwapStyle"],
+                    Style = (Style)Resources["LblSwapStyle"],
                     Text = (string)((IMarkupExtension)new TranslateExtension { Text = "Details" }).ProvideValue (null),
                 };
                 Grid.SetRow (lbl, 1);

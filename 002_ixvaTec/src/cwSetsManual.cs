@@ -75,7 +75,6 @@ namespace ixvaTec
             listSets.LeftSwipeTemplate = swipeSetTemplate;
             listSets.PropertyChanged += listSets_PropertyChanged;
             listSets.RightSwipeTemplate = swipeSetTemplate;
-            listSets.SetValue(Grid.RowSpacingProperty, 5d);
             listSets.SetBinding(SfListView.SelectedItemProperty, new Binding("SelectedSetLog"));
             listSets.SelectionBackgroundColor = Color.Yellow;
             listSets.SelectionMode = Syncfusion.ListView.XForms.SelectionMode.None;

@@ -19,7 +19,7 @@ namespace ixvaTec
 
             var deleteIcon = new FFImageLoading.Svg.Forms.SvgCachedImage
             {
-                Style = (Style)Application.Current.Resources["ImgSwapStyle"],
+                Style = (Style)Resources["ImgSwapStyle"],
                 Source = (ImageSource)new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("resource://ixvaTec.Images.Icons.delete.svg"),
                 GestureRecognizers =
                 {
@@ -30,7 +30,7 @@ namespace ixvaTec
 
             var deleteLabel = new Label
             {
-                Style = (Style)Application.Current.Resources["LblSwapStyle"],
+                Style = (Style)Resources["LblSwapStyle"],
                 Text = new Fitness.Shared.Resx.TranslateExtension() { Text = "Delete", IsUpper = true }.ProvideValue(null)?.ToString()
             };
             Grid.SetRow(deleteLabel, 1);
@@ -40,7 +40,7 @@ namespace ixvaTec
             var grid = new Grid
             {
                 BackgroundColor = Color.FromRgb(220, 89, 95),
-                Style = (Style)Application.Current.Resources["GrdSwapStyle"],
+                Style = (Style)Resources["GrdSwapStyle"],
                 RowDefinitions =
                 {
                     new RowDefinition{ Height = (GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("2*") },

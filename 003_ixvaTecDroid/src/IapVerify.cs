@@ -4,6 +4,8 @@ using Fitness.Shared.Helpers;
 using Fitness.Shared.Models.Iap;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ixvaTec.Droid.IapVerify))]
+
 namespace ixvaTec.Droid
 {
 	/// <summary>

@@ -31,6 +31,8 @@ namespace Android.App
 
         public virtual Intent Intent { get; set; }
 
+        public Android.Views.Window Window { get; } = new Android.Views.Window();
+
         protected virtual void OnCreate(Bundle savedInstanceState) { }
 
         protected virtual void OnResume() { }

@@ -1,5 +1,5 @@
-// Stand-in for Android (Mono.Android) Android.Util, Webkit, Net, Provider, Widget and android.R: the log and toasts
-// written to standard error, URIs as text, the one MIME type the app shares (PDF), and the platform ids it names.
+// Stand-in for Android (Mono.Android) Android.Util, Webkit, Net, Provider, Widget, Graphics, Views and android.R: the log and toasts
+// written to standard error, URIs as text, the one MIME type the app shares (PDF), the platform ids it names, colours and the window's status bar colour.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -109,5 +109,28 @@ namespace Android
         {
             public const int IcMediaPause = 17301539;
         }
+    }
+}
+
+namespace Android.Graphics
+{
+    public struct Color
+    {
+        public Color(byte r, byte g, byte b, byte a) => (R, G, B, A) = (r, g, b, a);
+        public byte R { get; }
+        public byte G { get; }
+        public byte B { get; }
+        public byte A { get; }
+    }
+}
+
+namespace Android.Views
+{
+    // An activity's window: it keeps the status bar colour set on it.
+    public class Window : Java.Lang.Object
+    {
+        public Android.Graphics.Color StatusBarColor { get; private set; }
+
+        public void SetStatusBarColor(Android.Graphics.Color color) => StatusBarColor = color;
     }
 }

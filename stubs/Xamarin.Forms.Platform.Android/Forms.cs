@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms on Android: Forms.Init makes the app run headless, with the main thread
 // a loop that runs what BeginInvokeOnMainThread and Device.StartTimer hand it, and page dialogs answered
-// from a queue of scripted answers (cancelled when it is empty, as no one taps on this phone).
+// from a queue of scripted answers (cancelled when it is empty, as no one taps on this phone). The loop counts the
+// async void work begun on it, so a launcher can tell when the app has settled.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -53,6 +54,10 @@ namespace Xamarin.Forms
         /// </summary>
         public static bool RunMainLoop(Func<bool> condition, TimeSpan timeout) =>
             HeadlessPlatformServices.MainLoop.Run(condition, timeout);
+
+        // Launcher and test hook: nothing is queued for the main thread, and the async void work begun on it (the app's
+        // OnStart, Init, commands) has ended.
+        public static bool IsIdle => HeadlessPlatformServices.MainLoop.IsIdle;
     }
 
     class MainLoop : SynchronizationContext
@@ -61,6 +66,14 @@ namespace Xamarin.Forms
         public Thread Thread { get; private set; }
 
         public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
+
+        int running;
+
+        public override void OperationStarted() => Interlocked.Increment(ref running);
+
+        public override void OperationCompleted() => Interlocked.Decrement(ref running);
+
+        public bool IsIdle => queue.Count == 0 && Volatile.Read(ref running) == 0;
 
         public override void Send(SendOrPostCallback d, object state)
         {

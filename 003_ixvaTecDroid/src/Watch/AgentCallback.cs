@@ -4,6 +4,8 @@ using Fitness.Shared.Runtime;
 using myNotifications;
 using System;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ixvaTec.Droid.Watch.AgentCallback))]
+
 namespace ixvaTec.Droid.Watch
 {
     /// <summary>

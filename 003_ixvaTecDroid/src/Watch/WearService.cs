@@ -13,6 +13,8 @@ using Encoding = System.Text.Encoding;
 using Exception = System.Exception;
 using Fitness.Shared.Runtime;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ixvaTec.Droid.Watch.WearService))]
+
 namespace ixvaTec.Droid.Watch
 {
     /// <summary>

@@ -14,6 +14,8 @@ using Xamarin.Essentials;
 using IntentFilter = Android.Content.IntentFilter;
 using Notification = myNotifications.Notification;
 
+[assembly: Xamarin.Forms.Dependency(typeof(myServices.SetsPlayService))]
+
 namespace myServices
 {
 	[Service]

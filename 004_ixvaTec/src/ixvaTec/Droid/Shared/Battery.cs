@@ -7,6 +7,8 @@ using Fitness.Shared.Components;
 using Fitness.Shared.Helpers;
 using Xamarin.Essentials;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ixvaTec.Droid.Shared.Battery))]
+
 namespace ixvaTec.Droid.Shared
 {
     /// <summary>

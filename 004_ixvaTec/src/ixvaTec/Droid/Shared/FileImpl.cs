@@ -15,6 +15,8 @@ using static Android.Content.Context;
 using Android.Webkit;
 using Android.Content;
 
+[assembly: Xamarin.Forms.Dependency(typeof(ixvaTec.Droid.Shared.FileImpl))]
+
 namespace ixvaTec.Droid.Shared
 {
     /// <summary>
