@@ -56,7 +56,7 @@ namespace ixvaTec
                     await CoreMethods.DisplayAlert(AppRes.VerifyEmail, AppRes.VerifyEmailInfo, AppRes.OK);
                     // The user is not logged in here; the page is popped after telling them to
                     // verify their email first.
-                    await CoreMethods.PopPageModel(true, true);
+                    await CoreMethods.PopPageModel(animate: true, rootSetting: true);
 
                 }
                 else

@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android.FormsAppCompatActivity: LoadApplication makes the app current, shows
-// its pages (each page is platform-enabled when it joins the app, as a renderer would do) and starts it; the
-// activity's pause and resume put the app to sleep and resume it.
+// its pages (each page is platform-enabled when it joins the app, and the page in front appears, as the renderers
+// do) and starts it; the activity's pause and resume put the app to sleep and resume it.
 using System.Linq;
 
 namespace Xamarin.Forms.Platform.Android
@@ -8,6 +8,7 @@ namespace Xamarin.Forms.Platform.Android
     public class FormsAppCompatActivity : global::AndroidX.AppCompat.App.AppCompatActivity
     {
         Application application;
+        Page shown;
         bool paused;
 
         protected void LoadApplication(Application application)
@@ -16,9 +17,27 @@ namespace Xamarin.Forms.Platform.Android
             application.DescendantAdded += (sender, e) => Show(e.Element);
             application.ModalPushing += (sender, e) => Show(e.Modal);
             application.PageAppearing += (sender, page) => Show(page);
+            application.DescendantAdded += (sender, e) => ShowScreen();
+            application.DescendantRemoved += (sender, e) => ShowScreen();
+            application.ModalPushed += (sender, e) => ShowScreen();
+            application.ModalPopped += (sender, e) => ShowScreen();
             Show(application.MainPage);
             application.SendStart();
+            ShowScreen();
         }
+
+        // As the renderers do once the screen is laid out: the page now in front (the top modal page, else the main
+        // page down through the menu's detail and the navigation stacks) appears, and the one it replaced disappears.
+        void ShowScreen() => Device.BeginInvokeOnMainThread(() =>
+        {
+            var page = application.MainPage?.Navigation.ModalStack.LastOrDefault() ?? application.MainPage;
+            while (page is MasterDetailPage || page is NavigationPage)
+                page = page is MasterDetailPage menu ? menu.Detail : ((NavigationPage)page).CurrentPage;
+            if (page == shown)
+                return;
+            shown?.SendDisappearing();
+            (shown = page)?.SendAppearing();
+        });
 
         protected override void OnPause()
         {
