@@ -19,45 +19,8 @@ using Xunit;
 
 namespace ixvaTec.Tests
 {
-    // The app started as the launcher starts it, on a phone with nothing stored, talking to the backend stand-in.
-    public class StartTests : IDisposable
+    public class StartTests : AppTest
     {
-        static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
-        readonly WebApplication server;
-
-        public StartTests()
-        {
-            TestPhone.Init();
-            var home = TestPhone.FreshDataFolder();
-            server = ApiServer.Start("http://127.0.0.1:0", Path.Combine(home, "server"));
-            Environment.SetEnvironmentVariable("IXVATEC_API_URL", server.Urls.First());
-        }
-
-        public void Dispose()
-        {
-            Launcher.Close(Timeout);
-            Environment.SetEnvironmentVariable("IXVATEC_API_URL", null);
-            server.DisposeAsync().AsTask().Wait();
-        }
-
-        static T Model<T>() => Assert.IsType<T>(Launcher.PageOnScreen.BindingContext);
-
-        static void Tap(ICommand command) => Assert.True(Launcher.OnMainThread(() => command.Execute(null), Timeout));
-
-        // First start: skip the onboarding, register on the login page's register page, then sign in.
-        static void RegisterAndSignIn(string email)
-        {
-            Assert.True(Launcher.Start(Timeout));
-            Tap(Model<OnBoardingPageModel>().LeftButtonCmd);
-            Tap(Model<LoginPageModel>().OnCreateCredentials);
-            var register = Model<RegisterPageModel>();
-            (register.Email, register.Password, register.FirstName, register.SurName) = (email, "secret12", "Ada", "Lovelace");
-            Tap(register.CreateAccountClick);
-            var login = Model<LoginPageModel>();
-            (login.Email, login.Password) = (email, "secret12");
-            Tap(login.OnLoginCredentials);
-        }
-
         [Fact]
         public async Task J1_AfterSigningIn_TheNextStartShowsTheDashboardWithTheMenu_AndTheSeedCatalogueIsCached()
         {
@@ -103,11 +66,10 @@ namespace ixvaTec.Tests
         {
             RegisterAndSignIn("menu@example.com");
             var menu = Launcher.Menu;
-            var list = (SfListView)((ContentPage)menu.Master).Content;
 
             foreach (var entry in menu.MenuEntries)
             {
-                Assert.True(Launcher.OnMainThread(() => list.SelectedItem = entry, Timeout), entry.Title);
+                OpenMenu<FreshBasePageModel>(entry.Title);
                 var page = Launcher.PageOnScreen;
                 Assert.Same(menu.Pages[entry.Title], menu.Detail);
                 Assert.Equal(page.GetType().Name + "Model", Assert.IsAssignableFrom<FreshBasePageModel>(page.BindingContext).GetType().Name);

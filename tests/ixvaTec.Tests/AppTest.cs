@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Input;
+using AndroidHost;
+using Microsoft.AspNetCore.Builder;
+using Syncfusion.ListView.XForms;
+using Xunit;
+
+namespace ixvaTec.Tests
+{
+    /// <summary>
+    /// The app started as the launcher starts it, on a phone with nothing stored, talking to the backend stand-in
+    /// in-process on a free loopback port.
+    /// </summary>
+    public abstract class AppTest : IDisposable
+    {
+        protected static readonly TimeSpan Timeout = TimeSpan.FromSeconds(60);
+        protected readonly WebApplication server;
+
+        protected AppTest()
+        {
+            TestPhone.Init();
+            var home = TestPhone.FreshDataFolder();
+            server = ApiServer.Start("http://127.0.0.1:0", Path.Combine(home, "server"));
+            Environment.SetEnvironmentVariable("IXVATEC_API_URL", server.Urls.First());
+        }
+
+        public void Dispose()
+        {
+            Launcher.Close(Timeout);
+            Environment.SetEnvironmentVariable("IXVATEC_API_URL", null);
+            server.DisposeAsync().AsTask().Wait();
+        }
+
+        // The page model of the page on screen.
+        protected static T Model<T>() => Assert.IsAssignableFrom<T>(Launcher.PageOnScreen.BindingContext);
+
+        // Runs a command (or anything else on the main thread) as a tap does, until the app settles.
+        protected static void Tap(ICommand command, object parameter = null) => OnMainThread(() => command.Execute(parameter));
+
+        protected static void OnMainThread(Action action) => Assert.True(Launcher.OnMainThread(action, Timeout));
+
+        // First start: skip the onboarding, register on the login page's register page, then sign in.
+        protected static void RegisterAndSignIn(string email)
+        {
+            Assert.True(Launcher.Start(Timeout));
+            Tap(Model<OnBoardingPageModel>().LeftButtonCmd);
+            Tap(Model<LoginPageModel>().OnCreateCredentials);
+            var register = Model<RegisterPageModel>();
+            (register.Email, register.Password, register.FirstName, register.SurName) = (email, "secret12", "Ada", "Lovelace");
+            Tap(register.CreateAccountClick);
+            var login = Model<LoginPageModel>();
+            (login.Email, login.Password) = (email, "secret12");
+            Tap(login.OnLoginCredentials);
+        }
+
+        // Picks a menu entry by its title, as a tap on the menu does; returns the page model of the page it shows.
+        protected static T OpenMenu<T>(string title)
+        {
+            var menu = Launcher.Menu;
+            var entry = menu.MenuEntries.Single(e => e.Title == title);
+            OnMainThread(() => ((SfListView)((Xamarin.Forms.ContentPage)menu.Master).Content).SelectedItem = entry);
+            return Model<T>();
+        }
+    }
+}
