@@ -175,7 +175,7 @@ namespace ixvaTec
 
                         break;
                     case "url":
-                        var param = Tuple.Create<object, string, bool>(code, AppRes.Workouts, true);
+                        var param = Tuple.Create<string, string, bool>(code, AppRes.Workouts, true);
                         page = FreshPageModelResolver.ResolvePageModel<WebPageModel>(param);
 
                         break;

@@ -344,8 +344,8 @@ namespace ixvaTec
             if (success)
             {
                // The request is handed back to the caller only on success; on failure the page
-               // stays open.
-               await CoreMethods.PopPageModel(BuyProRQ);
+               // stays open. Callers mostly open it modally, so it closes the way it was opened.
+               await CoreMethods.PopPageModel(BuyProRQ, IsModalAndHasPreviousNavigationStack());
             }
         }
     }

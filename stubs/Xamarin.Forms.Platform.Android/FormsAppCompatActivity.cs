@@ -22,6 +22,9 @@ namespace Xamarin.Forms.Platform.Android
             application.ModalPushed += (sender, e) => ShowScreen();
             application.ModalPopped += (sender, e) => ShowScreen();
             Show(application.MainPage);
+            // As the real activity does before the app starts: a VIEW intent's link is handed to the app.
+            if (Intent?.Action == global::Android.Content.Intent.ActionView && !string.IsNullOrWhiteSpace(Intent.DataString))
+                application.SendOnAppLinkRequestReceived(new System.Uri(Intent.DataString));
             application.SendStart();
             ShowScreen();
         }
