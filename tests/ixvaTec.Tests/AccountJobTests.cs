@@ -25,13 +25,6 @@ namespace ixvaTec.Tests
 {
     public class AccountJobTests : AppTest
     {
-        // A phone of its own: nobody signed in in memory, nothing owned in the store.
-        public AccountJobTests()
-        {
-            App.CurrentUser = null;
-            CrossXFInAppBilling.TestOwnedProducts.Clear();
-        }
-
         static IReadOnlyList<PopupPage> Popups => PopupNavigation.Instance.PopupStack.Where(p => !(p is PopupEssentials.Pages.LoadingPage)).ToList();
 
         static void Fill(Page page, string name, string text) => page.FindByName<InputView>(name).Text = text;
