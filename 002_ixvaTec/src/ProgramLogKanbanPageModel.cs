@@ -483,6 +483,9 @@ namespace ixvaTec
                         i++;
                         workoutSchedule.DayNo = i;
                         await ixvaTecDB.Save<WorkoutSchedule>(workoutSchedule, workoutSchedule.Key, true);
+                        // The reminder moves with its day, 3 hours before the new start.
+                        if (workoutSchedule.NotificationId > 0)
+                            await CrossNotifications.Current.Send(new Notification { Id = workoutSchedule.NotificationId, Date = workoutSchedule.StartTime.DateTime.AddHours(-3), Message = workoutSchedule.notes, Title = AppRes.WorkoutDayNotify, Vibrate = true });
                     }
                     await GetData();
                 }

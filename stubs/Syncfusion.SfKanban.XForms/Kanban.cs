@@ -17,6 +17,10 @@ namespace Syncfusion.SfKanban.XForms
 
         public event EventHandler<KanbanTappedEventArgs> ItemTapped;
         public event EventHandler<KanbanDragEndEventArgs> DragEnd;
+
+        // Test hooks: the user taps a card, or drags it from one place in its column to another.
+        public void TapCard(object data) => ItemTapped?.Invoke(this, new KanbanTappedEventArgs { Data = data });
+        public void DragCard(object data, int sourceIndex, int targetIndex) => DragEnd?.Invoke(this, new KanbanDragEndEventArgs { Data = data, SourceIndex = sourceIndex, TargetIndex = targetIndex });
     }
 
     public class KanbanColumn : View

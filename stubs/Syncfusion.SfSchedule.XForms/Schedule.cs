@@ -31,6 +31,10 @@ namespace Syncfusion.SfSchedule.XForms
         public event EventHandler<VisibleDatesChangedEventArgs> VisibleDatesChangedEvent;
         public event EventHandler<MonthInlineAppointmentTappedEventArgs> MonthInlineAppointmentTapped;
         public event EventHandler<CellTappedEventArgs> CellDoubleTapped;
+
+        // Test hooks: the user double-taps a day's cell, or taps an appointment shown in a month cell.
+        public void DoubleTapCell(DateTime date) => CellDoubleTapped?.Invoke(this, new CellTappedEventArgs { Datetime = date });
+        public void TapAppointment(object appointment, DateTime date) => MonthInlineAppointmentTapped?.Invoke(this, new MonthInlineAppointmentTappedEventArgs { Appointment = appointment, selectedDate = date });
     }
 
     public class ScheduleAppointment : INotifyPropertyChanged
