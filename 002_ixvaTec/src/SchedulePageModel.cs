@@ -629,7 +629,7 @@ namespace ixvaTec
                                 // DayNo is offset by one against the chosen date and each week
                                 // adds 7 days. Example: DayNo 3 in week 2 gives startDate + (3 -
                                 // 1) + (2 - 1) * 7, which is startDate + 9 days.
-                                var scheduleStart = startDate.AddDays(programWorkoutMapping.DayNo - startWeekNumber + (scheduledWorkout.WeekNo - 1) * 7);
+                                var scheduleStart = startDate.AddDays(scheduledWorkout.DayNo - startWeekNumber + (scheduledWorkout.WeekNo - 1) * 7);
 
                                 var totalWeeksInterval = Program.totalWeeks;
                                 // The id passed in is always 0, so SaveNotification gets 0 for

@@ -234,5 +234,49 @@ namespace ixvaTec.Tests
             Assert.Null(ReminderOf(id));
             Assert.DoesNotContain(appointment, schedule.WorkoutSchedules);
         }
+
+        [Fact]
+        public async Task ProgramDays_AreDatedFromTheStartDate_ACustomProgramsDaysKeepTheirOwnWeekAndDay()
+        {
+            RegisterAndSignIn("dates@example.com");
+            AssignTemplate(NewCustomProgram("Three days"), 1, 2, 201);
+            AssignTemplate(Model<ProgramKanbanPageModel>(), 1, 5, 201);
+            AssignTemplate(Model<ProgramKanbanPageModel>(), 2, 3, 201);
+
+            var logs = OpenMenu<ProgramLogsPageModel>(AppRes.ProgramLogs);
+            Answer(AppRes.TrackFromPrograms);
+            Tap(logs.newProgramLogCommand);
+            var mine = Model<ProgramListPageModel>();
+            OnMainThread(() => mine.SelectedItem = mine.AllPrograms.Single());
+            var start = DateTime.Today.AddDays(1);
+            OnMainThread(() => Find<SfSchedule>(Launcher.PageOnScreen).DoubleTapCell(start));
+
+            var nine = start.AddHours(9);
+            Assert.Equal(new[] { (1, 2, nine.AddDays(1)), (1, 5, nine.AddDays(4)), (2, 3, nine.AddDays(9)) },
+                (await Schedules()).Select(s => (s.WeekNo, s.DayNo, s.StartTime.LocalDateTime)));
+        }
+
+        [Fact]
+        public async Task ProgramLicence_APaidProgramIsLockedForAFreeUser_OnItsPlanAndWhenPickedToStart()
+        {
+            RegisterAndSignIn("lock@example.com");
+            var list = OpenMenu<ProgramTemplateListPageModel>(AppRes.TemplatePrograms);
+            Assert.Equal(new bool?[] { false, true }, list.AllPrograms.Select(p => p.isLocked));
+            OnMainThread(() => list.SelectedItem = list.AllPrograms[1]);
+            var plan = Model<ProgramKanbanPageModel>();
+            Assert.True(plan.isLocked);
+            Tap(plan.BuyProgramClick);
+            Assert.Equal(302, Model<BuyProPageModel>().BuyProRQ.program.id);
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopModalAsync());
+
+            var logs = OpenMenu<ProgramLogsPageModel>(AppRes.ProgramLogs);
+            Answer(AppRes.TrackFromProgramTemplates);
+            Tap(logs.newProgramLogCommand);
+            var templates = Model<ProgramTemplateListPageModel>();
+            OnMainThread(() => templates.SelectedItem = templates.AllPrograms.Single(p => p.id == 302));
+            Assert.Equal(302, Model<BuyProPageModel>().BuyProRQ.program.id);
+            Assert.Empty(await new AkavacheDB().GetAll<ProgramLog>());
+            Assert.Empty(await Schedules());
+        }
     }
 }
