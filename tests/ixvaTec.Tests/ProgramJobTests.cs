@@ -278,5 +278,24 @@ namespace ixvaTec.Tests
             Assert.Empty(await new AkavacheDB().GetAll<ProgramLog>());
             Assert.Empty(await Schedules());
         }
+
+        [Fact]
+        public async Task AfterAReboot_EveryScheduledWorkoutGetsItsReminderBack_AndItIsPostedWhenDue()
+        {
+            RegisterAndSignIn("boot@example.com");
+            StartTemplateProgram(DateTime.Today.AddDays(3));
+            foreach (var alarm in Alarms.Alarms.Keys)
+                Alarms.Cancel(alarm);
+
+            Android.App.Application.Context.SendBroadcast(new Intent(Intent.ActionBootCompleted));
+            Assert.True(BroadcastReceiver.WaitForPendingWork(Timeout));
+
+            var schedules = await Schedules();
+            Assert.Equal(4, schedules.Count);
+            Assert.All(schedules, s => Assert.Equal(s.StartTime.LocalDateTime, ReminderOf(s.NotificationId)));
+            Assert.Equal(1, Alarms.FireDueAlarms(schedules[0].StartTime.ToUnixTimeMilliseconds()));
+            Assert.True(BroadcastReceiver.WaitForPendingWork(Timeout));
+            Assert.Equal(schedules[0].notes, Shown.Active[schedules[0].NotificationId.Value].Extras.GetString(Android.App.Notification.ExtraText));
+        }
     }
 }

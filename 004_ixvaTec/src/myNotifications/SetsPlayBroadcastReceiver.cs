@@ -135,6 +135,7 @@ namespace myNotifications
 							var message = $"{Fitness.Shared.Resx.AppRes.Week} {schedule.WeekNo} {Fitness.Shared.Resx.AppRes.Day} {schedule.DayNo} {new string(schedule.workout.name.Take(10).ToArray())}";
 							var notification = new Notification
 							{
+								Id = schedule.NotificationId ?? notificationId,
 								Date = schedule.StartTime.DateTime,
 								Message = message,
 								Title = Fitness.Shared.Resx.AppRes.WorkoutDayNotify,
@@ -143,7 +144,8 @@ namespace myNotifications
 								
 								Metadata =  new System.Collections.Generic.Dictionary<string, string> { { "workout", schedule.workout == null ? "0" : (!schedule.workout.IsReadOnly ? ((Fitness.Shared.Database.Model.BaseDynamic)schedule.workout).Key : ((Fitness.Shared.Database.Model.BaseDynamic)schedule.workout).id.ToString()) }, { "istemplate", schedule.workout == null || schedule.workout.IsReadOnly ? "1" : "0" } }
 							};
-                            await NotificationComponent.SaveNotification(db, notification, notificationId);
+                            // Set again under the schedule's own id, which AlarmBroadcastReceiver looks the schedule up by.
+                            await CrossNotifications.Current.Send(notification);
 						}
                     }
                 }
