@@ -65,6 +65,8 @@ namespace ixvaTec
                        // The in-memory entry is removed before the storage delete, so a failed
                        // delete still leaves the card gone from the list without a refresh.
                        deleted = await ixvaTecDB.Delete<WorkoutSchedule>(schedule.Key,true);
+                       if (deleted && schedule.NotificationId > 0)
+                           CrossNotifications.Current.Cancel(schedule.NotificationId.Value, true);
                 }
                 if (deleted)
                 {

@@ -152,7 +152,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J27_ProgramLog_KanbanOfScheduledDays_MovingADayMovesItsReminder_DeleteTrackAndCharts()
+        public async Task J27_ProgramLog_KanbanOfScheduledDays_MovingADayMovesItsReminder_DeletingOneCancelsIt_TrackAndCharts()
         {
             RegisterAndSignIn("j27@example.com");
             var start = DateTime.Today.AddDays(2);
@@ -165,8 +165,10 @@ namespace ixvaTec.Tests
             var kanban = Model<ProgramLogKanbanPageModel>();
             Assert.Equal(14, kanban.ProgramKanbanModels.Count);
             Assert.Equal(4, kanban.ProgramKanbanModels.Count(c => c.WorkoutId > 0));
-            Assert.Contains(AppRes.TotalTime, kanban.ChartCategories);
-            Assert.True(kanban.ChartCategories.Count > 2);
+            Assert.Equal(new[] { AppRes.WeightTotal, AppRes.TotalTime, "Bench press", "Dumbbell curl", "Push-up", "Running", "Squat" },
+                kanban.ChartCategories.Take(2).Concat(kanban.ChartCategories.Skip(2).OrderBy(c => c)));
+            OnMainThread(() => kanban.SelectedChartCategory = AppRes.TotalTime);
+            Assert.Empty(kanban.NumericMonthStats);
 
             var moved = Card(kanban.ProgramKanbanModels, 1, 3);
             OnMainThread(() => Find<SfKanban>(Launcher.PageOnScreen).DragCard(moved, 2, 1));
@@ -175,9 +177,12 @@ namespace ixvaTec.Tests
             Assert.Equal(start.AddDays(1).AddHours(6), ReminderOf(movedSchedule.NotificationId));
 
             var deleted = Card(kanban.ProgramKanbanModels, 2, 3);
+            var deletedReminder = (await Schedules()).Single(s => s.Key == deleted.WorkoutScheduleKey).NotificationId;
+            Assert.NotNull(ReminderOf(deletedReminder));
             Answer(AppRes.Delete.ToUpper(), true);
             OnMainThread(() => Find<SfKanban>(Launcher.PageOnScreen).TapCard(deleted));
             Assert.DoesNotContain(await Schedules(), s => s.Key == deleted.WorkoutScheduleKey);
+            Assert.Null(ReminderOf(deletedReminder));
             Assert.Equal(3, kanban.ProgramKanbanModels.Count(c => c.WorkoutId > 0));
 
             var tracked = Card(kanban.ProgramKanbanModels, 1, 1);
