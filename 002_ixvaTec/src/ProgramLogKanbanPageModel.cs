@@ -65,6 +65,8 @@ namespace ixvaTec
                        // The in-memory entry is removed before the storage delete, so a failed
                        // delete still leaves the card gone from the list without a refresh.
                        deleted = await ixvaTecDB.Delete<WorkoutSchedule>(schedule.Key,true);
+                       if (deleted && schedule.NotificationId > 0)
+                           CrossNotifications.Current.Cancel(schedule.NotificationId.Value, true);
                 }
                 if (deleted)
                 {
@@ -483,6 +485,9 @@ namespace ixvaTec
                         i++;
                         workoutSchedule.DayNo = i;
                         await ixvaTecDB.Save<WorkoutSchedule>(workoutSchedule, workoutSchedule.Key, true);
+                        // The reminder moves with its day, 3 hours before the new start.
+                        if (workoutSchedule.NotificationId > 0)
+                            await CrossNotifications.Current.Send(new Notification { Id = workoutSchedule.NotificationId, Date = workoutSchedule.StartTime.DateTime.AddHours(-3), Message = workoutSchedule.notes, Title = AppRes.WorkoutDayNotify, Vibrate = true });
                     }
                     await GetData();
                 }
