@@ -186,7 +186,7 @@ namespace ixvaTec.Tests
 
             Assert.Equal(new[] { 1, 2 }, dashboard.Goals.Select(g => g.id));
             Assert.Equal(new[] { 201 }, dashboard.WorkoutTemplates.Select(w => w.id));
-            Assert.Equal(new[] { 301 }, dashboard.Programs.Select(p => p.id));
+            Assert.Equal(new[] { 301, 302 }, dashboard.Programs.Select(p => p.id));
             Assert.Equal(new[] { "Push day", "Leg day" }, dashboard.WorkoutLogs.Select(l => l.name));
             Assert.Equal("Full body starter", dashboard.WorkoutSchedule.WorkoutKey);
             Assert.True(dashboard.IsBageVisible);
