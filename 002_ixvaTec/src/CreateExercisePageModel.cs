@@ -127,7 +127,7 @@ namespace ixvaTec
                 NotificationComponent.ShowToast(saved ? AppRes.Saved : AppRes.SaveFailed);
                 if (saved)
                 {
-                    await CoreMethods.PopPageModel();
+                    await CoreMethods.PopPageModel(true);
                 }
             });
         }

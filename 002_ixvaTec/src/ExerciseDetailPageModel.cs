@@ -297,7 +297,7 @@ namespace ixvaTec
                 NameEnVisible = Settings.PreferredLanguageCode != "en";
                 RaisePropertyChanged(nameof(NameEnVisible));
 
-                await GetRating(Exercise, 0, db);
+                Rating = await GetRating(Exercise, 0, db);
 
                 // The timer starts last, so that Image1 and the gifs are already set when the
                 // first tick happens.

@@ -64,7 +64,7 @@ namespace ixvaTec
             if (!await Components.LicenseComponent.CheckIfTrialAndReturnMessage())
                 await CoreMethods.PushPageModel<BuyProPageModel>();
             else
-                await CoreMethods.PushPageModel<CreateExercisePageModel>();
+                await CoreMethods.PushPageModel<CreateExercisePageModel>(null, true);
         });
 
         /// <summary>

@@ -274,16 +274,16 @@ namespace ixvaTec.Database
                     userExercisesRated.Add(currentUserRating);
                 }
 
-                if (cacheEntityRating != null)
+                if (cacheEntityRating != null && !currentUserRating.UserRatingUpdate)
                 {
                     cacheEntityRating.Rating += rate;
                     cacheEntityRating.TotalUsers = cacheEntityRating.TotalUsers + 1;
                 }
-                else
+                else if (cacheEntityRating == null)
                 {
                     cacheEntityRating = currentUserRating;
+                    cacheEntityRatings.Add(currentUserRating);
                 }
-                cacheEntityRatings.Add(currentUserRating);
 
                 // The user's own list is saved before the shared totals, and only the shared save
                 // decides whether the UI and server are updated.
@@ -337,9 +337,9 @@ namespace ixvaTec.Database
                 // saved are dropped.
                 CacheExerciseFavs = cacheExerciseFavs ?? new List<int>();
 
-                // The id is added without a duplicate check; a repeated favourite is stored twice,
-                // which Contains in UpdateExercisesWithFavoriteAndRating still treats as one.
-                CacheExerciseFavs.Add(exerciseId);
+                // The callers flip the favourite, so an id already stored is taken out again.
+                if (!CacheExerciseFavs.Remove(exerciseId))
+                    CacheExerciseFavs.Add(exerciseId);
 
                 _ = await Save<List<int>>(CacheExerciseFavs, "CacheExerciseFavs");
             }
