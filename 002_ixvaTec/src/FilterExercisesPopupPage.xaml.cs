@@ -63,6 +63,7 @@ namespace ixvaTec
                 // and slider the same value.
                 RangeSlider.RangeStart = ViewModel.RatingFrom = 0;
                 RangeSlider.RangeEnd = ViewModel.RatingTo = 5;
+                ViewModel.FindAsync();
             }
             catch (Exception ex)
             { ex.Report("rangeSlider", RangeSlider, Severity.MediumPriority); }

@@ -123,6 +123,7 @@ namespace ixvaTec.Tests
             var web = Model<WebPageModel>();
             Assert.Equal("Bench press", web.Title);
             Assert.StartsWith("https://www.youtube.com/results?search_query=Bench press", web.UrlRedirect);
+            Assert.Equal(web.UrlRedirect, ((UrlWebViewSource)Descendants(Launcher.PageOnScreen).OfType<WebView>().Single().Source).Url);
         }
 
         [Fact]
@@ -245,6 +246,8 @@ namespace ixvaTec.Tests
             search.RatingFrom = 4;
             Tap(search.FindExercises);
             Assert.Equal(new[] { "Bench press", "Squat" }, Names(search.Exercises));
+            OnMainThread(() => ((TapGestureRecognizer)reset.GestureRecognizers[0]).SendTapped(reset));
+            Assert.Equal((0f, 5f, 5), (search.RatingFrom, search.RatingTo, search.TotalExerciseCount));
         }
 
         [Fact]
