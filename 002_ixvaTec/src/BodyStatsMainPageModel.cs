@@ -175,18 +175,18 @@ namespace ixvaTec
             double bodyFat = 0;
             try
             {
-                // Only a SelectedGender id of 1 uses the waist-minus-neck formula. A null
-                // selection or any other id uses the formula that includes hip.
-                if ((SelectedGender?.id) == 1)
+                // Only a GenderId of 1 (man, as the BMI page sets it) uses the waist-minus-neck
+                // formula. Any other id uses the formula that includes hip.
+                if (BodyStat.GenderId == 1)
                 {
                     // Log-based girth formula using waist, neck and height. If waist is not larger
-                    // than neck, Math.Log returns NaN or -Infinity instead of throwing, so Bodyfat
+                    // than neck, Math.Log10 returns NaN or -Infinity instead of throwing, so Bodyfat
                     // can be stored as NaN.
-                    bodyFat = 495 / (1.0324 - 0.19077 * Math.Log(BodyStat.waist - BodyStat.neck) + 0.15456 * Math.Log(Convert.ToDouble(BodyStat.height))) - 450;
+                    bodyFat = 495 / (1.0324 - 0.19077 * Math.Log10(BodyStat.waist - BodyStat.neck) + 0.15456 * Math.Log10(Convert.ToDouble(BodyStat.height))) - 450;
                 }
                 else
                 {
-                    bodyFat = 495 / (1.29579 - 0.35004 * Math.Log(BodyStat.waist + BodyStat.hip - BodyStat.neck) + 0.221 * Math.Log(Convert.ToDouble(BodyStat.height))) - 450;
+                    bodyFat = 495 / (1.29579 - 0.35004 * Math.Log10(BodyStat.waist + BodyStat.hip - BodyStat.neck) + 0.221 * Math.Log10(Convert.ToDouble(BodyStat.height))) - 450;
                 }
                 BodyStat.Bodyfat = Math.Round(bodyFat, 2);
             }

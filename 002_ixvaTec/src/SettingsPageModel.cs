@@ -47,6 +47,7 @@ namespace ixvaTec
                 // Only a real unit, with id above 0, triggers a save. A null selection does not.
                 if (selectedUnit?.id > 0)
                 {
+                    User.UnitSystemId = selectedUnit.id;
                     SaveClick.Execute(selectedUnit);
                 }
             }

@@ -263,7 +263,7 @@ namespace ixvaTec
                                 RaisePropertyChanged(nameof(ChartItems));
                                 // The workout report is the only branch that adds a lifetime
                                 // weight total after building the chart.
-                                totallift = GetTotalWeightAllTimes(FilteredWorkoutLogs, totallift);
+                                totallift = GetTotalWeightAllTimes(FilteredWorkoutLogs, 0);
                             }
                         }
                     }

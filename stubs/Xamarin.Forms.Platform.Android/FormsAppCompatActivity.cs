@@ -17,6 +17,7 @@ namespace Xamarin.Forms.Platform.Android
             application.DescendantAdded += (sender, e) => Show(e.Element);
             application.ModalPushing += (sender, e) => Show(e.Modal);
             application.PageAppearing += (sender, page) => Show(page);
+            application.PropertyChanged += (sender, e) => { if (e.PropertyName == nameof(Application.MainPage)) Show(application.MainPage); };
             application.DescendantAdded += (sender, e) => ShowScreen();
             application.DescendantRemoved += (sender, e) => ShowScreen();
             application.ModalPushed += (sender, e) => ShowScreen();
@@ -59,9 +60,17 @@ namespace Xamarin.Forms.Platform.Android
         {
             if (element is Page page)
                 page.IsPlatformEnabled = true;
+            if (element is TabbedPage tabs)
+            {
+                tabs.CurrentPageChanged -= TabChanged;
+                tabs.CurrentPageChanged += TabChanged;
+            }
             if (element != null)
                 foreach (var child in ((IElementController)element).LogicalChildren.ToList())
                     Show(child);
         }
+
+        // As the tabbed page's renderer does: the tab picked appears.
+        static void TabChanged(object sender, System.EventArgs e) => ((TabbedPage)sender).CurrentPage?.SendAppearing();
     }
 }

@@ -1,0 +1,315 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading;
+using System.Threading.Tasks;
+using AndroidHost;
+using Fitness.Shared.Database;
+using Fitness.Shared.Database.Akavache;
+using Fitness.Shared.Database.Model;
+using Fitness.Shared.Helpers;
+using Fitness.Shared.Resx;
+using ixvaTec.Database;
+using Plugin.XFInAppBilling;
+using Xunit;
+using Forms = Xamarin.Forms.Forms;
+
+namespace ixvaTec.Tests
+{
+    // J29-J34: body stats, progress, supplements, settings, local backup and cloud sync.
+    public class StatsSettingsJobTests : AppTest
+    {
+        readonly string home;
+
+        public StatsSettingsJobTests() => home = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+
+        // Rows the backend stand-in keeps for users, as (type, key) of the given type.
+        string[] ServerRows(string type) => !File.Exists(Path.Combine(home, "server", "userdata.json")) ? new string[0]
+            : JsonNode.Parse(File.ReadAllText(Path.Combine(home, "server", "userdata.json")))["Rows"].AsArray()
+                .Where(r => (string)r["Type"] == type).Select(r => (string)r["Key"]).OrderBy(k => k).ToArray();
+
+        static void Until(Func<bool> condition) => Assert.True(SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(15)));
+
+        static BodyStatsMainPageModel OpenBodyStats() => OpenMenu<BodyStatsMainPageModel>(AppRes.BodyStats);
+
+        // The History tab of the Body stats page: its Appearing loads the records into the same page model.
+        static BodyStatsMainPageModel ShowHistory(BodyStatsMainPageModel stats)
+        {
+            var tabs = (Xamarin.Forms.TabbedPage)Launcher.PageOnScreen;
+            OnMainThread(() => tabs.CurrentPage = tabs.Children[1]);
+            return stats;
+        }
+
+        static void Enter(BodyStatsMainPageModel stats, string name, double value) => stats.BodyStatList.Single(m => m.Name == name).Value = value;
+
+        // BMI page: height and weight as its sliders bind them, the gender tapped, Calculate; returns the BMI it shows, then closes.
+        static double EnterBmi(BodyStatsMainPageModel stats, double height, double weight, string gender)
+        {
+            Tap(stats.BmiEditCommand);
+            var bmi = Model<BmiPageModel>();
+            (bmi.BodyStat.height, bmi.BodyStat.Weight, bmi.BodyStat.Bmi) = (height, weight, 0);
+            Tap(bmi.GenderSelectionCmd, gender);
+            Tap(bmi.CalculateClick);
+            var shown = Model<BmiPageModel>().BodyStat.Bmi;
+            Tap(bmi.CloseCommand);
+            Assert.Same(stats, Model<BodyStatsMainPageModel>());
+            return shown;
+        }
+
+        static SettingsPageModel SetUnits(int unitSystemId)
+        {
+            var settings = OpenMenu<SettingsPageModel>(AppRes.Settings);
+            OnMainThread(() => settings.SelectedUnit = settings.Units.Single(u => u.id == unitSystemId));
+            return settings;
+        }
+
+        // Two logs of the test's own: one with 3 x 10 reps at 50 kg of the first seed exercise, one with 10 reps at 100 lbs.
+        static async Task<List<WorkoutLog>> SaveLogs()
+        {
+            var exercise = (await new AkavacheDB().Get<List<Exercise>>("CacheExercises")).OrderBy(e => e.id).First();
+            WorkoutLog Log(string name, int daysAgo, int unit, double weight, int sets) => new WorkoutLog
+            {
+                name = name, Key = name, DateCreated = DateTime.Now.Date.AddDays(-daysAgo).AddHours(9), totalTime = 30, Score = 5,
+                workoutLogExerciseMappings = new List<WorkoutLogExerciseMapping> { new WorkoutLogExerciseMapping {
+                    Exerciseid = exercise.id, exercise = exercise, SetCount = sets,
+                    WorkoutLogSetMappings = Enumerable.Range(1, sets).Select(n => new WorkoutLogSetMapping {
+                        SetTypeId = 1, AmountExec = 10, Weight = weight, WeightUnitId = unit, SetNumber = n, IsCompleted = true }).ToList() } }
+            };
+            var logs = new List<WorkoutLog> { Log("Legs", 1, 1, 50, 3), Log("Arms", 0, 2, 100, 1) };
+            foreach (var log in logs)
+                Assert.True(await new AkavacheDB().Save(log, log.Key));
+            return logs;
+        }
+
+        [Fact]
+        public async Task J29_BodyStats_MeasuresBmiAndBodyFat_AreSavedOncePerDay_AndListedInTheHistory()
+        {
+            RegisterAndSignIn("j29@example.com");
+            SetUnits(1);
+            var stats = OpenBodyStats();
+            Assert.Equal(13, stats.BodyStatList.Count);
+            Enter(stats, AppRes.Neck, 40);
+            Enter(stats, AppRes.Waist, 90);
+            Enter(stats, AppRes.Hip, 100);
+            Enter(stats, AppRes.Chest, 105);
+
+            Assert.Equal(0, EnterBmi(stats, 0, 81, "1"));  // no height yet: no BMI
+            Assert.Equal(25.0, EnterBmi(stats, 180, 81, "1"));
+            Assert.Equal(25.0, stats.BodyStat.Bmi);
+            Tap(stats.SaveClick);
+            Tap(stats.CalculateClick);
+            Assert.Equal(18.37, stats.BodyStat.Bodyfat);
+            Tap(stats.SaveClick);
+
+            var saved = Assert.Single(await new ixvaTecDB().GetBodyStats());
+            Assert.Equal((40d, 90d, 100d, 105d, 180d, 81d, 25.0, 18.37, 1, 1),
+                (saved.neck, saved.waist, saved.hip, saved.chest, saved.height, saved.Weight, saved.Bmi, saved.Bodyfat, saved.GenderId, saved.UnitSystemId));
+            var history = ShowHistory(stats);
+            Until(() => history.AllBodyStats?.Count == 1);
+            Assert.Equal(new[] { 81d }, history.NumericMonthStats.Select(p => p.YValue));
+        }
+
+        [Fact]
+        public async Task BodyFat_UsesTheUsNavyFormulaForEachGender_AndARecordKeepsTheUnitSystemItWasEnteredIn()
+        {
+            RegisterAndSignIn("bodyfat@example.com");
+            SetUnits(2);
+            var stats = OpenBodyStats();
+            Enter(stats, AppRes.Neck, 40);
+            Enter(stats, AppRes.Waist, 90);
+            Enter(stats, AppRes.Hip, 100);
+            EnterBmi(stats, 180, 81, "0");
+            Tap(stats.SaveClick);
+            Tap(stats.CalculateClick);
+            Assert.Equal(29.43, stats.BodyStat.Bodyfat);          // woman: waist + hip - neck
+            EnterBmi(stats, 180, 81, "1");
+            Tap(stats.CalculateClick);
+            Assert.Equal(18.37, stats.BodyStat.Bodyfat);          // man: waist - neck
+            Tap(stats.SaveClick);
+
+            var saved = Assert.Single(await new ixvaTecDB().GetBodyStats());
+            Assert.Equal((2, 18.37), (saved.UnitSystemId, saved.Bodyfat));
+            Assert.Equal(AppRes.lbsSign, BodyStatsHelper.GetSuffix(AppRes.Weight));
+            Assert.Equal(AppRes.feetSign, BodyStatsHelper.GetSuffix(AppRes.Waist));
+        }
+
+        [Fact]
+        public async Task J30_Progress_TotalsTheUsersLogs_AndChartsAnExercise_InTheChosenUnits()
+        {
+            RegisterAndSignIn("j30@example.com");
+            await SaveLogs();
+            SetUnits(1);
+            Tap(OpenMenu<WorkoutLogsPageModel>(AppRes.WorkoutLogs).ShowProgress);
+            var progress = Model<UserProgressPageModel>();
+            Until(() => progress.TotalWorkouts == 2 && progress.NumericMonthStats?.Count == 2);
+            Assert.Equal(60, progress.TotalTime);
+            Assert.Single(progress.ReportModels);
+            Assert.Equal(new[] { 1500, 453.59 }, progress.NumericMonthStats.Select(p => Math.Round(p.YValue, 2)));
+
+            progress.ReportBy = 2;
+            Tap(progress.GetChartCommand);
+            Assert.Equal(2, progress.ReportModels.Count);
+            Assert.Equal(1953.59.ToString("N2"), progress.TotalWeight);    // 1500 kg + 10 x 100 lbs
+        }
+
+        [Fact]
+        public void StoredWeights_AreConvertedToTheUsersUnitSystem()
+        {
+            RegisterAndSignIn("units@example.com");
+            SaveLogs().Wait();
+            SetUnits(2);
+            Tap(OpenMenu<WorkoutLogsPageModel>(AppRes.WorkoutLogs).ShowProgress);
+            var progress = Model<UserProgressPageModel>();
+            Until(() => progress.NumericMonthStats?.Count == 2);
+            Assert.Equal(new[] { 3306.93, 1000 }, progress.NumericMonthStats.Select(p => Math.Round(p.YValue, 2)));
+            Assert.Equal(AppRes.lbsSign.ToUpper(), progress.NumericalAxisTitle);
+        }
+
+        [Fact]
+        public void J31_Supplements_ListBestRatedFirst_SearchNameThenOtherFields_AndFilterByRating()
+        {
+            RegisterAndSignIn("j31@example.com");
+            var supplements = OpenMenu<SupplementsPageModel>(AppRes.Supplements);
+            Until(() => supplements.Supplements?.Count == 3);
+            Assert.Equal(new int?[] { 3, 3, 2 }, supplements.Supplements.Select(s => s.Rating));
+
+            supplements.SearchText = "creatine";
+            Tap(supplements.SearchClick);
+            Assert.Equal(new[] { "Creatine" }, supplements.Supplements.Select(s => s.name));
+            supplements.SearchText = "training";                  // in no name: benefits and timing
+            Tap(supplements.SearchClick);
+            Assert.Equal(new[] { "Whey protein", "Caffeine" }, supplements.Supplements.Select(s => s.name));
+            Tap(supplements.YellowSelected);
+            Assert.Equal(new[] { "Caffeine" }, supplements.Supplements.Select(s => s.name));
+            supplements.SearchText = "  ";                        // blank: every supplement, still filtered by rating
+            Tap(supplements.GreenSelected);
+            Assert.Equal(new[] { "Creatine", "Whey protein" }, supplements.Supplements.Select(s => s.name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public async Task J32_Settings_UnitsLanguageColourSyncAndWorkoutPreferences_AreKeptAfterARestart()
+        {
+            RegisterAndSignIn("j32@example.com");
+            var settings = SetUnits(2);
+            OnMainThread(() => settings.SelectedColor = settings.Colors.Single(c => c.Code == "#3CB371"));
+            OnMainThread(() => settings.SelectedSyncFreq = settings.SyncFreqs.Single(f => f.id == 3));
+            Forms.DialogAnswers.Enqueue(true);
+            Forms.DialogAnswers.Enqueue(true);
+            OnMainThread(() => settings.SelectedLanguage = settings.Languages.Single(l => l.Code == "de"));
+            Assert.Equal(AppRes.AppLanguageInfo, Forms.LastAlert.Message);
+            (settings.User.RestTime, settings.User.IsVibrateEnabled, settings.User.IsSpeechEnabled) = (75, true, false);
+            Tap(settings.SaveClick);
+
+            var prefs = await UserComponentPrefs();
+            Assert.Equal((2, 75, true, false), (prefs.UnitSystemId, prefs.RestTime, prefs.IsVibrateEnabled, prefs.IsSpeechEnabled));
+            Assert.True(Launcher.Close(Timeout));
+            Assert.True(Launcher.Start(Timeout));
+            settings = OpenMenu<SettingsPageModel>(AppRes.Settings);
+            Until(() => settings.IsPageLoad);
+            Assert.Equal((2, "#3CB371", 3, "de"), (settings.SelectedUnit.id, settings.SelectedColor.Code, settings.SelectedSyncFreq.id, settings.SelectedLanguage.Code));
+            Assert.Equal((75, true, false), (settings.User.RestTime, settings.User.IsVibrateEnabled, settings.User.IsSpeechEnabled));
+            Assert.NotEmpty(await new AkavacheDB().Get<List<Exercise>>("CacheExercises"));
+        }
+
+        static Task<User> UserComponentPrefs() => new AkavacheDB().Get<User>("UserPreferences");
+
+        [Fact]
+        public async Task J33_LocalBackup_WritesEncryptedFilesThroughIFile_AndRestoreBringsBackTheSameData()
+        {
+            RegisterAndSignIn("j33@example.com");
+            var stats = OpenBodyStats();
+            Enter(stats, AppRes.Waist, 88);
+            Tap(stats.SaveClick);
+            var older = new BodyStats { name = "BodyStat_older", Key = "BodyStat_older", DateCreated = DateTime.Now.AddDays(-3), waist = 91, neck = 39 };
+            await new AkavacheDB().Save(older, older.Key);
+            var logs = await SaveLogs();
+            var before = (await new ixvaTecDB().GetBodyStats()).Select(b => (b.Key, b.waist)).OrderBy(b => b.Key).ToArray();
+            Assert.Equal(2, before.Length);
+
+            var settings = OpenMenu<SettingsPageModel>(AppRes.Settings);
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(settings.BackupClick);
+            var file = Xamarin.Forms.DependencyService.Get<Fitness.Shared.Helpers.File.IFile>();
+            var text = await file.Read("backup_bodystats.json");
+            Assert.False(string.IsNullOrEmpty(text));
+            Assert.DoesNotContain("BodyStat_older", text);
+            Assert.NotNull(await file.Read("backup_workoutlogs.json"));
+            Assert.NotNull(settings.User.LastBackupDate);
+
+            foreach (var b in before)
+                await new AkavacheDB().Delete<BodyStats>(b.Key);
+            foreach (var log in logs)
+                await new AkavacheDB().Delete<WorkoutLog>(log.Key);
+            Assert.Empty(await new ixvaTecDB().GetBodyStats() ?? new List<BodyStats>());
+
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(settings.RestoreClick);
+            Assert.Equal(before, (await new ixvaTecDB().GetBodyStats()).Select(b => (b.Key, b.waist)).OrderBy(b => b.Key).ToArray());
+            Assert.Equal(new[] { "Arms", "Legs" }, (await new ixvaTecDB().GetAllWorkoutLogs()).Select(l => l.Key).OrderBy(k => k));
+        }
+
+        [Fact]
+        public async Task J34_CloudSync_PushesTheUsersData_SendsDeletions_AndAFreshPhonePullsItBack()
+        {
+            RegisterAndSignIn("j34@example.com");
+            var stats = OpenBodyStats();
+            Enter(stats, AppRes.Waist, 88);
+            Tap(stats.SaveClick);
+            var older = new BodyStats { name = "BodyStat_older", Key = "BodyStat_older", DateCreated = DateTime.Now.AddDays(-3), waist = 91 };
+            await new AkavacheDB().Save(older, older.Key);
+            await SaveLogs();
+
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(OpenMenu<SettingsPageModel>(AppRes.Settings).BackupAzureClick);
+            Assert.Equal(2, ServerRows("BodyStatss").Length);
+            Assert.Equal(new[] { "Arms", "Legs" }, ServerRows("WorkoutLogs"));
+
+            var history = ShowHistory(OpenBodyStats());
+            Until(() => history.AllBodyStats?.Count == 2);
+            Forms.DialogAnswers.Enqueue(true);
+            OnMainThread(async () => await history.LongTapActions(history.AllBodyStats.Single(b => b.Key == "BodyStat_older")));
+            Until(() => ServerRows("BodyStatss").Length == 1);
+            Assert.Null(await new AkavacheDB().Get<BodyStats>("BodyStat_older"));
+
+            Assert.True(Launcher.Close(Timeout));
+            TestPhone.FreshDataFolder();
+            Assert.True(Launcher.Start(Timeout));
+            Tap(Model<OnBoardingPageModel>().LeftButtonCmd);
+            var login = Model<LoginPageModel>();
+            (login.Email, login.Password) = ("j34@example.com", "secret12");
+            Tap(login.OnLoginCredentials);
+            Assert.Empty(await new ixvaTecDB().GetAllWorkoutLogs() ?? new List<WorkoutLog>());
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(OpenMenu<SettingsPageModel>(AppRes.Settings).BackupAzureClick);
+            Assert.Equal(new[] { "Arms", "Legs" }, (await new ixvaTecDB().GetAllWorkoutLogs()).Select(l => l.Key).OrderBy(k => k));
+            Assert.Equal(88, Assert.Single(await new ixvaTecDB().GetBodyStats()).waist);
+        }
+
+        [Fact]
+        public async Task AutoSync_NeverRunsForAFreeUser_AndRunsOnceTheProVersionIsOwned()
+        {
+            RegisterAndSignIn("auto@example.com");
+            var settings = OpenMenu<SettingsPageModel>(AppRes.Settings);
+            OnMainThread(() => settings.SelectedSyncFreq = settings.SyncFreqs.Single(f => f.id == 3));
+            var stats = OpenBodyStats();
+            Enter(stats, AppRes.Waist, 88);
+            Tap(stats.SaveClick);
+            Until(() => ShowHistory(stats).AllBodyStats?.Count == 1);
+            Assert.Empty(ServerRows("BodyStatss"));
+            Assert.True(Settings.IsFreeVersion);
+
+            CrossXFInAppBilling.TestOwnedProducts["proversion"] = ItemType.InAppPurchase;
+            try
+            {
+                Tap(OpenMenu<SettingsPageModel>(AppRes.Settings).BuyProClick);
+                Tap(Model<BuyProPageModel>().BuyIapFullCommand);
+                Assert.False(Settings.IsFreeVersion);
+                ShowHistory(OpenBodyStats());
+                Until(() => ServerRows("BodyStatss").Length == 1);
+            }
+            finally { CrossXFInAppBilling.TestOwnedProducts.Clear(); }
+        }
+    }
+}
