@@ -209,8 +209,18 @@ namespace ixvaTec.Tests
             (settings.User.RestTime, settings.User.IsVibrateEnabled, settings.User.IsSpeechEnabled) = (75, true, false);
             Tap(settings.SaveClick);
 
+            // Workout preferences: Workout logs, track a quick workout, its settings popup.
+            Forms.DialogAnswers.Enqueue(AppRes.TrackToGo);
+            Tap(OpenMenu<WorkoutLogsPageModel>(AppRes.WorkoutLogs).NewWorkoutLogCommand);
+            var popup = Assert.IsType<SettingsPopupPage>(Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Last());
+            var workoutPrefs = (PreWorkoutPopupPageModel)popup.BindingContext;
+            Until(() => workoutPrefs.User != null);
+            (workoutPrefs.User.Tempo.Eccentric, workoutPrefs.User.IsScreenAlwaysOn, workoutPrefs.User.IsSetsPlayAuto) = (4, true, false);
+            Tap(workoutPrefs.SaveCmd);
+
             var prefs = await UserComponentPrefs();
             Assert.Equal((2, 75, true, false), (prefs.UnitSystemId, prefs.RestTime, prefs.IsVibrateEnabled, prefs.IsSpeechEnabled));
+            Assert.Equal((4, true, false), (prefs.Tempo.Eccentric, prefs.IsScreenAlwaysOn, prefs.IsSetsPlayAuto));
             Assert.True(Launcher.Close(Timeout));
             Assert.True(Launcher.Start(Timeout));
             settings = OpenMenu<SettingsPageModel>(AppRes.Settings);
@@ -218,6 +228,8 @@ namespace ixvaTec.Tests
             Assert.Equal((2, "#3CB371", 3, "de"), (settings.SelectedUnit.id, settings.SelectedColor.Code, settings.SelectedSyncFreq.id, settings.SelectedLanguage.Code));
             Assert.Equal((75, true, false), (settings.User.RestTime, settings.User.IsVibrateEnabled, settings.User.IsSpeechEnabled));
             Assert.NotEmpty(await new AkavacheDB().Get<List<Exercise>>("CacheExercises"));
+            prefs = await UserComponentPrefs();
+            Assert.Equal((4, true, false), (prefs.Tempo.Eccentric, prefs.IsScreenAlwaysOn, prefs.IsSetsPlayAuto));
         }
 
         static Task<User> UserComponentPrefs() => new AkavacheDB().Get<User>("UserPreferences");
