@@ -21,8 +21,9 @@ namespace ixvaTec.Tests
         protected AppTest()
         {
             TestPhone.Init();
-            // A phone of its own: nobody signed in in memory, nothing owned in the store.
+            // A phone of its own: nobody signed in and no preferences in memory, nothing owned in the store.
             ixvaTec.App.CurrentUser = null;
+            Fitness.Shared.Database.AkavacheDB.UserPreferences = null;
             Plugin.XFInAppBilling.CrossXFInAppBilling.TestOwnedProducts.Clear();
             var home = TestPhone.FreshDataFolder();
             server = ApiServer.Start("http://127.0.0.1:0", Path.Combine(home, "server"));

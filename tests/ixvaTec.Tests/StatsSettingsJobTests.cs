@@ -19,18 +19,11 @@ using Forms = Xamarin.Forms.Forms;
 namespace ixvaTec.Tests
 {
     // J29-J34: body stats, progress, supplements, settings, local backup and cloud sync.
-    public class StatsSettingsJobTests : AppTest, IDisposable
+    public class StatsSettingsJobTests : AppTest
     {
         readonly string home;
 
         public StatsSettingsJobTests() => home = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-
-        // The next phone starts with no preferences loaded, as a fresh install does.
-        void IDisposable.Dispose()
-        {
-            Dispose();
-            AkavacheDB.UserPreferences = null;
-        }
 
         // Rows the backend stand-in keeps for users, as (type, key) of the given type.
         string[] ServerRows(string type) => !File.Exists(Path.Combine(home, "server", "userdata.json")) ? new string[0]
@@ -325,7 +318,6 @@ namespace ixvaTec.Tests
                 Tap(OpenMenu<SettingsPageModel>(AppRes.Settings).BuyProClick);
                 Tap(Model<BuyProPageModel>().BuyIapFullCommand);
                 Assert.False(Settings.IsFreeVersion);
-                OnMainThread(async () => await Xamarin.Forms.Application.Current.MainPage.Navigation.PopModalAsync());  // back key
                 ShowHistory(OpenBodyStats());
                 Until(() => ServerRows("BodyStatss").Length == 1);
             }
