@@ -14,6 +14,7 @@ namespace ixvaTec.Droid
             base.OnCreate(savedInstanceState);
             Xamarin.Forms.Forms.Init(this, savedInstanceState);
             LoadApplication(new App());
+            Com.Samsung.Android.Sdk.Accessory.SAAgentV2.RequestAgent(this, "ixvaTec.Droid.Watch.SAAgentService", new Watch.AgentCallback());
         }
     }
 }
