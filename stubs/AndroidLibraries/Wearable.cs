@@ -75,6 +75,22 @@ namespace Android.Gms.Wearable
         // Test hook: the messages the app sent to watches, in order.
         public static ConcurrentQueue<(string NodeId, string Path, byte[] Data)> Sent { get; } = new ConcurrentQueue<(string, string, byte[])>();
 
+        // Test hook: a watch sends the phone a message; Play services hands it to the app's listener service.
+        public static void Receive(string path, byte[] data)
+        {
+            var type = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetReferencedAssemblies().Any(r => r.Name == "AndroidLibraries")).SelectMany(a => a.GetTypes()).First(t => t.IsSubclassOf(typeof(WearableListenerService)) && !t.IsAbstract);
+            var listener = (WearableListenerService)Activator.CreateInstance(type);
+            listener.OnCreate();
+            listener.OnMessageReceived(new MessageEvent { Path = path, Data = data });
+        }
+
+        sealed class MessageEvent : Java.Lang.Object, IMessageEvent
+        {
+            public string Path { get; set; }
+            public byte[] Data { get; set; }
+            public byte[] GetData() => Data;
+        }
+
         public Task<int> SendMessageAsync(string nodeId, string path, byte[] data)
         {
             Sent.Enqueue((nodeId, path, data));
