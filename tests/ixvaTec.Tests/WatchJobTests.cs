@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Gms.Wearable;
+using Android.OS;
 using AndroidHost;
 using Com.Samsung.Android.Sdk.Accessory;
 using Fitness.Shared.Database;
@@ -119,6 +120,81 @@ namespace ixvaTec.Tests
             Tap(sets.DisconnectCmd);
             Assert.False(App.IsSaWatchConnected);
             Assert.Null(watch.Socket);
+            Tap(sets.SaveClick);
+        }
+
+        [Fact]
+        public void J40_SetsPlayRunsInTheForeground_AndTheNotificationsButtonsChangeTheSets()
+        {
+            RegisterAndSignIn("sets@example.com");
+            TrackTemplate(0, AppRes.StartWorkout);
+            var sets = SetsPlay();
+            Assert.True(App.IsForegroundServiceRunning);
+            var shown = NotificationManager.FromContext(null).Active[SetsPlayNotification];
+            Assert.StartsWith("Bench press Set-", shown.Extras.GetString(Notification.ExtraTitle));
+            Assert.Matches(@"^\d\d:\d\d", shown.Extras.GetString(Notification.ExtraText));
+            Assert.Equal(new[] { AppRes.Done, AppRes.New + " " + AppRes.Set, AppRes.Delete + " " + AppRes.Set }, shown.Actions.Select(a => a.Title));
+            var benchPress = sets.WorkoutLog.workoutLogExerciseMappings[0].WorkoutLogSetMappings;
+
+            shown.Actions[1].ActionIntent.Send();
+            Assert.True(Until(() => benchPress.Count == 3));
+            shown.Actions[2].ActionIntent.Send();
+            Assert.True(Until(() => benchPress.Count == 2));
+
+            shown.Actions[0].ActionIntent.Send();
+            Assert.True(Until(() => NotificationManager.FromContext(null).Active[SetsPlayNotification].Actions.Length == 2));
+            var rest = NotificationManager.FromContext(null).Active[SetsPlayNotification];
+            Assert.StartsWith(AppRes.SpeechSetEnds + " Set-", rest.Extras.GetString(Notification.ExtraTitle));
+            Assert.Equal(new[] { AppRes.Done, "30" + AppRes.secSign }, rest.Actions.Select(a => a.Title));
+            static int Left() => (int)TimeSpan.Parse("00:" + NotificationManager.FromContext(null).Active[SetsPlayNotification].Extras.GetString(Notification.ExtraText).Trim()).TotalSeconds;
+            Assert.InRange(Left(), 50, 60);
+            rest.Actions[1].ActionIntent.Send();
+            Assert.True(Until(() => Left() > 60));
+
+            Tap(sets.SaveClick);
+        }
+
+        [Fact]
+        public void WearOsWatch_ConnectsFromTheSettingsPopup_OnlyWhenOneIsNear_AndGetsTheLogsItAsksFor()
+        {
+            NodeClient.ConnectedNodes.Clear();
+            RegisterAndSignIn("wear@example.com");
+            Tap(Model<MainPageModel>().ShowMoreWorkouts);
+            var templates = Model<WorkoutTemplatesPageModel>();
+            OnMainThread(() => templates.SelectedItem = templates.WorkoutTemplates[0]);
+            Tap(Model<WorkoutTemplatePageModel>().TrackWorkoutClick);
+            var connect = Assert.IsType<SettingsPopupPage>(PopupNavigation.Instance.PopupStack.Last()).FindByName<Switch>("swIsWatchConnected");
+
+            OnMainThread(() => connect.IsToggled = true);
+            Assert.False(connect.IsToggled);
+
+            NodeClient.ConnectedNodes.Add(new Watch());
+            OnMainThread(() => connect.IsToggled = true);
+            Assert.True(connect.IsToggled);
+            Assert.True(App.IsSaWatchConnected);
+            var (node, path, data) = MessageClient.Sent.Last();
+            Assert.Equal(("watch-1", "/my_path", $"0|{App.IsInSetsPlay}|en"), (node, path, Encoding.UTF8.GetString(data)));
+
+            MessageClient.Receive("/my_path", Encoding.UTF8.GetBytes("logs"));
+            Assert.True(Until(() => WearTexts().Contains("13|[]")));
+            NodeClient.ConnectedNodes.Clear();
+        }
+
+        [Fact]
+        public void BackgroundNotifications_AreOnOnlyWhenThePhoneExemptsTheAppFromBatteryOptimisation()
+        {
+            RegisterAndSignIn("battery@example.com");
+            var user = OpenMenu<SettingsPageModel>(AppRes.Settings).User;
+            PowerManager.IgnoringBatteryOptimizations = false;
+            OnMainThread(() => user.IsNotificationEnabled = false);
+
+            OnMainThread(() => user.IsNotificationEnabled = true);
+            Assert.False(user.IsNotificationEnabled);
+
+            PowerManager.IgnoringBatteryOptimizations = true;
+            OnMainThread(() => user.IsNotificationEnabled = true);
+            Assert.True(user.IsNotificationEnabled);
+            PowerManager.IgnoringBatteryOptimizations = false;
         }
     }
 }
