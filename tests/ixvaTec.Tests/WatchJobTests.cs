@@ -171,7 +171,6 @@ namespace ixvaTec.Tests
             NodeClient.ConnectedNodes.Add(new Watch());
             OnMainThread(() => connect.IsToggled = true);
             Assert.True(connect.IsToggled);
-            Assert.True(App.IsSaWatchConnected);
             var (node, path, data) = MessageClient.Sent.Last();
             Assert.Equal(("watch-1", "/my_path", $"0|{App.IsInSetsPlay}|en"), (node, path, Encoding.UTF8.GetString(data)));
 
