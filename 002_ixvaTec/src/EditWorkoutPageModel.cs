@@ -132,7 +132,7 @@ namespace ixvaTec
                     // success; a false result leaves the page open with no message.
                     if (await db.SaveAsync(Workout, Workout.Key, true))
                     {
-                        await CoreMethods.PopPageModel(Workout);
+                        await CoreMethods.PopPageModel(Workout, true);
                         NotificationComponent.ShowToast(AppRes.Saved);
                     
                     }

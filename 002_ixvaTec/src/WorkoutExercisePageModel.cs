@@ -467,7 +467,7 @@ namespace ixvaTec {
                     return;
                 }
             }
-            ListSelectionMode = SelectionMode.SingleDeselect;
+            ListSelectionMode = SelectionMode.Multiple;
             // The placeholder keeps the collection non-empty while the user picks members.
             SuperSetExercises = new ObservableCollection<Exercise>() { new Exercise() { id = 0 } };
             IsSuperSet = true;

@@ -1,4 +1,4 @@
-// Stand-in for Syncfusion.SfListView.XForms: a plain Xamarin.Forms view (no drawing) whose DataSource groups and sorts ItemsSource; events are raised only by a user's touch, so never here.
+// Stand-in for Syncfusion.SfListView.XForms: a plain Xamarin.Forms view (no drawing) whose DataSource groups and sorts ItemsSource; a change of SelectedItems raises SelectionChanged, as a touch that selects an item does; other events are raised only by a user's touch, so never here.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,6 +22,9 @@ namespace Syncfusion.ListView.XForms
 
     public class SfListView : View
     {
+        public SfListView() => SelectedItems.CollectionChanged += (s, e) => SelectionChanged?.Invoke(this, new ItemSelectionChangedEventArgs
+        { AddedItems = e.NewItems?.Cast<object>().ToList() ?? new List<object>(), RemovedItems = e.OldItems?.Cast<object>().ToList() ?? new List<object>() });
+
         public static readonly BindableProperty ItemsSourceProperty = Create<object>(nameof(ItemsSource),
             changed: (b, o, n) => { if (((SfListView)b).DataSource is DataSource.DataSource dataSource) dataSource.Source = n as IEnumerable; });
         public static readonly BindableProperty DataSourceProperty = BindableProperty.Create(nameof(DataSource), typeof(DataSource.DataSource), typeof(SfListView),

@@ -7,6 +7,9 @@ using AndroidHost;
 using Fitness.Shared.Database.Model;
 using Fitness.Shared.Resx;
 using Plugin.XFInAppBilling;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+using Syncfusion.ListView.XForms;
 using Xunit;
 
 namespace ixvaTec.Tests
@@ -43,5 +46,158 @@ namespace ixvaTec.Tests
             OnMainThread(() => hub.ProgramsOnly = true);
             Assert.Equal(new[] { "Two-week starter" }, hub.GoalWorkoutPrograms.Select(p => p.name));
         }
+
+        [Fact]
+        public void J12_ATemplateShowsItsExercisesAndTotals_AndAPaidOneStaysLockedForAFreeUser()
+        {
+            RegisterAndSignIn("j12@example.com");
+            var templates = OpenTemplates();
+            OnMainThread(() => templates.SelectedItem = templates.WorkoutTemplates[0]);
+            var free = Model<WorkoutTemplatePageModel>();
+            Assert.Equal("Full body starter", free.WorkoutName);
+            Assert.Equal(new[] { 101, 104, 105 }, free.WorkoutExercises.Select(m => m.Exerciseid));
+            Assert.False(free.isLocked);
+
+            OnMainThread(() => free.CurrentPage.Navigation.PopAsync());
+            OnMainThread(() => templates.SelectedItem = templates.WorkoutTemplates[1]);
+            var paid = Model<WorkoutTemplatePageModel>();
+            Assert.Equal("Home upper body", paid.WorkoutName);
+            Assert.True(paid.isLocked);
+            Tap(paid.BuyWorkoutClick);
+            Assert.Equal("workout.homeupperbody", Model<BuyProPageModel>().BuyProRQ?.productid);
+        }
+
+        [Fact]
+        public async Task TemplateLock_HoldsForAFreeUser_UntilTheStoreOwnsThatWorkout()
+        {
+            RegisterAndSignIn("lock@example.com");
+            var templates = OpenTemplates();
+            Assert.Equal(new bool?[] { false, true }, templates.WorkoutTemplates.Select(w => w.isLocked));
+            OnMainThread(() => templates.SelectedItem = templates.WorkoutTemplates[1]);
+            var paid = Model<WorkoutTemplatePageModel>();
+            Tap(paid.BuyWorkoutClick);
+            var buy = Model<BuyProPageModel>();
+            Tap(buy.BuyIapCommand);
+            Assert.True(paid.isLocked);
+            Assert.False(await new Fitness.Shared.Database.AkavacheDB().GetWorkoutPurchase(202));
+
+            CrossXFInAppBilling.TestOwnedProducts["workout.homeupperbody"] = Plugin.XFInAppBilling.ItemType.InAppPurchase;
+            try
+            {
+                Tap(Model<BuyProPageModel>().BuyIapCommand);
+            }
+            finally
+            {
+                CrossXFInAppBilling.TestOwnedProducts.Clear();
+            }
+            Assert.False(paid.isLocked);
+            Assert.True(await new Fitness.Shared.Database.AkavacheDB().GetWorkoutPurchase(202));
+        }
+
+        [Fact]
+        public async Task J14_BuildACustomWorkout_AndItIsKeptAfterARestart()
+        {
+            RegisterAndSignIn("j14@example.com");
+            var list = OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs);
+            Tap(list.NewWorkoutCommand);
+            var form = Assert.IsType<NewWorkoutPageModel>(PopupNavigation.Instance.PopupStack.Last().BindingContext);
+            OnMainThread(() => (form.SelectedTotalTime, form.SelectedLevel) = (form.TotalTimes.Single(t => t.value == 45), form.Levels[2]));
+            Assert.False(form.SaveClick.CanExecute(null));
+            form.Name = "Push day";
+            Assert.True(form.SaveClick.CanExecute(null));
+            Tap(form.SaveClick);
+            var workout = Model<WorkoutPageModel>();
+            Assert.Equal("Push day", workout.WorkoutName);
+
+            AddExercise(workout, 101, AppRes.RepsLong.ToUpper(), 3);
+            var sets = Model<SetsPageModel>();
+            Assert.Equal(new[] { 1, 2, 3 }, sets.WorkoutSetMappings.Select(s => s.SetNumber));
+            Tap(sets.NewSet);
+            Tap(sets.RemoveSetCmd, sets.WorkoutSetMappings[0]);
+            Assert.Equal(new[] { 1, 2, 3 }, sets.WorkoutSetMappings.Select(s => s.SetNumber));
+            Tap(sets.SaveClick);
+            Tap(Model<WorkoutExercisePageModel>().CancelClick);
+
+            Tap(workout.AddExerciseCmd);
+            var picker = Model<WorkoutExercisePageModel>();
+            Tap(picker.SuperSetClick);
+            var exercises = Find<cwExerciseSearch>(Launcher.PageOnScreen).FindByName<SfListView>("listExercises");
+            OnMainThread(() => { exercises.SelectedItems.Add(Exercise(picker, 102)); exercises.SelectedItems.Add(Exercise(picker, 103)); });
+            Forms.DialogAnswers.Enqueue(AppRes.RepsLong.ToUpper());
+            AnswerPrompt(2);
+            Tap(picker.SuperSetClick);
+            var superset = Model<SetsPageModel>();
+            Assert.True(superset.IsSuperSet);
+            Assert.Equal(4, superset.WorkoutSetMappings.Count);
+            Tap(superset.SaveClick);
+            Tap(picker.CancelClick);
+
+            AddExercise(workout, 105, AppRes.Time.ToUpper(), 20);
+            Tap(Model<SetsPageModel>().SaveClick);
+            Tap(Model<WorkoutExercisePageModel>().CancelClick);
+            Assert.Equal((4, 8, 10 + 10 + 0 + 2 * 2 * 10), (workout.TotalExercises, workout.TotalSets, workout.TotalReps));
+            Assert.Equal(new[] { (101, 1), (102, 2), (103, 2), (105, 3) }, workout.WorkoutExercises.Select(m => (m.Exerciseid, m.DisplayOrder)));
+
+            Tap(workout.OrderExercisesClick);
+            var reorder = Model<ReorderWorkoutExercisesPageModel>();
+            OnMainThread(() => reorder.OrderExercise(true, 3, 1, reorder.WorkoutExercises.Last()));
+            Tap(reorder.CloseCommand);
+
+            Tap(workout.EditWorkoutCommand);
+            var edit = Model<EditWorkoutPageModel>();
+            (edit.WorkoutName, edit.SelectedPlace) = ("Push day B", edit.Places[1]);
+            Tap(edit.SaveCommand);
+
+            Tap(workout.OnReplaceExercise, workout.WorkoutExercises.Single(m => m.Exerciseid == 101));
+            var alternatives = Model<ExerciseSearchPageModel>();
+            OnMainThread(() => alternatives.SelectedExercise = alternatives.AllExercises.Single(e => e.id == 104));
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(workout.OnDeleteClick, workout.WorkoutExercises.Single(m => m.Exerciseid == 105));
+            Assert.Equal(new[] { (104, 1), (102, 2), (103, 2) }, workout.WorkoutExercises.Select(m => (m.Exerciseid, m.DisplayOrder)));
+
+            Assert.True(Launcher.Close(Timeout));
+            Assert.True(Launcher.Start(Timeout));
+            var mine = OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs);
+            var kept = Assert.Single(mine.WorkoutTemplates);
+            Assert.Equal(("Push day B", 2, 45, 2), (kept.name, kept.LocationTypeId, kept.totalTime, kept.LevelId));
+            Assert.Equal(new[] { (104, 1, 3), (102, 2, 2), (103, 2, 2) }, kept.workoutExerciseMappings.OrderBy(m => m.DisplayOrder).Select(m => (m.Exerciseid, m.DisplayOrder, m.WorkoutSetMappings.Count)));
+            Assert.Equal(new int?[] { 0, 60 }, kept.workoutExerciseMappings.Where(m => m.DisplayOrder == 2).Select(m => m.WorkoutSetMappings[0].RestTimeInSecs));
+            Assert.Equal(kept.Key, (await new ixvaTec.Database.ixvaTecDB().GetAllLocalWorkouts()).Single().Key);
+        }
+
+        WorkoutTemplatesPageModel OpenTemplates()
+        {
+            var goals = OpenMenu<WorkoutGoalMappingPageModel>(AppRes.TemplateWorkouts);
+            Tap(goals.WorkoutTemplatesCommand);
+            return Model<WorkoutTemplatesPageModel>();
+        }
+
+        static void AddExercise(WorkoutPageModel workout, int exerciseId, string unit, int count)
+        {
+            Tap(workout.AddExerciseCmd);
+            var picker = Model<WorkoutExercisePageModel>();
+            Forms.DialogAnswers.Enqueue(unit);
+            AnswerPrompt(count);
+            OnMainThread(() => picker.SelectedExercise = Exercise(picker, exerciseId));
+        }
+
+        static Exercise Exercise(BaseExerciseSearchPageModel page, int id) => page.AllExercises.Single(e => e.id == id);
+
+        static T Find<T>(Element element) where T : Element =>
+            element as T ?? element.LogicalChildren.Select(Find<T>).FirstOrDefault(found => found != null);
+
+        // Answers the next number popup (PromptPopupPage) once it shows, as the user does: a number, then Save.
+        static void AnswerPrompt(int number) => Task.Run(async () =>
+        {
+            PromptPopupPage prompt;
+            while ((prompt = PopupNavigation.Instance.PopupStack.OfType<PromptPopupPage>().LastOrDefault()) == null)
+                await Task.Delay(20);
+            await Task.Delay(100);
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                prompt.FindByName<XFNumericUpDownEntry.NumericUpDownEntry>("sfNumericValue").Value = number.ToString();
+                prompt.FindByName<Button>("btnSave").SendClicked();
+            });
+        });
     }
 }
