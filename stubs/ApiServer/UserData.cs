@@ -36,7 +36,10 @@ class UserData
             {
                 change();
                 if (file != null)
+                {
+                    Directory.CreateDirectory(dataFolder);
                     File.WriteAllText(file, JsonSerializer.Serialize(data));
+                }
             }
             return Results.Ok();
         }

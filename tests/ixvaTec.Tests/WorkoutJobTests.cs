@@ -165,6 +165,69 @@ namespace ixvaTec.Tests
             Assert.Equal(kept.Key, (await new ixvaTec.Database.ixvaTecDB().GetAllLocalWorkouts()).Single().Key);
         }
 
+        [Fact]
+        public async Task J15_MyWorkouts_ListsThemNewestFirst_AndDeletesOne()
+        {
+            RegisterAndSignIn("j15@example.com");
+            var list = OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs);
+            Assert.True(list.IsLabelVisible);
+            foreach (var name in new[] { "Legs", "Back", "Arms" })
+            {
+                Tap(list.NewWorkoutCommand);
+                var form = Assert.IsType<NewWorkoutPageModel>(PopupNavigation.Instance.PopupStack.Last().BindingContext);
+                OnMainThread(() => (form.Name, form.SelectedTotalTime, form.SelectedLevel) = (name, form.TotalTimes[5], form.Levels[1]));
+                Tap(form.SaveClick);
+                OnMainThread(() => PopupNavigation.Instance.PopAllAsync());
+                OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
+            }
+            Assert.Same(list, Model<WorkoutListPageModel>());
+            Assert.Equal(new[] { "Arms", "Back", "Legs" }, list.WorkoutTemplates.Select(w => w.name));
+
+            Tap(list.OnDeleteClick, list.WorkoutTemplates[1]);
+            Assert.Equal(3, list.TotalCount);
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(list.OnDeleteClick, list.WorkoutTemplates[1]);
+            Assert.Equal(new[] { "Arms", "Legs" }, list.WorkoutTemplates.Select(w => w.name));
+            Assert.Equal(new[] { "Arms", "Legs" }, (await new ixvaTec.Database.ixvaTecDB().GetAllLocalWorkouts()).Select(w => w.name));
+        }
+
+        [Fact]
+        public async Task J16_OtherUsersSharedWorkouts_AndACopyIntoMyWorkouts()
+        {
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                http.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", "bob.token");
+                var shared = new[] { ("Bob's legs", new[] { 104 }), ("Bob's chest", new[] { 101, 102 }), ("Bob's empty", new int[0]) }.Select((w, i) => new ixvaTec.Models.Sync.SyncObj
+                {
+                    LogKey = w.Item1, UserName = "bob", LangCode = "en", IsShared = true,
+                    JsonData = Newtonsoft.Json.JsonConvert.SerializeObject(new Workout
+                    {
+                        name = w.Item1, Key = w.Item1, IsShared = true, DateCreated = new DateTime(2025, 1, 1 + i),
+                        workoutExerciseMappings = w.Item2.Select((id, order) => new WorkoutExerciseMapping { Exerciseid = id, DisplayOrder = order + 1, WorkoutSetMappings = new List<WorkoutSetMapping> { new WorkoutSetMapping { SetNumber = 1, SetTypeId = 1, AmountExec = 12 } } }).ToList()
+                    })
+                });
+                var body = new System.Net.Http.StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(shared), System.Text.Encoding.UTF8, "application/json");
+                Assert.True((await http.PostAsync(server.Urls.First() + "/sync/api/Workouts/Push", body)).IsSuccessStatusCode);
+            }
+            RegisterAndSignIn("j16@example.com");
+            Assert.True(Launcher.Close(Timeout));
+            Assert.True(Launcher.Start(Timeout));
+
+            var others = OpenMenu<WorkoutListPageModel>(AppRes.WorkoutsOthers);
+            Assert.Equal(new[] { "Bob's chest", "Bob's legs" }, others.WorkoutTemplates.Select(w => w.name));
+            Assert.All(others.WorkoutTemplates, w => Assert.True(w.IsOthers));
+            OnMainThread(() => others.SelectedItem = others.WorkoutTemplates[0]);
+            var chest = Model<WorkoutPageModel>();
+            Assert.False(chest.IsEditable);
+            Assert.Equal(new[] { 101, 102 }, chest.WorkoutExercises.Select(m => m.Exerciseid));
+            Tap(chest.CopyToIxvaTecsCommand);
+
+            var mine = OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs);
+            var copy = Assert.Single(mine.WorkoutTemplates);
+            Assert.Equal(("Bob's chest", false, 2), (copy.name, copy.IsShared, copy.workoutExerciseMappings.Count));
+            Assert.Equal(Fitness.Shared.Helpers.Settings.UserAuthId, copy.UserId);
+        }
+
         WorkoutTemplatesPageModel OpenTemplates()
         {
             var goals = OpenMenu<WorkoutGoalMappingPageModel>(AppRes.TemplateWorkouts);
