@@ -228,6 +228,40 @@ namespace ixvaTec.Tests
             Assert.Equal(Fitness.Shared.Helpers.Settings.UserAuthId, copy.UserId);
         }
 
+        [Fact]
+        public void J17_AWorkoutExportsAsAPdf_WrittenByTheHead_AndHandedToAViewer()
+        {
+            RegisterAndSignIn("j17@example.com");
+            var templates = OpenTemplates();
+            OnMainThread(() => templates.SelectedItem = templates.WorkoutTemplates[0]);
+            var log = new StringWriter();
+            var stderr = Console.Error;
+            Console.SetError(log);
+            try
+            {
+                Tap(Model<WorkoutTemplatePageModel>().CreatePDFClick);
+            }
+            finally
+            {
+                Console.SetError(stderr);
+            }
+
+            var pdf = Assert.Single(Directory.GetFiles(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "*.pdf", SearchOption.AllDirectories));
+            Assert.StartsWith("Full_body_starter_", Path.GetFileName(pdf).Replace(' ', '_'));
+            var text = string.Concat(PdfSharp.Pdf.IO.PdfReader.Open(pdf, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).Pages.Cast<PdfSharp.Pdf.PdfPage>()
+                .SelectMany(page => Strings(PdfSharp.Pdf.Content.ContentReader.ReadContent(page))));
+            Assert.All(new[] { "FULL BODY STARTER", "Bench press", "Squat", "Running" }, name => Assert.Contains(name, text));
+            Assert.Contains("android.intent.action.CHOOSER", log.ToString());
+        }
+
+        static IEnumerable<string> Strings(PdfSharp.Pdf.Content.Objects.CObject content) => content switch
+        {
+            PdfSharp.Pdf.Content.Objects.CString s => new[] { s.Value },
+            PdfSharp.Pdf.Content.Objects.CSequence seq => seq.SelectMany(Strings),
+            PdfSharp.Pdf.Content.Objects.COperator op => op.Operands.SelectMany(Strings),
+            _ => new string[0],
+        };
+
         WorkoutTemplatesPageModel OpenTemplates()
         {
             var goals = OpenMenu<WorkoutGoalMappingPageModel>(AppRes.TemplateWorkouts);
