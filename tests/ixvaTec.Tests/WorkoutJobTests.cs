@@ -56,6 +56,7 @@ namespace ixvaTec.Tests
             var free = Model<WorkoutTemplatePageModel>();
             Assert.Equal("Full body starter", free.WorkoutName);
             Assert.Equal(new[] { 101, 104, 105 }, free.WorkoutExercises.Select(m => m.Exerciseid));
+            Assert.Equal((3, 5, 10 + 8 + 10, 30), (free.TotalExercises, free.TotalSets, free.TotalReps, free.TotalTime));
             Assert.False(free.isLocked);
 
             OnMainThread(() => free.CurrentPage.Navigation.PopAsync());
@@ -92,6 +93,34 @@ namespace ixvaTec.Tests
             }
             Assert.False(paid.isLocked);
             Assert.True(await new Fitness.Shared.Database.AkavacheDB().GetWorkoutPurchase(202));
+        }
+
+        [Fact]
+        public async Task J13_TheWizardTurnsTheAnswersIntoAWorkoutSavedAmongMyWorkouts()
+        {
+            RegisterAndSignIn("j13@example.com");
+            Tap(OpenMenu<MainPageModel>(AppRes.Dashboard).CreateWorkout);
+            Tap(Model<WizardPageModel>().StartCommand);
+            var info = Model<PersonalinfoPageModel>();
+            OnMainThread(() => (info.SelectedTotalTime, info.SelectedLevel) = (info.TotalTimes.Single(t => t.value == 45), info.Levels[2]));
+            Assert.False(info.SaveClick.CanExecute(null));
+            OnMainThread(() => info.Age = 30);
+            Tap(info.SaveClick);
+            Tap(Model<GoalPageModel>().BuildMuscleCommand);
+            var categories = Model<ExerciseCategoriesPageModel>();
+            categories.SelectedExerciseCategories = categories.ExerciseCategories.Where(c => c.id == 1 || c.id == 12).ToList();
+            Tap(categories.SaveClick);
+            var equipments = Model<EquipmentsPageModel>();
+            OnMainThread(() => equipments.SelectedEquipments = new List<Equipment> { equipments.Equipments[0] });
+            Tap(equipments.SaveClick);
+
+            var generated = Model<WorkoutPageModel>();
+            Assert.NotEmpty(generated.WorkoutExercises);
+            Assert.All(generated.WorkoutExercises, m => Assert.Contains(m.Exerciseid, new[] { 101, 102, 104 }));
+            Assert.All(generated.WorkoutExercises.SelectMany(m => m.WorkoutSetMappings), set => Assert.Equal((1, 8), (set.SetTypeId, set.AmountExec)));
+            var saved = Assert.Single(await new ixvaTec.Database.ixvaTecDB().GetAllLocalWorkouts());
+            Assert.Equal(generated.Workout.Key, saved.Key);
+            Assert.Equal(generated.WorkoutExercises.Count, saved.workoutExerciseMappings.Count);
         }
 
         [Fact]
@@ -163,6 +192,47 @@ namespace ixvaTec.Tests
             Assert.Equal(new[] { (104, 1, 3), (102, 2, 2), (103, 2, 2) }, kept.workoutExerciseMappings.OrderBy(m => m.DisplayOrder).Select(m => (m.Exerciseid, m.DisplayOrder, m.WorkoutSetMappings.Count)));
             Assert.Equal(new int?[] { 0, 60 }, kept.workoutExerciseMappings.Where(m => m.DisplayOrder == 2).Select(m => m.WorkoutSetMappings[0].RestTimeInSecs));
             Assert.Equal(kept.Key, (await new ixvaTec.Database.ixvaTecDB().GetAllLocalWorkouts()).Single().Key);
+        }
+
+        [Fact]
+        public async Task Reorder_MovesASupersetWhole_AndKeepsDisplayOrdersOnePerGroupFromOne()
+        {
+            RegisterAndSignIn("reorder@example.com");
+            Tap(OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs).NewWorkoutCommand);
+            var form = Assert.IsType<NewWorkoutPageModel>(PopupNavigation.Instance.PopupStack.Last().BindingContext);
+            OnMainThread(() => (form.Name, form.SelectedTotalTime, form.SelectedLevel) = ("Mix", form.TotalTimes[5], form.Levels[1]));
+            Tap(form.SaveClick);
+            var workout = Model<WorkoutPageModel>();
+            foreach (var id in new[] { 101, 102, 104, 105 })
+            {
+                AddExercise(workout, id, AppRes.UntilFailure.ToUpper(), 1);
+                Tap(Model<SetsPageModel>().SaveClick);
+                Tap(Model<WorkoutExercisePageModel>().CancelClick);
+            }
+            Tap(workout.AddExerciseCmd);
+            var picker = Model<WorkoutExercisePageModel>();
+            Tap(picker.SuperSetClick);
+            var exercises = Find<cwExerciseSearch>(Launcher.PageOnScreen).FindByName<SfListView>("listExercises");
+            OnMainThread(() => { exercises.SelectedItems.Add(Exercise(picker, 103)); exercises.SelectedItems.Add(Exercise(picker, 101)); });
+            Forms.DialogAnswers.Enqueue(AppRes.RepsLong.ToUpper());
+            AnswerPrompt(1);
+            Tap(picker.SuperSetClick);
+            Tap(Model<SetsPageModel>().SaveClick);
+            Tap(picker.CancelClick);
+            Assert.Equal(new[] { (101, 1), (102, 2), (104, 3), (105, 4), (103, 5), (101, 5) }, workout.WorkoutExercises.Select(m => (m.Exerciseid, m.DisplayOrder)));
+
+            Tap(workout.OrderExercisesClick);
+            var reorder = Model<ReorderWorkoutExercisesPageModel>();
+            OnMainThread(() => reorder.OrderExercise(true, 5, 2, reorder.WorkoutExercises.Last()));
+            OnMainThread(() => reorder.OrderExercise(true, 1, 4, reorder.WorkoutExercises.First()));
+            Tap(reorder.CloseCommand);
+            var expected = new[] { (103, 1), (101, 1), (102, 2), (104, 3), (101, 4), (105, 5) };
+            Assert.Equal(expected, workout.WorkoutExercises.Select(m => (m.Exerciseid, m.DisplayOrder)).OrderBy(m => m.DisplayOrder));
+
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(workout.OnDeleteClick, workout.WorkoutExercises.Single(m => m.DisplayOrder == 2));
+            var kept = (await new ixvaTec.Database.ixvaTecDB().GetAllLocalWorkouts()).Single().workoutExerciseMappings;
+            Assert.Equal(new[] { (103, 1), (101, 1), (104, 2), (101, 3), (105, 4) }, kept.OrderBy(m => m.DisplayOrder).Select(m => (m.Exerciseid, m.DisplayOrder)));
         }
 
         [Fact]
