@@ -64,8 +64,6 @@ namespace ixvaTec.Tests
             var paid = Model<WorkoutTemplatePageModel>();
             Assert.Equal("Home upper body", paid.WorkoutName);
             Assert.True(paid.isLocked);
-            Tap(paid.BuyWorkoutClick);
-            Assert.Equal("workout.homeupperbody", Model<BuyProPageModel>().BuyProRQ?.productid);
         }
 
         [Fact]
@@ -78,6 +76,7 @@ namespace ixvaTec.Tests
             var paid = Model<WorkoutTemplatePageModel>();
             Tap(paid.BuyWorkoutClick);
             var buy = Model<BuyProPageModel>();
+            Assert.Equal("workout.homeupperbody", buy.IapPurchase.ProductId);
             Tap(buy.BuyIapCommand);
             Assert.True(paid.isLocked);
             Assert.False(await new Fitness.Shared.Database.AkavacheDB().GetWorkoutPurchase(202));
@@ -357,8 +356,9 @@ namespace ixvaTec.Tests
         static void AnswerPrompt(int number) => Task.Run(async () =>
         {
             PromptPopupPage prompt;
-            while ((prompt = PopupNavigation.Instance.PopupStack.OfType<PromptPopupPage>().LastOrDefault()) == null)
-                await Task.Delay(20);
+            for (var until = DateTime.UtcNow + Timeout; (prompt = PopupNavigation.Instance.PopupStack.OfType<PromptPopupPage>().LastOrDefault()) == null; await Task.Delay(20))
+                if (DateTime.UtcNow > until)
+                    return;
             await Task.Delay(100);
             Device.BeginInvokeOnMainThread(() =>
             {
