@@ -759,7 +759,7 @@ namespace ixvaTec
                             // The popup is not pushed again if a timer popup is already open.
                             if (!PopupNavigation.Instance.PopupStack.Any(p => p is TimerPopup))
                             {
-                                var popup = new TimerPopup(ts, IsWatchConnected, speech, ActiveWorkoutLogExerciseMappings, true, isSuperSet ? 15 : 10, true, workoutLog: WorkoutLog);
+                                var popup = new TimerPopup(ts, IsWatchConnected, speech, ActiveWorkoutLogExerciseMappings, true, isSuperSet ? 15 : 10, true, ActiveWorkoutLogSetMapping.SetNumber, WorkoutLog);
                                 popup.Disappearing += async (sender, e) => { await ExecuteSet(true); };
                                 await PromptDialogs.PushNewPopup(popup);
                             }
@@ -1283,7 +1283,7 @@ namespace ixvaTec
         {
             if (PreviousPageModel is WorkoutLogPageModel)
             {
-                await CoreMethods.PopPageModel(true, true);
+                await CoreMethods.PopPageModel(false, true);
             }
             else
             {

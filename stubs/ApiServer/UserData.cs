@@ -27,7 +27,7 @@ class UserData
 
     public static void Map(WebApplication app, string dataFolder)
     {
-        var file = dataFolder == null ? null : Path.Combine(dataFolder, "userdata.json");
+        var file = dataFolder == null ? null : Path.Combine(Directory.CreateDirectory(dataFolder).FullName, "userdata.json");
         var data = file != null && File.Exists(file) ? JsonSerializer.Deserialize<UserData>(File.ReadAllText(file)) : new UserData();
         IResult Read(Func<IResult> read) { lock (data) return read(); }
         IResult Write(Action change)

@@ -9,7 +9,14 @@ namespace Xamarin.Essentials
     public static class TextToSpeech
     {
         public static Task<IEnumerable<Locale>> GetLocalesAsync() => Task.FromResult<IEnumerable<Locale>>(Array.Empty<Locale>());
-        public static Task SpeakAsync(string text, SpeechOptions options, CancellationToken cancelToken) => Task.CompletedTask;
+        public static Task SpeakAsync(string text, SpeechOptions options, CancellationToken cancelToken)
+        {
+            Spoken.Enqueue(text);
+            return Task.CompletedTask;
+        }
+
+        // Test hook: what was spoken, in order.
+        public static System.Collections.Concurrent.ConcurrentQueue<string> Spoken { get; } = new System.Collections.Concurrent.ConcurrentQueue<string>();
     }
 
     public class Locale

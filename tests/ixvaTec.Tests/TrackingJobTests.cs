@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using AndroidHost;
+using Fitness.Shared.Database;
+using Fitness.Shared.Database.Akavache;
+using Fitness.Shared.Resx;
+using ixvaTec.Pages;
+using PopupEssentials.Pages;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using TextToSpeech = Xamarin.Essentials.TextToSpeech;
+using Xamarin.Forms;
+using XFNumericUpDownEntry;
+using Xunit;
+using System.Windows.Input;
+
+namespace ixvaTec.Tests
+{
+    public class TrackingJobTests : AppTest
+    {
+        static T Popup<T>() where T : PopupPage => Assert.IsType<T>(PopupNavigation.Instance.PopupStack.Last());
+
+        static void Dbg(string what) => Console.Error.WriteLine("DBG " + DateTime.Now.ToString("HH:mm:ss.fff ") + what + " | " + Launcher.PageOnScreen?.GetType().Name + " | " + string.Join(",", PopupNavigation.Instance.PopupStack.Select(p => p.GetType().Name)) + " idle " + Forms.IsIdle);
+
+        static IEnumerable<Element> Descendants(Element e) =>
+            ((IElementController)e).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+        static void Set(Element page, string name, string value) => OnMainThread(() => page.FindByName<NumericUpDownEntry>(name).Value = value);
+
+        // Runs the main loop for a while, as the phone does while its user waits.
+        static void Wait(double seconds)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            Forms.RunMainLoop(() => DateTime.UtcNow >= end, TimeSpan.FromSeconds(seconds + 1));
+        }
+
+        static void Until(Func<bool> condition, double seconds = 30) => Assert.True(Forms.RunMainLoop(condition, TimeSpan.FromSeconds(seconds)));
+
+        // Does something on the main thread, then runs the main loop until what it leads to has come.
+        static void Until(Action action, Func<bool> condition) => Until(() => { action?.Invoke(); action = null; return condition(); });
+
+        // Dashboard -> more workouts -> the first template -> track it -> on the settings popup the rest time, the tempo
+        // and non-stop; save, name the log on the pre-workout popup, save, and enter the body weight asked for.
+        static WorkoutLogPageModel StartTracking(string name, string weight, string rest = "60", string tempo = "1", bool nonStop = true)
+        {
+            Tap(Model<MainPageModel>().ShowMoreWorkouts);
+            var templates = Model<WorkoutTemplatesPageModel>();
+            OnMainThread(() => templates.SelectedItem = templates.WorkoutTemplates.Single(w => w.id == 201));
+            Tap(Model<WorkoutTemplatePageModel>().TrackWorkoutClick);
+            var settings = Popup<SettingsPopupPage>();
+            Set(settings, "restTimeNumericUpDown", rest);
+            foreach (var phase in new[] { "eccentricUpDown", "pauseeccentricUpDown", "pauseconcentricUpDown" })
+                Set(settings, phase, "0");
+            Set(settings, "concentricUpDown", tempo);
+            OnMainThread(() => Descendants(settings).OfType<Switch>().First().IsToggled = nonStop);
+            Tap(((PreWorkoutPopupPageModel)settings.BindingContext).SaveCmd);
+            var pre = (PreWorkoutPopupPageModel)Popup<PreWorkoutPopupPage>().BindingContext;
+            pre.Name = name;
+            Tap(pre.SaveCmd);
+            var prompt = Popup<PromptPopupPage>();
+            Set(prompt, "sfNumericValue", weight);
+            Until(() => prompt.FindByName<Button>("btnSave").SendClicked(), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is ActionSheetPopupPage);
+            return Model<WorkoutLogPageModel>();
+        }
+
+        static void Choose(string action, Func<bool> until = null) => Until(() => ((ICommand)((ActionSheetPopupPageModel)Popup<ActionSheetPopupPage>().BindingContext).ActionCompleted).Execute(action), until ?? (() => Forms.IsIdle));
+
+        [Fact]
+        public async Task J18_TrackingATemplate_CreatesTheLogAndOpensIt()
+        {
+            RegisterAndSignIn("j18@example.com");
+            var page = StartTracking("Monday  ", "72.5");
+            var log = page.WorkoutLog;
+            Assert.Equal("Monday", log.name);
+            var stored = await new AkavacheDB().Get<WorkoutLog>(log.Key);
+            Assert.Equal(3, stored.workoutLogExerciseMappings.Count);
+            Assert.Equal(72.5, stored.UserWeight);
+            Assert.Equal(log.Key, await new AkavacheDB().Get<string>("CurrentWorkoutLog"));
+            Choose(AppRes.AddExercise);
+            Model<WorkoutExercisePageModel>();
+        }
+
+        // Start workout on the log page: the sets play page, past its three help popups, with the first set's countdown up.
+        static SetsPlayPageModel Play()
+        {
+            Choose(AppRes.StartWorkout, () => PopupNavigation.Instance.PopupStack.LastOrDefault() is InfoLightPopupPage);
+            for (int i = 0; i < 3; i++)
+            {
+                var info = Popup<InfoLightPopupPage>();
+                Until(() => Descendants(info).OfType<Button>().First().SendClicked(), () => PopupNavigation.Instance.PopupStack.LastOrDefault() != info);
+            }
+            Popup<TimerPopup>();
+            return Model<SetsPlayPageModel>();
+        }
+
+        [Fact]
+        public async Task J19_SetsPlay_CountsDownTheSet_PausesIt_SavesIt_ThenRestsToTheNextSet()
+        {
+            RegisterAndSignIn("j19@example.com");
+            var log = StartTracking("Tuesday", "80", rest: "4", tempo: "1").WorkoutLog;
+            var play = Play();
+            Until(() => TextToSpeech.Spoken.Contains(AppRes.SpeechNextSet + " Bench press"), 5);
+            var timer = Popup<TimerPopup>();
+            var close = Descendants(timer).OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+            Until(() => close.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(close), () => play.LblTimerText != null);
+
+            // 10 reps at a one-second tempo count down from 10 s; a pause stops the count, the play goes on with it.
+            Wait(2.2);
+            var running = play.LblTimerText;
+            Assert.InRange(running, "00:06", "00:09");
+            Tap(play.PauseClicked);
+            Assert.True(play.IsPaused);
+            Wait(1.1);
+            var paused = play.LblTimerText;
+            Wait(2.2);
+            Assert.Equal(paused, play.LblTimerText);
+            Tap(play.PauseClicked);
+            Wait(1.2);
+            Assert.True(string.CompareOrdinal(play.LblTimerText, paused) < 0);
+
+            // The set ends and is saved; the 4 s rest counts down aloud, then the second set starts.
+            Until(() => play.IsPauseTimerRunning);
+            var stored = await new AkavacheDB().Get<WorkoutLog>(log.Key);
+            Assert.Equal(new[] { true, false }, stored.workoutLogExerciseMappings[0].WorkoutLogSetMappings.Select(s => s.IsCompleted));
+            Until(() => !play.IsPauseTimerRunning && play.SelectedSetLog?.SetNumber == 2, 15);
+            Assert.Contains("2", TextToSpeech.Spoken);
+            Assert.Contains(AppRes.SpeechSetEnds, TextToSpeech.Spoken);
+
+            // Save leaves the play page for the dashboard, as the play page cleared the pages below it; the log stays open.
+            Tap(play.SaveClick);
+            Model<MainPageModel>();
+            Assert.False((await new AkavacheDB().Get<WorkoutLog>(log.Key)).IsCompleted);
+        }
+    }
+}
