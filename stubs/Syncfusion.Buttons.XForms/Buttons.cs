@@ -19,6 +19,9 @@ namespace Syncfusion.XForms.Buttons
 
         public event EventHandler Clicked;
 
+        // Test hook: a tap on the button.
+        public void SendClicked() => Clicked?.Invoke(this, EventArgs.Empty);
+
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
         [TypeConverter(typeof(FontSizeConverter))]

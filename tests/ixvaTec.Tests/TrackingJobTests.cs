@@ -133,5 +133,44 @@ namespace ixvaTec.Tests
             Model<MainPageModel>();
             Assert.False((await new AkavacheDB().Get<WorkoutLog>(log.Key)).IsCompleted);
         }
+
+        [Fact]
+        public async Task J20_ManualSets_SaveAmountsAndWeights_AndCarryTheWeightOn()
+        {
+            RegisterAndSignIn("j20@example.com");
+            var log = StartTracking("Wednesday", "70", nonStop: false).WorkoutLog;
+            Choose(AppRes.StartWorkout, () => Launcher.PageOnScreen?.BindingContext is SetsManualTrackingPageModel);
+            var manual = Model<SetsManualTrackingPageModel>();
+            Until(() => manual.SelectedSetLog?.SetNumber == 1);
+            (manual.SelectedSetLog.AmountExec, manual.SelectedSetLog.Weight) = (12, 50);
+            Until(() => manual.SaveSetClick.Execute(null), () => PopupNavigation.Instance.PopupStack.OfType<TimerPopup>().Any());
+            Assert.Equal(2, manual.SelectedSetLog.SetNumber);
+            Assert.Equal(50, manual.SelectedSetLog.Weight);
+            (manual.SelectedSetLog.AmountExec, manual.SelectedSetLog.Weight) = (9, 52.5);
+            Until(() => manual.SaveSetClick.Execute(null), () => Forms.IsIdle);
+
+            var sets = (await new AkavacheDB().Get<WorkoutLog>(log.Key)).workoutLogExerciseMappings[0].WorkoutLogSetMappings;
+            Assert.Equal(new[] { (12, 50.0, true), (9, 52.5, true) }, sets.Select(s => (s.AmountExec, s.Weight, s.IsCompleted)));
+        }
+
+        [Fact]
+        public async Task J22_Completing_ClosesTheLog_ScoresItsDoneSets_AndShowsTheReport()
+        {
+            RegisterAndSignIn("j22@example.com");
+            var page = StartTracking("Thursday", "75");
+            Choose(null);
+            page.WorkoutLog.workoutLogExerciseMappings[0].WorkoutLogSetMappings.ForEach(s => s.IsCompleted = true);
+            Until(() => page.CompleteClick.Execute(null), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is CompleteWorkoutPopupPage);
+            var popup = Popup<CompleteWorkoutPopupPage>();
+            Until(() => Descendants(popup).OfType<Syncfusion.XForms.Buttons.SfButton>().First(b => b.Text == AppRes.Complete.ToUpper()).SendClicked(),
+                () => Launcher.PageOnScreen?.BindingContext is WorkoutLogReportPageModel && Forms.IsIdle);
+
+            var report = Model<WorkoutLogReportPageModel>();
+            var stored = await new AkavacheDB().Get<WorkoutLog>(page.WorkoutLog.Key);
+            Assert.True(stored.IsCompleted);
+            Assert.Equal(2, stored.Score);
+            Assert.Equal(3, report.TotalExercises);
+            Assert.Equal(5, report.TotalSets);
+        }
     }
 }
