@@ -185,7 +185,7 @@ namespace ixvaTec
                     {
                         // The page closes only on a successful save; a failed save shows no
                         // message.
-                        await CoreMethods.PopPageModel(WorkoutLog, true);
+                        await CoreMethods.PopPageModel(WorkoutLog, false, true);
                         NotificationComponent.ShowToast(AppRes.Saved);
                     }
                 }

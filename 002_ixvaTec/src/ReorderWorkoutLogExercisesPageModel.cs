@@ -38,7 +38,7 @@ namespace ixvaTec
             {
                 return new Command(async () =>
                 {
-                    await CoreMethods.PopPageModel(WorkoutLog, true);
+                    await CoreMethods.PopPageModel(WorkoutLog, false, true);
                 });
             }
         }

@@ -172,5 +172,30 @@ namespace ixvaTec.Tests
             Assert.Equal(3, report.TotalExercises);
             Assert.Equal(5, report.TotalSets);
         }
+
+        [Fact]
+        public async Task J21_ManagingALog_DeletesAnExercise_EditsItsDetails_AndComesBackFromReordering()
+        {
+            RegisterAndSignIn("j21@example.com");
+            var page = StartTracking("Friday", "68");
+            Choose(null);
+            var key = page.WorkoutLog.Key;
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(page.OnDeleteClick, page.WorkoutLog.workoutLogExerciseMappings.Single(m => m.DisplayOrder == 3));
+            Assert.Equal(2, (await new AkavacheDB().Get<WorkoutLog>(key)).workoutLogExerciseMappings.Count);
+
+            Tap(page.EditWorkoutLogCommand);
+            var edit = Model<EditWorkoutLogPageModel>();
+            (edit.WorkoutName, edit.Description) = ("Friday legs", "felt strong");
+            Tap(edit.SaveCommand);
+            Assert.Same(page, Model<WorkoutLogPageModel>());
+            var stored = await new AkavacheDB().Get<WorkoutLog>(key);
+            Assert.Equal(("Friday legs", "felt strong"), (stored.name, stored.description));
+
+            Tap(page.OrderExercisesClick);
+            Tap(Model<ReorderWorkoutLogExercisesPageModel>().CloseCommand);
+            Assert.Same(page, Model<WorkoutLogPageModel>());
+            Assert.Equal("Friday legs", page.WorkoutLog.name);
+        }
     }
 }
