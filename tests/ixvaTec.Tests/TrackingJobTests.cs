@@ -22,7 +22,6 @@ namespace ixvaTec.Tests
     {
         static T Popup<T>() where T : PopupPage => Assert.IsType<T>(PopupNavigation.Instance.PopupStack.Last());
 
-        static void Dbg(string what) => Console.Error.WriteLine("DBG " + DateTime.Now.ToString("HH:mm:ss.fff ") + what + " | " + Launcher.PageOnScreen?.GetType().Name + " | " + string.Join(",", PopupNavigation.Instance.PopupStack.Select(p => p.GetType().Name)) + " idle " + Forms.IsIdle);
 
         static IEnumerable<Element> Descendants(Element e) =>
             ((IElementController)e).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
@@ -196,6 +195,56 @@ namespace ixvaTec.Tests
             Tap(Model<ReorderWorkoutLogExercisesPageModel>().CloseCommand);
             Assert.Same(page, Model<WorkoutLogPageModel>());
             Assert.Equal("Friday legs", page.WorkoutLog.name);
+        }
+
+        // A completed log, then an open one, both tracked from the dashboard.
+        static (WorkoutLog done, WorkoutLog open) TrackTwo(string email)
+        {
+            RegisterAndSignIn(email);
+            var first = StartTracking("Leg day", "70");
+            Choose(null);
+            Until(() => first.CompleteClick.Execute(null), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is CompleteWorkoutPopupPage);
+            Until(() => Descendants(Popup<CompleteWorkoutPopupPage>()).OfType<Syncfusion.XForms.Buttons.SfButton>().First(b => b.Text == AppRes.Complete.ToUpper()).SendClicked(),
+                () => Launcher.PageOnScreen?.BindingContext is WorkoutLogReportPageModel && Forms.IsIdle);
+            OnMainThread(() => Launcher.Menu.Detail.Navigation.PopToRootAsync()); // back to the dashboard
+            var second = StartTracking("Arm day", "70");
+            Choose(null);
+            return (first.WorkoutLog, second.WorkoutLog);
+        }
+
+        [Fact]
+        public async Task J23_LogHistory_ListsNewestFirst_FiltersUnfinished_AndDeletes()
+        {
+            var (done, open) = TrackTwo("j23@example.com");
+            var logs = OpenMenu<WorkoutLogsPageModel>(AppRes.WorkoutLogs);
+            Assert.Equal(new[] { "Arm day", "Leg day" }, logs.WorkoutLogs.Select(l => l.name));
+
+            OnMainThread(() => logs.ShowUnfinished = true);
+            Assert.Equal(new[] { "Arm day" }, logs.WorkoutLogs.Select(l => l.name));
+            OnMainThread(() => logs.ShowUnfinished = false);
+
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(logs.OnDeleteClick, logs.WorkoutLogs.Single(l => l.Key == done.Key));
+            Assert.Equal(new[] { "Arm day" }, logs.WorkoutLogs.Select(l => l.name));
+            Assert.Null(await new AkavacheDB().Get<WorkoutLog>(done.Key));
+            Assert.NotNull(await new AkavacheDB().Get<WorkoutLog>(open.Key));
+        }
+
+        [Fact]
+        public async Task OnStart_AnOpenLogChangedUnder5MinutesAgoResumes_AnOlderOneDoesNot()
+        {
+            var (_, open) = TrackTwo("resume@example.com");
+            Assert.True(Launcher.Close(Timeout));
+            Assert.True(Launcher.Start(Timeout));
+            Assert.Same(typeof(SetsPlayPageModel), Launcher.PageOnScreen.BindingContext?.GetType());
+            Assert.Equal(open.Key, Model<SetsPlayPageModel>().WorkoutLog.Key);
+
+            var stored = await new AkavacheDB().Get<WorkoutLog>(open.Key);
+            stored.DateModified = DateTime.Now.AddMinutes(-6);
+            await new AkavacheDB().Save(stored, open.Key);
+            Launcher.Close(Timeout);
+            Assert.True(Launcher.Start(Timeout));
+            Model<MainPageModel>();
         }
     }
 }
