@@ -22,7 +22,6 @@ namespace ixvaTec.Tests
     {
         static T Popup<T>() where T : PopupPage => Assert.IsType<T>(PopupNavigation.Instance.PopupStack.Last());
 
-
         static IEnumerable<Element> Descendants(Element e) =>
             ((IElementController)e).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
@@ -64,6 +63,7 @@ namespace ixvaTec.Tests
             return Model<WorkoutLogPageModel>();
         }
 
+        // A tap on an entry of the app's own action sheet popup (null: dismissed without a choice).
         static void Choose(string action, Func<bool> until = null) => Until(() => ((ICommand)((ActionSheetPopupPageModel)Popup<ActionSheetPopupPage>().BindingContext).ActionCompleted).Execute(action), until ?? (() => Forms.IsIdle));
 
         [Fact]
