@@ -1,0 +1,250 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using AndroidHost;
+using Fitness.Shared.Database;
+using Fitness.Shared.Database.Akavache;
+using Fitness.Shared.Resx;
+using ixvaTec.Pages;
+using PopupEssentials.Pages;
+using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
+using TextToSpeech = Xamarin.Essentials.TextToSpeech;
+using Xamarin.Forms;
+using XFNumericUpDownEntry;
+using Xunit;
+using System.Windows.Input;
+
+namespace ixvaTec.Tests
+{
+    public class TrackingJobTests : AppTest
+    {
+        static T Popup<T>() where T : PopupPage => Assert.IsType<T>(PopupNavigation.Instance.PopupStack.Last());
+
+        static IEnumerable<Element> Descendants(Element e) =>
+            ((IElementController)e).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+        static void Set(Element page, string name, string value) => OnMainThread(() => page.FindByName<NumericUpDownEntry>(name).Value = value);
+
+        // Runs the main loop for a while, as the phone does while its user waits.
+        static void Wait(double seconds)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            Forms.RunMainLoop(() => DateTime.UtcNow >= end, TimeSpan.FromSeconds(seconds + 1));
+        }
+
+        static void Until(Func<bool> condition, double seconds = 30) => Assert.True(Forms.RunMainLoop(condition, TimeSpan.FromSeconds(seconds)));
+
+        // Does something on the main thread, then runs the main loop until what it leads to has come.
+        static void Until(Action action, Func<bool> condition) => Until(() => { action?.Invoke(); action = null; return condition(); });
+
+        // Dashboard -> more workouts -> the first template -> track it -> on the settings popup the rest time, the tempo
+        // and non-stop; save, name the log on the pre-workout popup, save, and enter the body weight asked for.
+        static WorkoutLogPageModel StartTracking(string name, string weight, string rest = "60", string tempo = "1", bool nonStop = true)
+        {
+            Tap(Model<MainPageModel>().ShowMoreWorkouts);
+            var templates = Model<WorkoutTemplatesPageModel>();
+            OnMainThread(() => templates.SelectedItem = templates.WorkoutTemplates.Single(w => w.id == 201));
+            Tap(Model<WorkoutTemplatePageModel>().TrackWorkoutClick);
+            var settings = Popup<SettingsPopupPage>();
+            Set(settings, "restTimeNumericUpDown", rest);
+            foreach (var phase in new[] { "eccentricUpDown", "pauseeccentricUpDown", "pauseconcentricUpDown" })
+                Set(settings, phase, "0");
+            Set(settings, "concentricUpDown", tempo);
+            OnMainThread(() => Descendants(settings).OfType<Switch>().First().IsToggled = nonStop);
+            Tap(((PreWorkoutPopupPageModel)settings.BindingContext).SaveCmd);
+            var pre = (PreWorkoutPopupPageModel)Popup<PreWorkoutPopupPage>().BindingContext;
+            pre.Name = name;
+            Tap(pre.SaveCmd);
+            var prompt = Popup<PromptPopupPage>();
+            Set(prompt, "sfNumericValue", weight);
+            Until(() => prompt.FindByName<Button>("btnSave").SendClicked(), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is ActionSheetPopupPage);
+            return Model<WorkoutLogPageModel>();
+        }
+
+        // A tap on an entry of the app's own action sheet popup (null: dismissed without a choice).
+        static void Choose(string action, Func<bool> until = null) => Until(() => ((ICommand)((ActionSheetPopupPageModel)Popup<ActionSheetPopupPage>().BindingContext).ActionCompleted).Execute(action), until ?? (() => Forms.IsIdle));
+
+        [Fact]
+        public async Task J18_TrackingATemplate_CreatesTheLogAndOpensIt()
+        {
+            RegisterAndSignIn("j18@example.com");
+            var page = StartTracking("Monday  ", "72.5");
+            var log = page.WorkoutLog;
+            Assert.Equal("Monday", log.name);
+            var stored = await new AkavacheDB().Get<WorkoutLog>(log.Key);
+            Assert.Equal(3, stored.workoutLogExerciseMappings.Count);
+            Assert.Equal(72.5, stored.UserWeight);
+            Assert.Equal(log.Key, await new AkavacheDB().Get<string>("CurrentWorkoutLog"));
+            Choose(AppRes.AddExercise);
+            Model<WorkoutExercisePageModel>();
+        }
+
+        // Start workout on the log page: the sets play page, past its three help popups, with the first set's countdown up.
+        static SetsPlayPageModel Play()
+        {
+            Choose(AppRes.StartWorkout, () => PopupNavigation.Instance.PopupStack.LastOrDefault() is InfoLightPopupPage);
+            for (int i = 0; i < 3; i++)
+            {
+                var info = Popup<InfoLightPopupPage>();
+                Until(() => Descendants(info).OfType<Button>().First().SendClicked(), () => PopupNavigation.Instance.PopupStack.LastOrDefault() != info);
+            }
+            Popup<TimerPopup>();
+            return Model<SetsPlayPageModel>();
+        }
+
+        [Fact]
+        public async Task J19_SetsPlay_CountsDownTheSet_PausesIt_SavesIt_ThenRestsToTheNextSet()
+        {
+            RegisterAndSignIn("j19@example.com");
+            var log = StartTracking("Tuesday", "80", rest: "4", tempo: "1").WorkoutLog;
+            var play = Play();
+            Until(() => TextToSpeech.Spoken.Contains(AppRes.SpeechNextSet + " Bench press"), 5);
+            var timer = Popup<TimerPopup>();
+            var close = Descendants(timer).OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
+            Until(() => close.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(close), () => play.LblTimerText != null);
+
+            // 10 reps at a one-second tempo count down from 10 s; a pause stops the count, the play goes on with it.
+            Wait(2.2);
+            var running = play.LblTimerText;
+            Assert.InRange(running, "00:06", "00:09");
+            Tap(play.PauseClicked);
+            Assert.True(play.IsPaused);
+            Wait(1.1);
+            var paused = play.LblTimerText;
+            Wait(2.2);
+            Assert.Equal(paused, play.LblTimerText);
+            Tap(play.PauseClicked);
+            Wait(1.2);
+            Assert.True(string.CompareOrdinal(play.LblTimerText, paused) < 0);
+
+            // The set ends and is saved; the 4 s rest counts down aloud, then the second set starts.
+            Until(() => play.IsPauseTimerRunning);
+            var stored = await new AkavacheDB().Get<WorkoutLog>(log.Key);
+            Assert.Equal(new[] { true, false }, stored.workoutLogExerciseMappings[0].WorkoutLogSetMappings.Select(s => s.IsCompleted));
+            Until(() => !play.IsPauseTimerRunning && play.SelectedSetLog?.SetNumber == 2, 15);
+            Assert.Contains("2", TextToSpeech.Spoken);
+            Assert.Contains(AppRes.SpeechSetEnds, TextToSpeech.Spoken);
+
+            // Save leaves the play page for the dashboard, as the play page cleared the pages below it; the log stays open.
+            Tap(play.SaveClick);
+            Model<MainPageModel>();
+            Assert.False((await new AkavacheDB().Get<WorkoutLog>(log.Key)).IsCompleted);
+        }
+
+        [Fact]
+        public async Task J20_ManualSets_SaveAmountsAndWeights_AndCarryTheWeightOn()
+        {
+            RegisterAndSignIn("j20@example.com");
+            var log = StartTracking("Wednesday", "70", nonStop: false).WorkoutLog;
+            Choose(AppRes.StartWorkout, () => Launcher.PageOnScreen?.BindingContext is SetsManualTrackingPageModel);
+            var manual = Model<SetsManualTrackingPageModel>();
+            Until(() => manual.SelectedSetLog?.SetNumber == 1);
+            (manual.SelectedSetLog.AmountExec, manual.SelectedSetLog.Weight) = (12, 50);
+            Until(() => manual.SaveSetClick.Execute(null), () => PopupNavigation.Instance.PopupStack.OfType<TimerPopup>().Any());
+            Assert.Equal(2, manual.SelectedSetLog.SetNumber);
+            Assert.Equal(50, manual.SelectedSetLog.Weight);
+            (manual.SelectedSetLog.AmountExec, manual.SelectedSetLog.Weight) = (9, 52.5);
+            Until(() => manual.SaveSetClick.Execute(null), () => Forms.IsIdle);
+
+            var sets = (await new AkavacheDB().Get<WorkoutLog>(log.Key)).workoutLogExerciseMappings[0].WorkoutLogSetMappings;
+            Assert.Equal(new[] { (12, 50.0, true), (9, 52.5, true) }, sets.Select(s => (s.AmountExec, s.Weight, s.IsCompleted)));
+        }
+
+        [Fact]
+        public async Task J22_Completing_ClosesTheLog_ScoresItsDoneSets_AndShowsTheReport()
+        {
+            RegisterAndSignIn("j22@example.com");
+            var page = StartTracking("Thursday", "75");
+            Choose(null);
+            page.WorkoutLog.workoutLogExerciseMappings[0].WorkoutLogSetMappings.ForEach(s => s.IsCompleted = true);
+            Until(() => page.CompleteClick.Execute(null), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is CompleteWorkoutPopupPage);
+            var popup = Popup<CompleteWorkoutPopupPage>();
+            Until(() => Descendants(popup).OfType<Syncfusion.XForms.Buttons.SfButton>().First(b => b.Text == AppRes.Complete.ToUpper()).SendClicked(),
+                () => Launcher.PageOnScreen?.BindingContext is WorkoutLogReportPageModel && Forms.IsIdle);
+
+            var report = Model<WorkoutLogReportPageModel>();
+            var stored = await new AkavacheDB().Get<WorkoutLog>(page.WorkoutLog.Key);
+            Assert.True(stored.IsCompleted);
+            Assert.Equal(2, stored.Score);
+            Assert.Equal(3, report.TotalExercises);
+            Assert.Equal(5, report.TotalSets);
+        }
+
+        [Fact]
+        public async Task J21_ManagingALog_DeletesAnExercise_EditsItsDetails_AndComesBackFromReordering()
+        {
+            RegisterAndSignIn("j21@example.com");
+            var page = StartTracking("Friday", "68");
+            Choose(null);
+            var key = page.WorkoutLog.Key;
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(page.OnDeleteClick, page.WorkoutLog.workoutLogExerciseMappings.Single(m => m.DisplayOrder == 3));
+            Assert.Equal(2, (await new AkavacheDB().Get<WorkoutLog>(key)).workoutLogExerciseMappings.Count);
+
+            Tap(page.EditWorkoutLogCommand);
+            var edit = Model<EditWorkoutLogPageModel>();
+            (edit.WorkoutName, edit.Description) = ("Friday legs", "felt strong");
+            Tap(edit.SaveCommand);
+            Assert.Same(page, Model<WorkoutLogPageModel>());
+            var stored = await new AkavacheDB().Get<WorkoutLog>(key);
+            Assert.Equal(("Friday legs", "felt strong"), (stored.name, stored.description));
+
+            Tap(page.OrderExercisesClick);
+            Tap(Model<ReorderWorkoutLogExercisesPageModel>().CloseCommand);
+            Assert.Same(page, Model<WorkoutLogPageModel>());
+            Assert.Equal("Friday legs", page.WorkoutLog.name);
+        }
+
+        // A completed log, then an open one, both tracked from the dashboard.
+        static (WorkoutLog done, WorkoutLog open) TrackTwo(string email)
+        {
+            RegisterAndSignIn(email);
+            var first = StartTracking("Leg day", "70");
+            Choose(null);
+            Until(() => first.CompleteClick.Execute(null), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is CompleteWorkoutPopupPage);
+            Until(() => Descendants(Popup<CompleteWorkoutPopupPage>()).OfType<Syncfusion.XForms.Buttons.SfButton>().First(b => b.Text == AppRes.Complete.ToUpper()).SendClicked(),
+                () => Launcher.PageOnScreen?.BindingContext is WorkoutLogReportPageModel && Forms.IsIdle);
+            OnMainThread(() => Launcher.Menu.Detail.Navigation.PopToRootAsync()); // back to the dashboard
+            var second = StartTracking("Arm day", "70");
+            Choose(null);
+            return (first.WorkoutLog, second.WorkoutLog);
+        }
+
+        [Fact]
+        public async Task J23_LogHistory_ListsNewestFirst_FiltersUnfinished_AndDeletes()
+        {
+            var (done, open) = TrackTwo("j23@example.com");
+            var logs = OpenMenu<WorkoutLogsPageModel>(AppRes.WorkoutLogs);
+            Assert.Equal(new[] { "Arm day", "Leg day" }, logs.WorkoutLogs.Select(l => l.name));
+
+            OnMainThread(() => logs.ShowUnfinished = true);
+            Assert.Equal(new[] { "Arm day" }, logs.WorkoutLogs.Select(l => l.name));
+            OnMainThread(() => logs.ShowUnfinished = false);
+
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(logs.OnDeleteClick, logs.WorkoutLogs.Single(l => l.Key == done.Key));
+            Assert.Equal(new[] { "Arm day" }, logs.WorkoutLogs.Select(l => l.name));
+            Assert.Null(await new AkavacheDB().Get<WorkoutLog>(done.Key));
+            Assert.NotNull(await new AkavacheDB().Get<WorkoutLog>(open.Key));
+        }
+
+        [Fact]
+        public async Task OnStart_AnOpenLogChangedUnder5MinutesAgoResumes_AnOlderOneDoesNot()
+        {
+            var (_, open) = TrackTwo("resume@example.com");
+            Assert.True(Launcher.Close(Timeout));
+            Assert.True(Launcher.Start(Timeout));
+            Assert.Same(typeof(SetsPlayPageModel), Launcher.PageOnScreen.BindingContext?.GetType());
+            Assert.Equal(open.Key, Model<SetsPlayPageModel>().WorkoutLog.Key);
+
+            var stored = await new AkavacheDB().Get<WorkoutLog>(open.Key);
+            stored.DateModified = DateTime.Now.AddMinutes(-6);
+            await new AkavacheDB().Save(stored, open.Key);
+            Launcher.Close(Timeout);
+            Assert.True(Launcher.Start(Timeout));
+            Model<MainPageModel>();
+        }
+    }
+}
