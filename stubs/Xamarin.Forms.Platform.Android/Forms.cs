@@ -58,6 +58,15 @@ namespace Xamarin.Forms
         // Launcher and test hook: nothing is queued for the main thread, and the async void work begun on it (the app's
         // OnStart, Init, commands) has ended.
         public static bool IsIdle => HeadlessPlatformServices.MainLoop.IsIdle;
+
+        // Test hook: the phone ends the app's process; the main thread's pending work, its timers and unanswered
+        // dialog answers go with it.
+        public static void EndProcess()
+        {
+            Interlocked.Increment(ref HeadlessPlatformServices.Process);
+            HeadlessPlatformServices.MainLoop.Clear();
+            DialogAnswers.Clear();
+        }
     }
 
     class MainLoop : SynchronizationContext
@@ -66,6 +75,12 @@ namespace Xamarin.Forms
         public Thread Thread { get; private set; }
 
         public override void Post(SendOrPostCallback d, object state) => queue.Add((d, state));
+
+        public void Clear()
+        {
+            while (queue.TryTake(out _)) { }
+            running = 0;
+        }
 
         int running;
 
@@ -141,12 +156,15 @@ namespace Xamarin.Forms
 
         public void OpenUriAction(Uri uri) { }
 
+        internal static int Process;
+
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
+            var process = Process;
             timer = new Timer(_ => BeginInvokeOnMainThread(() =>
             {
-                if (!callback())
+                if (process != Process || !callback())
                     timer.Dispose();
             }), null, interval, interval);
         }

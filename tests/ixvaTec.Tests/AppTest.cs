@@ -21,7 +21,18 @@ namespace ixvaTec.Tests
         protected AppTest()
         {
             TestPhone.Init();
-            // A phone of its own: nobody signed in and no preferences in memory, nothing owned in the store.
+            // A phone of its own: the last test's app process ended with no alarms or notifications left, nobody signed in and no preferences or sets
+            // play in memory, nothing owned in the store.
+            Xamarin.Forms.Forms.EndProcess();
+            var context = Android.App.Application.Context;
+            var alarms = (Android.App.AlarmManager)context.GetSystemService(Android.Content.Context.AlarmService);
+            foreach (var alarm in alarms.Alarms.Keys.ToList())
+                alarms.Cancel(alarm);
+            var shown = Android.App.NotificationManager.FromContext(context);
+            foreach (var id in shown.Active.Keys.ToList())
+                shown.Cancel(id);
+            ixvaTec.App.IsSaWatchConnected = false;
+            ixvaTec.App.IsInSetsPlay = ixvaTec.App.IsForegroundServiceRunning = false;
             ixvaTec.App.CurrentUser = null;
             Fitness.Shared.Database.AkavacheDB.UserPreferences = null;
             Plugin.XFInAppBilling.CrossXFInAppBilling.TestOwnedProducts.Clear();

@@ -25,14 +25,6 @@ namespace ixvaTec.Tests
         static NotificationManager Shown => NotificationManager.FromContext(Android.App.Application.Context);
 
         // No alarm or notification left on the phone from an earlier test.
-        public ProgramJobTests()
-        {
-            foreach (var alarm in Alarms.Alarms.Keys)
-                Alarms.Cancel(alarm);
-            foreach (var id in Shown.Active.Keys)
-                Shown.Cancel(id);
-        }
-
         // When the reminder with this id goes off, or null when none is set.
         static DateTime? ReminderOf(int? id) =>
             Alarms.Alarms.TryGetValue(myNotifications.Helpers.GetNotificationPendingIntent(id ?? 0), out var ms) ? DateTimeOffset.FromUnixTimeMilliseconds(ms).LocalDateTime : null;
@@ -264,7 +256,7 @@ namespace ixvaTec.Tests
         [Fact]
         public async Task ProgramLicence_APaidProgramIsLockedForAFreeUser_OnItsPlanAndWhenPickedToStart()
         {
-            RegisterAndSignIn("lock@example.com");
+            RegisterAndSignIn("programlock@example.com");
             var list = OpenMenu<ProgramTemplateListPageModel>(AppRes.TemplatePrograms);
             Assert.Equal(new bool?[] { false, true }, list.AllPrograms.Select(p => p.isLocked));
             OnMainThread(() => list.SelectedItem = list.AllPrograms[1]);

@@ -130,8 +130,9 @@ namespace ixvaTec.Tests
             TrackTemplate(0, AppRes.StartWorkout);
             var sets = SetsPlay();
             Assert.True(App.IsForegroundServiceRunning);
-            var shown = NotificationManager.FromContext(null).Active[SetsPlayNotification];
-            Assert.StartsWith("Bench press Set-", shown.Extras.GetString(Notification.ExtraTitle));
+            // The countdown before the first set shows first; then the set itself.
+            Notification shown = null;
+            Assert.True(Until(() => (shown = NotificationManager.FromContext(null).Active[SetsPlayNotification]).Extras.GetString(Notification.ExtraTitle).StartsWith("Bench press Set-")));
             Assert.Matches(@"^\d\d:\d\d", shown.Extras.GetString(Notification.ExtraText));
             Assert.Equal(new[] { AppRes.Done, AppRes.New + " " + AppRes.Set, AppRes.Delete + " " + AppRes.Set }, shown.Actions.Select(a => a.Title));
             var benchPress = sets.WorkoutLog.workoutLogExerciseMappings[0].WorkoutLogSetMappings;
