@@ -30,6 +30,12 @@ namespace Xamarin.Forms
             Device.Info = new HeadlessDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, HeadlessResources>();
+            AnswerDialogs();
+            IsInitialized = true;
+        }
+
+        static void AnswerDialogs()
+        {
             MessagingCenter.Subscribe<Page, AlertArguments>(DialogAnswers, Page.AlertSignalName, (page, args) =>
             {
                 LastAlert = args;
@@ -39,7 +45,6 @@ namespace Xamarin.Forms
                 args.SetResult(DialogAnswers.TryDequeue(out var answer) ? answer as string : args.Cancel));
             MessagingCenter.Subscribe<Page, PromptArguments>(DialogAnswers, Page.PromptSignalName, (page, args) =>
                 args.SetResult(DialogAnswers.TryDequeue(out var answer) ? answer as string : null));
-            IsInitialized = true;
         }
 
         // Test hook: the answers to the dialogs the app shows next, in order: for an alert true/false (or the text of
@@ -59,13 +64,15 @@ namespace Xamarin.Forms
         // OnStart, Init, commands) has ended.
         public static bool IsIdle => HeadlessPlatformServices.MainLoop.IsIdle;
 
-        // Test hook: the phone ends the app's process; the main thread's pending work, its timers and unanswered
-        // dialog answers go with it.
+        // Test hook: the phone ends the app's process; the main thread's pending work, its timers, its message
+        // subscriptions and unanswered dialog answers go with it.
         public static void EndProcess()
         {
             Interlocked.Increment(ref HeadlessPlatformServices.Process);
             HeadlessPlatformServices.MainLoop.Clear();
             DialogAnswers.Clear();
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            AnswerDialogs();
         }
     }
 

@@ -56,6 +56,15 @@ namespace ixvaTec.Tests
 
         protected static void OnMainThread(Action action) => Assert.True(Launcher.OnMainThread(action, Timeout));
 
+        // Runs the main loop until the condition holds.
+        protected static void Until(Func<bool> condition)
+        {
+            var end = DateTime.UtcNow + Timeout;
+            while (!condition() && DateTime.UtcNow < end)
+                OnMainThread(null);
+            Assert.True(condition());
+        }
+
         // First start: skip the onboarding, register on the login page's register page, then sign in.
         protected static void RegisterAndSignIn(string email)
         {

@@ -19,15 +19,6 @@ namespace ixvaTec.Tests
 {
     public class ExerciseJobTests : AppTest
     {
-        // Runs the main loop until the condition holds.
-        static void Until(Func<bool> condition)
-        {
-            var end = DateTime.UtcNow + Timeout;
-            while (!condition() && DateTime.UtcNow < end)
-                OnMainThread(null);
-            Assert.True(condition());
-        }
-
         static IEnumerable<Element> Descendants(Element element) =>
             ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 

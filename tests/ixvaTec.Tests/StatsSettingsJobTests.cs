@@ -30,8 +30,6 @@ namespace ixvaTec.Tests
             : JsonNode.Parse(File.ReadAllText(Path.Combine(home, "server", "userdata.json")))["Rows"].AsArray()
                 .Where(r => (string)r["Type"] == type).Select(r => (string)r["Key"]).OrderBy(k => k).ToArray();
 
-        static void Until(Func<bool> condition) => Assert.True(SpinWait.SpinUntil(condition, TimeSpan.FromSeconds(15)));
-
         static BodyStatsMainPageModel OpenBodyStats() => OpenMenu<BodyStatsMainPageModel>(AppRes.BodyStats);
 
         // The History tab of the Body stats page: its Appearing loads the records into the same page model.
