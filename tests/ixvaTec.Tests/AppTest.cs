@@ -1,8 +1,12 @@
 using System;
 using System.IO;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Input;
 using AndroidHost;
+using Fitness.Shared.Database;
+using Fitness.Shared.Helpers;
 using Microsoft.AspNetCore.Builder;
 using Syncfusion.ListView.XForms;
 using Xunit;
@@ -35,6 +39,17 @@ namespace ixvaTec.Tests
             ixvaTec.App.IsInSetsPlay = ixvaTec.App.IsForegroundServiceRunning = false;
             ixvaTec.App.CurrentUser = null;
             Fitness.Shared.Database.AkavacheDB.UserPreferences = null;
+            // The rest of what the last app process kept in statics: its language, the catalogue it cached, the logs it tracked.
+            Settings.CurrentCultureInfo = null;
+            Settings.CurrentLocale = null;
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = TestPhone.Language;
+            AkavacheDB.CacheExercises = null;
+            AkavacheDB.CacheExerciseCategories = null;
+            AkavacheDB.CacheSetTypes = null;
+            AkavacheDB.CacheMechanicTypes = null;
+            AkavacheDB.CacheForceTypes = null;
+            foreach (var key in new[] { "currentWorkoutLogKey", "currentProgramLogKey" })
+                typeof(AkavacheDB).GetField(key, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Plugin.XFInAppBilling.CrossXFInAppBilling.TestOwnedProducts.Clear();
             var home = TestPhone.FreshDataFolder();
             server = ApiServer.Start("http://127.0.0.1:0", Path.Combine(home, "server"));

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Akavache;
 using AndroidHost;
@@ -15,6 +16,9 @@ namespace ixvaTec.Tests
     /// </summary>
     static class TestPhone
     {
+        // The phone's language, which the app sets on its main thread once the user picks one.
+        public static readonly CultureInfo Language = CultureInfo.CurrentUICulture;
+
         static TestPhone()
         {
             Launcher.Install();

@@ -142,12 +142,17 @@ namespace ixvaTec.Tests
             shown.Actions[2].ActionIntent.Send();
             Assert.True(Until(() => benchPress.Count == 2));
 
+            // Done during the set asks "Complete?" (no watch is connected); confirmed, the rest begins while the set still had time.
+            static int Left() => (int)TimeSpan.Parse("00:" + NotificationManager.FromContext(null).Active[SetsPlayNotification].Extras.GetString(Notification.ExtraText).Trim()).TotalSeconds;
+            var setEnds = DateTime.UtcNow.AddSeconds(Left());
+            Forms.DialogAnswers.Enqueue(true);
             shown.Actions[0].ActionIntent.Send();
             Assert.True(Until(() => NotificationManager.FromContext(null).Active[SetsPlayNotification].Actions.Length == 2));
+            Assert.True(DateTime.UtcNow < setEnds);
+            Assert.Equal(AppRes.Complete + "?", Forms.LastAlert.Message);
             var rest = NotificationManager.FromContext(null).Active[SetsPlayNotification];
             Assert.StartsWith(AppRes.SpeechSetEnds + " Set-", rest.Extras.GetString(Notification.ExtraTitle));
             Assert.Equal(new[] { AppRes.Done, "30" + AppRes.secSign }, rest.Actions.Select(a => a.Title));
-            static int Left() => (int)TimeSpan.Parse("00:" + NotificationManager.FromContext(null).Active[SetsPlayNotification].Extras.GetString(Notification.ExtraText).Trim()).TotalSeconds;
             Assert.InRange(Left(), 50, 60);
             rest.Actions[1].ActionIntent.Send();
             Assert.True(Until(() => Left() > 60));
