@@ -52,7 +52,7 @@ namespace ixvaTec
         public Command CloseCommand => new Command(async () =>
         {
             _isTimerTaskRunning = false;
-            await CoreMethods.PopPageModel(true, true);
+            await CoreMethods.PopPageModel(IsModalAndHasPreviousNavigationStack(), true);
         });
         public Command EditCommand => new Command(async () =>
         {
@@ -557,7 +557,7 @@ namespace ixvaTec
             if (val)
             {
                 _isTimerTaskRunning = false;
-                await CoreMethods.PopPageModel(true, true);
+                await CoreMethods.PopPageModel(IsModalAndHasPreviousNavigationStack(), true);
             }
             return true;
         }

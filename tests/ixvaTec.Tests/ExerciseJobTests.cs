@@ -118,6 +118,66 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
+        public async Task J8_TheDetailsHeaderImageAndRatingWork_AndCloseAndDeleteCloseThePageTheWayItWasOpened()
+        {
+            var db = new AkavacheDB();
+            Assert.True(await db.SaveAsync(new Exercise { id = 10000, Key = "10000", name = "Cable fly", IsCustom = true, ExerciseCategoryid = 1 }, "10000"));
+            AkavacheDB.CacheExercises = null; // the last app process ended with it
+            RegisterAndSignIn("j8views@example.com");
+            var categories = OpenMenu<ExerciseCategoryPageModel>(AppRes.Exercises);
+            OnMainThread(() => categories.SelectedItem = categories.ExerciseCategories[0]);
+            var chest = Model<ExercisePageModel>();
+            Until(() => chest.Exercises != null);
+            var bench = chest.Exercises.Single(e => e.id == 101);
+            bench.ExerciseImages.Add(new ExerciseImage { image = "bench_press.png" });
+            // The detail page on screen: an icon of its header, a view of its image and rating panel, a tap on one.
+            View Header(string name) => Descendants(Launcher.PageOnScreen).OfType<Pages.ContentViews.Shared._exerciseDetailHeader>().Single().FindByName<View>(name);
+            T Panel<T>() => Launcher.PageOnScreen.FindByName<StackLayout>("SlImgRating").Children.OfType<T>().Single();
+            void TapOn(View view) => OnMainThread(() => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view));
+            void Open(Exercise exercise)
+            {
+                OnMainThread(() => chest.SelectedItem = exercise);
+                Until(() => Model<ExerciseDetailPageModel>().Exercise != null);
+            }
+
+            Open(bench);
+            TapOn(Header("BtnFavorite"));
+            Assert.Equal(new[] { 101 }, await db.Get<List<int>>("CacheExerciseFavs"));
+            TapOn(Header("BtnYoutube"));
+            Assert.StartsWith("https://www.youtube.com/results?search_query=Bench press", Model<WebPageModel>().UrlRedirect);
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
+            TapOn(Panel<Syncfusion.SfRating.XForms.SfRating>());
+            var popup = Assert.IsType<RateUsPopupPage>(PopupNavigation.Instance.PopupStack.Last());
+            popup.FindByName<Syncfusion.SfRating.XForms.SfRating>("rating").Value = 5;
+            OnMainThread(() => Descendants(popup).OfType<Button>().Last().SendClicked());
+            Assert.Equal((101, 5), (await db.Get<List<EntityRating>>("UserExercisesRated")).Select(r => (r.EntityId, r.Rating)).Single());
+            var image = Panel<FFImageLoading.Svg.Forms.SvgCachedImage>();
+            Assert.True(image.IsVisible);
+            Assert.Equal("resource://ixvaTec.Images.Exercises.bench_press.png", ((UriImageSource)image.Source).Uri.OriginalString);
+            TapOn(Header("BtnClose"));
+            Assert.Same(chest, Model<ExercisePageModel>());
+
+            Open(chest.Exercises.Single(e => e.IsCustom));
+            Forms.DialogAnswers.Enqueue(AppRes.Edit.ToUpper());
+            TapOn(Header("BtnEdit"));
+            Assert.Equal(10000, Model<CreateExercisePageModel>().Exercise.id);
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopModalAsync());
+            Forms.DialogAnswers.Enqueue(AppRes.Delete.ToUpper());
+            Forms.DialogAnswers.Enqueue(true);
+            TapOn(Header("BtnEdit"));
+            Assert.Same(chest, Model<ExercisePageModel>());
+
+            Tap(OpenMenu<MainPageModel>(AppRes.Dashboard).ShowMoreWorkouts);
+            var templates = Model<WorkoutTemplatesPageModel>();
+            OnMainThread(() => templates.SelectedItem = templates.WorkoutTemplates.Single(w => w.id == 201));
+            var template = Model<WorkoutTemplatePageModel>();
+            Tap(template.OnEditSets, template.WorkoutExercises[0]);
+            Until(() => Model<ExerciseDetailPageModel>().Exercise != null);
+            TapOn(Header("BtnClose"));
+            Assert.Same(template, Model<WorkoutTemplatePageModel>());
+        }
+
+        [Fact]
         public void J9_TheMuscleMapListsTheExercisesOfTheChosenMuscle()
         {
             RegisterAndSignIn("j9@example.com");
