@@ -73,6 +73,11 @@ namespace ixvaTec
             backupTap.SetBinding(TapGestureRecognizer.CommandProperty, "BackupClick");
             btnBackup.GestureRecognizers.Add(backupTap);
 
+            btnRestore.SetBinding(IsEnabledProperty, "AssignButton");
+            var restoreTap = new TapGestureRecognizer();
+            restoreTap.SetBinding(TapGestureRecognizer.CommandProperty, "RestoreClick");
+            btnRestore.GestureRecognizers.Add(restoreTap);
+
             pcrFreq.SetBinding(SfComboBox.DataSourceProperty, "SyncFreqs");
             pcrFreq.SetBinding(SfComboBox.SelectedItemProperty, "SelectedSyncFreq");
 

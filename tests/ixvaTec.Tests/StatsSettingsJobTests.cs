@@ -13,6 +13,7 @@ using Fitness.Shared.Helpers;
 using Fitness.Shared.Resx;
 using ixvaTec.Database;
 using Plugin.XFInAppBilling;
+using Xamarin.Forms;
 using Xunit;
 using Forms = Xamarin.Forms.Forms;
 
@@ -55,6 +56,18 @@ namespace ixvaTec.Tests
             Assert.Same(stats, Model<BodyStatsMainPageModel>());
             return shown;
         }
+
+        // A tap on a view of the page on screen: a toolbar item, or an image through its tap gesture.
+        static void TapToolbar(string name) => OnMainThread(() => ((IMenuItemController)Launcher.PageOnScreen.FindByName<ToolbarItem>(name)).Activate());
+
+        static void TapImage(string name)
+        {
+            var view = Launcher.PageOnScreen.FindByName<View>(name);
+            OnMainThread(() => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view));
+        }
+
+        static IEnumerable<Element> Descendants(Element e) =>
+            ((IElementController)e).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
         static SettingsPageModel SetUnits(int unitSystemId)
         {
@@ -107,6 +120,22 @@ namespace ixvaTec.Tests
             var history = ShowHistory(stats);
             Until(() => history.AllBodyStats?.Count == 1);
             Assert.Equal(new[] { 81d }, history.NumericMonthStats.Select(p => p.YValue));
+        }
+
+        [Fact]
+        public void J29_BodyFat_IsShownAfterATapOnItsToolbarItemBesideSave()
+        {
+            RegisterAndSignIn("j29fat@example.com");
+            SetUnits(1);
+            var stats = OpenBodyStats();
+            Enter(stats, AppRes.Neck, 38);
+            Enter(stats, AppRes.Waist, 85);
+            EnterBmi(stats, 175, 70, "1");
+            TapToolbar("Save");
+            TapToolbar("Calculate");
+            var labels = Descendants(Launcher.PageOnScreen.FindByName<cwBodyStatsPage>("cwBodyStatsPage")).OfType<Label>();
+            // The main thread keeps the culture of the last language chosen, so the decimal sign may be a comma.
+            Assert.Contains("16.9 " + BodyStatsHelper.GetSuffix(AppRes.BodyFat), labels.Select(l => l.Text.Replace(',', '.')));
         }
 
         [Fact]
@@ -257,6 +286,27 @@ namespace ixvaTec.Tests
             Forms.DialogAnswers.Enqueue(true);
             Tap(settings.RestoreClick);
             Assert.Equal(before, (await new ixvaTecDB().GetBodyStats()).Select(b => (b.Key, b.waist)).OrderBy(b => b.Key).ToArray());
+            Assert.Equal(new[] { "Arms", "Legs" }, (await new ixvaTecDB().GetAllWorkoutLogs()).Select(l => l.Key).OrderBy(k => k));
+        }
+
+        [Fact]
+        public async Task J33_RestoreBesideBackupOnSettings_BringsBackADeletedBodyStatAndWorkoutLog()
+        {
+            RegisterAndSignIn("j33restore@example.com");
+            var stats = OpenBodyStats();
+            Enter(stats, AppRes.Waist, 88);
+            Tap(stats.SaveClick);
+            var logs = await SaveLogs();
+            OpenMenu<SettingsPageModel>(AppRes.Settings);
+            Forms.DialogAnswers.Enqueue(true);
+            TapImage("btnBackup");
+
+            await new AkavacheDB().Delete<BodyStats>(Assert.Single(await new ixvaTecDB().GetBodyStats()).Key);
+            await new AkavacheDB().Delete<WorkoutLog>(logs[0].Key);
+            Assert.Empty(await new ixvaTecDB().GetBodyStats() ?? new List<BodyStats>());
+            Forms.DialogAnswers.Enqueue(true);
+            TapImage("btnRestore");
+            Assert.Equal(88, Assert.Single(await new ixvaTecDB().GetBodyStats()).waist);
             Assert.Equal(new[] { "Arms", "Legs" }, (await new ixvaTecDB().GetAllWorkoutLogs()).Select(l => l.Key).OrderBy(k => k));
         }
 
