@@ -52,7 +52,7 @@ namespace ixvaTec
                         // Advanced. Matching ignores case, and programs with a null level never
                         // match.
                         var levelName = SelectedLevel.id == 1 ? "Beginner" : SelectedLevel.id == 2 ? "Intermediate" : "Advanced";
-                        list = ListPrograms.Where(p => p.level?.ToLower() == levelName.ToLower());
+                        list = list.Where(p => p.level?.ToLower() == levelName.ToLower());
                     }
 
                     if (SelectedGender?.id > 0 && ListPrograms != null)
@@ -60,12 +60,12 @@ namespace ixvaTec
                         // Id 1 maps to Man and any other positive id to Woman. Programs marked
                         // "manwoman" match either choice.
                         var genderName = SelectedGender.id == 1 ? "Man" : "Woman";
-                        list = ListPrograms.Where(p => p.gender.ToLower() == genderName.ToLower() || p.gender.ToLower() == "manwoman");
+                        list = list.Where(p => p.gender.ToLower() == genderName.ToLower() || p.gender.ToLower() == "manwoman");
                     }
                     
                     if (ShowOnlyOfflineData)
                     {
-                        list = ListPrograms?.Where(p => p.IsInRemote is false).ToList();
+                        list = list?.Where(p => p.IsInRemote is false).ToList();
                     }
 
                     // The null-conditional above can yield null. An empty list keeps the bound

@@ -218,6 +218,13 @@ namespace ixvaTec
 
                     //save and replace everything, cos the sets might get updated due to counttype change
                     WorkoutLog = await db.CreateNewWorkoutLog(WorkoutLog);
+                    // A scheduled day keeps the key of the log made for it.
+                    var schedule = await db.Get<WorkoutSchedule>(WorkoutScheduleKey);
+                    if (schedule != null)
+                    {
+                        schedule.WorkoutLogKey = WorkoutLog.Key;
+                        await db.Save(schedule, schedule.Key);
+                    }
 
                     // Loading is hidden before the body weight prompt, which opens its own popup.
                     await Dialogs.HideLoading(_navigation);

@@ -643,9 +643,8 @@ namespace ixvaTec
                         }
                     }
                    
-                    // Five axis steps: a maximum of 470 gives an interval of 94. With no plotted
-                    // point the maximum stays null and the cast throws.
-                    NumericalAxisInterval = Math
+                    // Five axis steps: a maximum of 470 gives an interval of 94.
+                    NumericalAxisInterval = NumericalAxisMax == null ? 0 : Math
                          .Round((double)NumericalAxisMax / 5.00, 0);
                 }
             }

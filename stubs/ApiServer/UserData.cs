@@ -1,5 +1,6 @@
-// Stand-in for the app's sync API (and the core API's user preferences): what a signed-in user (Bearer token)
-// pushes is kept per user, in memory or in dataFolder/userdata.json, and returned on pull; licences are refused.
+// Stand-in for the app's sync API (and the core API's user preferences and feedback): what a signed-in user (Bearer
+// token) pushes is kept per user, in memory or in dataFolder/userdata.json, and returned on pull; feedback is kept
+// there too; licences are refused.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -23,6 +24,7 @@ class UserData
     public List<Row> Rows { get; set; } = new();
     public Dictionary<string, JsonObject> Scores { get; set; } = new();
     public Dictionary<string, JsonObject> Preferences { get; set; } = new();
+    public List<JsonObject> Feedback { get; set; } = new();
     public int LastId { get; set; }
 
     public static void Map(WebApplication app, string dataFolder)
@@ -73,6 +75,7 @@ class UserData
         sync.Map("UserLicenses/{**rest}", () => Results.StatusCode(StatusCodes.Status403Forbidden));
         preferences.MapGet("get/{**rest}", (HttpContext c) => Read(() => data.Preferences.TryGetValue(User(c), out var user) ? Results.Json(user) : Results.NotFound()));
         preferences.MapPost("new/{**rest}", (JsonObject user, HttpContext c) => Write(() => data.Preferences[User(c)] = user));
+        app.MapPost("/core/api/NewFeedback/{**rest}", (JsonObject feedback) => Write(() => data.Feedback.Add(feedback)));
     }
 
     static string User(HttpContext c)

@@ -281,6 +281,17 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
+        public void J37_AFeedbackSent_IsKeptByTheBackend()
+        {
+            RegisterAndSignIn("j37feedback@example.com");
+            Tap(Model<MainPageModel>().FeedBackCommand);
+            var feedback = Assert.IsType<FeedBackPopupPage>(Popups.Single());
+            OnMainThread(() => { Fill(feedback, "editor", "A plank timer, please"); Click(feedback, "btnSend"); });
+            var kept = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "server", "userdata.json")));
+            Assert.Equal("A plank timer, please", (string)Assert.Single(kept["Feedback"].AsArray())["Text"]);
+        }
+
+        [Fact]
         public async Task J38_AWorkoutLink_TheReminderExtras_AndAPushOpenTheirPages()
         {
             RegisterAndSignIn("j38@example.com");

@@ -96,6 +96,23 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
+        public void J24_TemplateProgramFilters_NarrowTheSearchAndEachOther()
+        {
+            RegisterAndSignIn("j24filters@example.com");
+            var list = OpenMenu<ProgramTemplateListPageModel>(AppRes.TemplatePrograms);
+            list.SearchText = "starter";
+            Tap(list.SearchClick);
+            Assert.Equal(new[] { "Two-week starter" }, list.AllPrograms.Select(p => p.name));
+            OnMainThread(() => list.SelectedLevel = list.Levels[2]);
+            Assert.Empty(list.AllPrograms);
+
+            list.SearchText = null;
+            Tap(list.ResetCommand);
+            OnMainThread(() => (list.SelectedLevel, list.SelectedGender) = (list.Levels[2], list.Genders[2]));
+            Assert.Empty(list.AllPrograms);
+        }
+
+        [Fact]
         public async Task J25_CustomProgram_WorkoutsAreAddedMovedAndRemovedOnTheWeeklyKanban()
         {
             RegisterAndSignIn("j25@example.com");
@@ -182,6 +199,64 @@ namespace ixvaTec.Tests
             OnMainThread(() => Find<SfKanban>(Launcher.PageOnScreen).TapCard(tracked));
             var preWorkout = TopPopup<PreWorkoutPopupPageModel>();
             Assert.Equal((201, log.Key, tracked.WorkoutScheduleKey), (preWorkout.Workout.id, preWorkout.ProgramLogKey, preWorkout.WorkoutScheduleKey));
+        }
+
+        // The template program started tomorrow, then back on Program logs its log's board of scheduled days.
+        static ProgramLogKanbanPageModel StartAndOpenProgramLog()
+        {
+            StartTemplateProgram(DateTime.Today.AddDays(1));
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
+            var logs = Model<ProgramLogsPageModel>();
+            OnMainThread(() => logs.SelectedProgram = Assert.Single(logs.Programs));
+            return Model<ProgramLogKanbanPageModel>();
+        }
+
+        // Track now on a day of the board, both popups saved and the body weight entered; the log page's action sheet
+        // (the app waits on it, so it does not settle) is dismissed and the log page left. Returns the log's key.
+        static string TrackDay(ProgramLogKanbanPageModel kanban, int week, int day)
+        {
+            Answer(AppRes.TrackNow.ToUpper());
+            OnMainThread(() => Find<SfKanban>(Launcher.PageOnScreen).TapCard(Card(kanban.ProgramKanbanModels, week, day)));
+            Tap(TopPopup<PreWorkoutPopupPageModel>().SaveCmd);
+            Tap(TopPopup<PreWorkoutPopupPageModel>().SaveCmd);
+            var prompt = PopupNavigation.Instance.PopupStack.Last();
+            OnMainThread(() => prompt.FindByName<XFNumericUpDownEntry.NumericUpDownEntry>("sfNumericValue").Value = "70");
+            Until(() => prompt.FindByName<Button>("btnSave").SendClicked(), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is PopupEssentials.Pages.ActionSheetPopupPage);
+            Tap(TopPopup<PopupEssentials.Pages.ActionSheetPopupPageModel>().ActionCompleted);
+            var key = Model<WorkoutLogPageModel>().WorkoutLog.Key;
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
+            return key;
+        }
+
+        // Does something on the main thread, then runs the main loop until what it leads to has come.
+        static void Until(Action action, Func<bool> condition) =>
+            Assert.True(Forms.RunMainLoop(() => { action?.Invoke(); action = null; return condition(); }, Timeout));
+
+        [Fact]
+        public void J27_ATrackedDay_KeepsItsLog_AndDetailsOpensIt()
+        {
+            RegisterAndSignIn("j27log@example.com");
+            var logKey = TrackDay(StartAndOpenProgramLog(), 1, 1);
+
+            var kanban = Model<ProgramLogKanbanPageModel>();
+            Assert.Equal(logKey, Card(kanban.ProgramKanbanModels, 1, 1).WorkoutLogKey);
+            Answer(AppRes.Details.ToUpper());
+            Until(() => Find<SfKanban>(Launcher.PageOnScreen).TapCard(Card(kanban.ProgramKanbanModels, 1, 1)), () => Launcher.PageOnScreen.BindingContext is WorkoutLogPageModel);
+            Assert.Equal(logKey, Model<WorkoutLogPageModel>().WorkoutLog.Key);
+        }
+
+        [Fact]
+        public void J27_BothTotalCharts_OpenWithALogOfNothingDone()
+        {
+            RegisterAndSignIn("j27charts@example.com");
+            TrackDay(StartAndOpenProgramLog(), 1, 1);
+
+            var kanban = Model<ProgramLogKanbanPageModel>();
+            OnMainThread(() => kanban.SelectedChartCategory = AppRes.TotalTime);
+            Assert.Equal((AppRes.DiagramTotalTime, 0.0), (kanban.ChartTitle, kanban.NumericalAxisInterval));
+            OnMainThread(() => kanban.SelectedChartCategory = AppRes.WeightTotal);
+            Assert.Equal((AppRes.DiagramTotalWeight, 0.0), (kanban.ChartTitle, kanban.NumericalAxisInterval));
+            Assert.Empty(kanban.NumericMonthStats);
         }
 
         [Fact]
