@@ -58,7 +58,7 @@ namespace ixvaTec {
                 if (IsSuperSet) {
                     ClearSuperSets();
                 } else {
-                    await CoreMethods.PopPageModel(isModalPage);
+                    await CoreMethods.PopPageModel(IsModalAndHasPreviousNavigationStack());
                 }
             });
         }
@@ -118,7 +118,7 @@ namespace ixvaTec {
                         workoutLogExerciseMappings.Add(workoutedExerciseLogMapping);
                         // Adding an exercise reopens a log that was marked completed.
                         WorkoutLog.IsCompleted = false;
-                        await CoreMethods.PopPageModel(WorkoutLog, isModalPage);
+                        await CoreMethods.PopPageModel(WorkoutLog, IsModalAndHasPreviousNavigationStack());
                     } else {
                         int displayOrder = 1;
                         // New plan entries go after the highest existing order; an empty plan
@@ -173,7 +173,7 @@ namespace ixvaTec {
                 return;
 
             IsSuperSet = false;
-            // A plan opens non-modal and edits Workout; a log opens modal and edits WorkoutLog.
+            // A plan edits Workout; a log edits WorkoutLog. The page closes the way it was opened.
             if (initData is Workout) {
                 Workout = initData as Workout;
                 isTracking = isModalPage = false;
@@ -244,7 +244,7 @@ namespace ixvaTec {
                         workoutLogExerciseMappings.Add (workoutedExerciseLogMapping);
                     }
                     WorkoutLog.IsCompleted = false;
-                    await CoreMethods.PopPageModel (WorkoutLog, isModalPage);
+                    await CoreMethods.PopPageModel (WorkoutLog, IsModalAndHasPreviousNavigationStack());
                 }
                 else {
 

@@ -361,7 +361,7 @@ namespace ixvaTec
                 return new Command(async () => { 
                     if (!Settings.IsLoggedIn)
                     {
-                        await CoreMethods.PushPageModel<LoginPageModel>(false);
+                        await CoreMethods.PushPageModel<LoginPageModel>(false, true);
                     }
                 });
             }

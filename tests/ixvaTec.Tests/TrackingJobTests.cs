@@ -197,6 +197,26 @@ namespace ixvaTec.Tests
             Assert.Equal("Friday legs", page.WorkoutLog.name);
         }
 
+        [Fact]
+        public void J21_TheLogsExercisePicker_CancelsBack_AndClosesOnceAnExerciseIsAdded()
+        {
+            RegisterAndSignIn("j21add@example.com");
+            var page = StartTracking("Saturday", "70");
+            Choose(null);
+            Tap(page.AddExerciseCmd);
+            Tap(Model<WorkoutExercisePageModel>().CancelClick);
+            Assert.Same(page, Model<WorkoutLogPageModel>());
+
+            Tap(page.AddExerciseCmd);
+            var picker = Model<WorkoutExercisePageModel>();
+            Forms.DialogAnswers.Enqueue(AppRes.RepsLong.ToUpper());
+            Until(() => picker.SelectedExercise = picker.AllExercises.Single(e => e.id == 102), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is PromptPopupPage);
+            var prompt = Popup<PromptPopupPage>();
+            Until(() => { prompt.FindByName<NumericUpDownEntry>("sfNumericValue").Value = "2"; prompt.FindByName<Button>("btnSave").SendClicked(); },
+                () => Launcher.PageOnScreen?.BindingContext == page && Forms.IsIdle);
+            Assert.Equal((102, 2), page.WorkoutExercises.Where(m => m.DisplayOrder == 4).Select(m => (m.Exerciseid, m.WorkoutLogSetMappings.Count)).Single());
+        }
+
         // A completed log, then an open one, both tracked from the dashboard.
         static (WorkoutLog done, WorkoutLog open) TrackTwo(string email)
         {

@@ -298,6 +298,28 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
+        public void J16_OthersWorkouts_SignInFromTheirLoginButton_ReturnsToTheListSignedIn()
+        {
+            Assert.True(Launcher.Start(Timeout));
+            Tap(Model<OnBoardingPageModel>().LeftButtonCmd);
+            Tap(Model<LoginPageModel>().OnCreateCredentials);
+            var register = Model<RegisterPageModel>();
+            (register.Email, register.Password, register.FirstName, register.SurName) = ("j16login@example.com", "secret12", "Ada", "Lovelace");
+            Tap(register.CreateAccountClick);
+            Tap(Model<LoginPageModel>().OnLoginGuestClicked);
+
+            var others = OpenMenu<WorkoutListPageModel>(AppRes.WorkoutsOthers);
+            Assert.True(others.IsLoginButtonVisible);
+            Tap(others.LoginCommand);
+            var login = Model<LoginPageModel>();
+            (login.Email, login.Password) = ("j16login@example.com", "secret12");
+            Tap(login.OnLoginCredentials);
+            Assert.True(Fitness.Shared.Helpers.Settings.IsLoggedIn);
+            Assert.Same(others, Model<WorkoutListPageModel>());
+            Assert.False(others.IsLoginButtonVisible);
+        }
+
+        [Fact]
         public void J17_AWorkoutExportsAsAPdf_WrittenByTheHead_AndHandedToAViewer()
         {
             RegisterAndSignIn("j17@example.com");
