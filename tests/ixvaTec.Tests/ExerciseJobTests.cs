@@ -122,7 +122,6 @@ namespace ixvaTec.Tests
         {
             var db = new AkavacheDB();
             Assert.True(await db.SaveAsync(new Exercise { id = 10000, Key = "10000", name = "Cable fly", IsCustom = true, ExerciseCategoryid = 1 }, "10000"));
-            AkavacheDB.CacheExercises = null; // the last app process ended with it
             RegisterAndSignIn("j8views@example.com");
             var categories = OpenMenu<ExerciseCategoryPageModel>(AppRes.Exercises);
             OnMainThread(() => categories.SelectedItem = categories.ExerciseCategories[0]);

@@ -134,8 +134,7 @@ namespace ixvaTec.Tests
             TapToolbar("Save");
             TapToolbar("Calculate");
             var labels = Descendants(Launcher.PageOnScreen.FindByName<cwBodyStatsPage>("cwBodyStatsPage")).OfType<Label>();
-            // The main thread keeps the culture of the last language chosen, so the decimal sign may be a comma.
-            Assert.Contains("16.9 " + BodyStatsHelper.GetSuffix(AppRes.BodyFat), labels.Select(l => l.Text.Replace(',', '.')));
+            Assert.Contains("16.9 " + BodyStatsHelper.GetSuffix(AppRes.BodyFat), labels.Select(l => l.Text));
         }
 
         [Fact]
