@@ -254,7 +254,7 @@ namespace ixvaTec.Tests
         static Task<User> UserComponentPrefs() => new AkavacheDB().Get<User>("UserPreferences");
 
         [Fact]
-        public async Task J33_LocalBackup_WritesEncryptedFilesThroughIFile_AndRestoreBringsBackTheSameData()
+        public async Task J33_LocalBackup_WritesEncryptedFilesThroughIFile_AndRestoreBesideItBringsBackTheSameData()
         {
             RegisterAndSignIn("j33@example.com");
             var stats = OpenBodyStats();
@@ -268,7 +268,7 @@ namespace ixvaTec.Tests
 
             var settings = OpenMenu<SettingsPageModel>(AppRes.Settings);
             Forms.DialogAnswers.Enqueue(true);
-            Tap(settings.BackupClick);
+            TapImage("btnBackup");
             var file = Xamarin.Forms.DependencyService.Get<Fitness.Shared.Helpers.File.IFile>();
             var text = await file.Read("backup_bodystats.json");
             Assert.False(string.IsNullOrEmpty(text));
@@ -283,29 +283,8 @@ namespace ixvaTec.Tests
             Assert.Empty(await new ixvaTecDB().GetBodyStats() ?? new List<BodyStats>());
 
             Forms.DialogAnswers.Enqueue(true);
-            Tap(settings.RestoreClick);
-            Assert.Equal(before, (await new ixvaTecDB().GetBodyStats()).Select(b => (b.Key, b.waist)).OrderBy(b => b.Key).ToArray());
-            Assert.Equal(new[] { "Arms", "Legs" }, (await new ixvaTecDB().GetAllWorkoutLogs()).Select(l => l.Key).OrderBy(k => k));
-        }
-
-        [Fact]
-        public async Task J33_RestoreBesideBackupOnSettings_BringsBackADeletedBodyStatAndWorkoutLog()
-        {
-            RegisterAndSignIn("j33restore@example.com");
-            var stats = OpenBodyStats();
-            Enter(stats, AppRes.Waist, 88);
-            Tap(stats.SaveClick);
-            var logs = await SaveLogs();
-            OpenMenu<SettingsPageModel>(AppRes.Settings);
-            Forms.DialogAnswers.Enqueue(true);
-            TapImage("btnBackup");
-
-            await new AkavacheDB().Delete<BodyStats>(Assert.Single(await new ixvaTecDB().GetBodyStats()).Key);
-            await new AkavacheDB().Delete<WorkoutLog>(logs[0].Key);
-            Assert.Empty(await new ixvaTecDB().GetBodyStats() ?? new List<BodyStats>());
-            Forms.DialogAnswers.Enqueue(true);
             TapImage("btnRestore");
-            Assert.Equal(88, Assert.Single(await new ixvaTecDB().GetBodyStats()).waist);
+            Assert.Equal(before, (await new ixvaTecDB().GetBodyStats()).Select(b => (b.Key, b.waist)).OrderBy(b => b.Key).ToArray());
             Assert.Equal(new[] { "Arms", "Legs" }, (await new ixvaTecDB().GetAllWorkoutLogs()).Select(l => l.Key).OrderBy(k => k));
         }
 
