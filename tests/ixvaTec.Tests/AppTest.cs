@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Globalization;
 using System.Linq;
@@ -9,6 +10,7 @@ using Fitness.Shared.Database;
 using Fitness.Shared.Helpers;
 using Microsoft.AspNetCore.Builder;
 using Syncfusion.ListView.XForms;
+using Xamarin.Forms;
 using Xunit;
 
 namespace ixvaTec.Tests
@@ -93,6 +95,13 @@ namespace ixvaTec.Tests
             (login.Email, login.Password) = (email, "secret12");
             Tap(login.OnLoginCredentials);
         }
+
+        // The elements inside an element, all the way down.
+        protected static IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+        // A tap on a view through its tap gesture.
+        protected static void TapOn(View view) => OnMainThread(() => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view));
 
         // Picks a menu entry by its title, as a tap on the menu does; returns the page model of the page it shows.
         protected static T OpenMenu<T>(string title)

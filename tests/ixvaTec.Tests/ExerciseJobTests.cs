@@ -19,9 +19,6 @@ namespace ixvaTec.Tests
 {
     public class ExerciseJobTests : AppTest
     {
-        static IEnumerable<Element> Descendants(Element element) =>
-            ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
-
         static string[] Names(IEnumerable<Exercise> exercises) => exercises.Select(e => e.name).ToArray();
 
         // Signed in, the exercise search page reached from the Exercises menu, its help popup closed.
@@ -132,7 +129,6 @@ namespace ixvaTec.Tests
             // The detail page on screen: an icon of its header, a view of its image and rating panel, a tap on one.
             View Header(string name) => Descendants(Launcher.PageOnScreen).OfType<Pages.ContentViews.Shared._exerciseDetailHeader>().Single().FindByName<View>(name);
             T Panel<T>() => Launcher.PageOnScreen.FindByName<StackLayout>("SlImgRating").Children.OfType<T>().Single();
-            void TapOn(View view) => OnMainThread(() => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view));
             void Open(Exercise exercise)
             {
                 OnMainThread(() => chest.SelectedItem = exercise);
@@ -280,7 +276,7 @@ namespace ixvaTec.Tests
             Assert.Equal(new[] { "Bench press", "Push-up" }, Names(search.Exercises));
             Pick(1, "Barbell");
             Assert.Equal(new[] { "Bench press" }, Names(search.Exercises));
-            OnMainThread(() => ((TapGestureRecognizer)reset.GestureRecognizers[0]).SendTapped(reset));
+            TapOn(reset);
             Assert.Equal(5, search.TotalExerciseCount);
 
             Pick(2, "Push");
@@ -290,13 +286,13 @@ namespace ixvaTec.Tests
             Assert.Equal(new[] { "Push-up" }, Names(search.Exercises));
             Pick(3, "Cardio");
             Assert.Empty(search.Exercises);
-            OnMainThread(() => ((TapGestureRecognizer)reset.GestureRecognizers[0]).SendTapped(reset));
+            TapOn(reset);
             Assert.Equal(new[] { "Bench press", "Dumbbell curl", "Push-up", "Running", "Squat" }, Names(search.Exercises));
 
             search.RatingFrom = 4;
             Tap(search.FindExercises);
             Assert.Equal(new[] { "Bench press", "Squat" }, Names(search.Exercises));
-            OnMainThread(() => ((TapGestureRecognizer)reset.GestureRecognizers[0]).SendTapped(reset));
+            TapOn(reset);
             Assert.Equal((0f, 5f, 5), (search.RatingFrom, search.RatingTo, search.TotalExerciseCount));
         }
 

@@ -60,14 +60,7 @@ namespace ixvaTec.Tests
         // A tap on a view of the page on screen: a toolbar item, or an image through its tap gesture.
         static void TapToolbar(string name) => OnMainThread(() => ((IMenuItemController)Launcher.PageOnScreen.FindByName<ToolbarItem>(name)).Activate());
 
-        static void TapImage(string name)
-        {
-            var view = Launcher.PageOnScreen.FindByName<View>(name);
-            OnMainThread(() => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view));
-        }
-
-        static IEnumerable<Element> Descendants(Element e) =>
-            ((IElementController)e).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        static void TapImage(string name) => TapOn(Launcher.PageOnScreen.FindByName<View>(name));
 
         static SettingsPageModel SetUnits(int unitSystemId)
         {

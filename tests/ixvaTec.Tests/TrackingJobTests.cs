@@ -22,9 +22,6 @@ namespace ixvaTec.Tests
     {
         static T Popup<T>() where T : PopupPage => Assert.IsType<T>(PopupNavigation.Instance.PopupStack.Last());
 
-        static IEnumerable<Element> Descendants(Element e) =>
-            ((IElementController)e).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
-
         static void Set(Element page, string name, string value) => OnMainThread(() => page.FindByName<NumericUpDownEntry>(name).Value = value);
 
         // Runs the main loop for a while, as the phone does while its user waits.
