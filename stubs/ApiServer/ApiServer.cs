@@ -27,7 +27,6 @@ public static class ApiServer
         var app = builder.Build();
         var seed = Path.Combine(AppContext.BaseDirectory, "seed");
         app.MapGet("/core/api/{function}/{**rest}", (string function, string rest, HttpContext c) => Catalogue(seed, function.ToLowerInvariant(), rest, c));
-        app.MapPost("/service/api/NewRating/{**rest}", () => Results.Ok());
         // Every purchase verification is refused: the client reads a non-2xx answer as "not verified".
         app.Map("/iap/api/{**rest}", () => Results.StatusCode(403));
         UserData.Map(app, dataFolder);

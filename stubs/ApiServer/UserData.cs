@@ -1,6 +1,6 @@
-// Stand-in for the app's sync API (and the core API's user preferences and feedback): what a signed-in user (Bearer
-// token) pushes is kept per user, in memory or in dataFolder/userdata.json, and returned on pull; feedback is kept
-// there too; licences are refused.
+// Stand-in for the app's sync API (and the core API's user preferences, and the core and service APIs' feedback and
+// exercise ratings): what a signed-in user (Bearer token) pushes is kept per user, in memory or in
+// dataFolder/userdata.json, and returned on pull; feedback and ratings are kept there too; licences are refused.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +25,7 @@ class UserData
     public Dictionary<string, JsonObject> Scores { get; set; } = new();
     public Dictionary<string, JsonObject> Preferences { get; set; } = new();
     public List<JsonObject> Feedback { get; set; } = new();
+    public List<JsonObject> Ratings { get; set; } = new();
     public int LastId { get; set; }
 
     public static void Map(WebApplication app, string dataFolder)
@@ -75,7 +76,10 @@ class UserData
         sync.Map("UserLicenses/{**rest}", () => Results.StatusCode(StatusCodes.Status403Forbidden));
         preferences.MapGet("get/{**rest}", (HttpContext c) => Read(() => data.Preferences.TryGetValue(User(c), out var user) ? Results.Json(user) : Results.NotFound()));
         preferences.MapPost("new/{**rest}", (JsonObject user, HttpContext c) => Write(() => data.Preferences[User(c)] = user));
-        app.MapPost("/core/api/NewFeedback/{**rest}", (JsonObject feedback) => Write(() => data.Feedback.Add(feedback)));
+        // A signed-in user's feedback comes on the core API (Bearer), a guest's and every rating on the service API (Basic).
+        foreach (var api in new[] { "core", "service" })
+            app.MapPost($"/{api}/api/NewFeedback/{{**rest}}", (JsonObject feedback) => Write(() => data.Feedback.Add(feedback)));
+        app.MapPost("/service/api/NewRating/{**rest}", (JsonObject rating) => Write(() => data.Ratings.Add(rating)));
     }
 
     static string User(HttpContext c)

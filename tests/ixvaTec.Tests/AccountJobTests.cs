@@ -266,6 +266,7 @@ namespace ixvaTec.Tests
             var rating = await new AkavacheDB().Get<RatingModal>(nameof(RatingModal));
             Assert.True(rating.ReturnedFeedback);
             Assert.True(DateTime.Now - rating.FeedbackTime < TimeSpan.FromMinutes(1));
+            Assert.Equal("More rowing workouts, please", (string)Assert.Single(ServerData()["Feedback"].AsArray())["Text"]);
             Tap(dashboard.FeedBackCommand);
             Assert.Empty(Popups);
 
@@ -281,14 +282,16 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J37_AFeedbackSent_IsKeptByTheBackend()
+        public void J37_AGuestsFeedback_IsKeptByTheBackend()
         {
-            RegisterAndSignIn("j37feedback@example.com");
+            Assert.True(Launcher.Start(Timeout));
+            Tap(Model<OnBoardingPageModel>().LeftButtonCmd);
+            Tap(Model<LoginPageModel>().OnLoginGuestClicked);
             Tap(Model<MainPageModel>().FeedBackCommand);
             var feedback = Assert.IsType<FeedBackPopupPage>(Popups.Single());
-            OnMainThread(() => { Fill(feedback, "editor", "A plank timer, please"); Click(feedback, "btnSend"); });
-            var kept = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "server", "userdata.json")));
-            Assert.Equal("A plank timer, please", (string)Assert.Single(kept["Feedback"].AsArray())["Text"]);
+            OnMainThread(() => { Fill(feedback, "editor", "A plank timer, please"); Fill(feedback, "email", "guest@example.com"); Click(feedback, "btnSend"); });
+            var kept = Assert.Single(ServerData()["Feedback"].AsArray());
+            Assert.Equal(("A plank timer, please", "guest@example.com"), ((string)kept["Text"], (string)kept["Email"]));
         }
 
         [Fact]

@@ -53,6 +53,7 @@ namespace ixvaTec.Tests
             foreach (var key in new[] { "currentWorkoutLogKey", "currentProgramLogKey" })
                 typeof(AkavacheDB).GetField(key, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Plugin.XFInAppBilling.CrossXFInAppBilling.TestOwnedProducts.Clear();
+            Xamarin.Essentials.TextToSpeech.Spoken.Clear();
             var home = TestPhone.FreshDataFolder();
             server = ApiServer.Start("http://127.0.0.1:0", Path.Combine(home, "server"));
             Environment.SetEnvironmentVariable("IXVATEC_API_URL", server.Urls.First());
@@ -99,6 +100,10 @@ namespace ixvaTec.Tests
         // The elements inside an element, all the way down.
         protected static IEnumerable<Element> Descendants(Element element) =>
             ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
+
+        // What the backend stand-in keeps, read from its userdata.json.
+        protected static System.Text.Json.Nodes.JsonNode ServerData() =>
+            System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "server", "userdata.json")));
 
         // A tap on a view through its tap gesture.
         protected static void TapOn(View view) => OnMainThread(() => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view));

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Threading.Tasks;
 using AndroidHost;
@@ -9,7 +7,6 @@ using Fitness.Shared.Database;
 using Fitness.Shared.Database.Akavache;
 using Fitness.Shared.Database.Model;
 using Fitness.Shared.Resx;
-using Microsoft.AspNetCore.Http;
 using Rg.Plugins.Popup.Services;
 using Syncfusion.XForms.ComboBox;
 using Xamarin.Forms;
@@ -317,16 +314,6 @@ namespace ixvaTec.Tests
         [Fact]
         public async Task ExerciseRating_AddsAUserOnce_ARerateReplacesTheScore_AndIsPostedToTheServer()
         {
-            var posted = new ConcurrentQueue<string>();
-            using var listening = DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(l =>
-            {
-                if (l.Name == "Microsoft.AspNetCore")
-                    l.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
-                    {
-                        if (e.Value is HttpContext c && c.Request.Path.Value.Contains("NewRating"))
-                            posted.Enqueue(c.Request.Method + " " + c.Request.Headers.Authorization);
-                    }));
-            }));
             var search = OpenSearch("rating@example.com");
             OnMainThread(() => search.SelectedExercise = search.Exercises.Single(e => e.id == 101));
             var detail = Model<ExerciseDetailPageModel>();
@@ -347,15 +334,9 @@ namespace ixvaTec.Tests
             var shared = Assert.Single((await db.Get<List<EntityRating>>("CacheEntityRatings")).Where(r => r.EntityId == 101));
             Assert.Equal((14, 3), (shared.Rating, shared.TotalUsers));
             Assert.Equal(3, AkavacheDB.CacheExercises.Single(e => e.id == 101).TotalUsers);
-            Until(() => posted.Count >= 2);
-            Assert.All(posted, p => Assert.StartsWith("POST Basic", p));
-        }
-
-        sealed class Observer<T>(Action<T> next) : IObserver<T>
-        {
-            public void OnNext(T value) => next(value);
-            public void OnError(Exception error) { }
-            public void OnCompleted() { }
+            // Posted with Basic auth, which goes to the service API.
+            Until(() => ServerData()["Ratings"].AsArray().Count == 2);
+            Assert.Equal(new[] { (101, 4), (101, 5) }, ServerData()["Ratings"].AsArray().Select(r => ((int)r["EntityId"], (int)r["Rating"])));
         }
     }
 }

@@ -233,16 +233,34 @@ namespace ixvaTec.Tests
             Assert.True(Forms.RunMainLoop(() => { action?.Invoke(); action = null; return condition(); }, Timeout));
 
         [Fact]
-        public void J27_ATrackedDay_KeepsItsLog_AndDetailsOpensIt()
+        public async Task J27_ATrackedDay_KeepsItsLog_DetailsOpensIt_OnceCompletedItIsDone_AndOutlivesItsProgramLog()
         {
             RegisterAndSignIn("j27log@example.com");
             var logKey = TrackDay(StartAndOpenProgramLog(), 1, 1);
 
             var kanban = Model<ProgramLogKanbanPageModel>();
-            Assert.Equal(logKey, Card(kanban.ProgramKanbanModels, 1, 1).WorkoutLogKey);
+            var day = Card(kanban.ProgramKanbanModels, 1, 1);
+            Assert.Equal(logKey, day.WorkoutLogKey);
             Answer(AppRes.Details.ToUpper());
-            Until(() => Find<SfKanban>(Launcher.PageOnScreen).TapCard(Card(kanban.ProgramKanbanModels, 1, 1)), () => Launcher.PageOnScreen.BindingContext is WorkoutLogPageModel);
-            Assert.Equal(logKey, Model<WorkoutLogPageModel>().WorkoutLog.Key);
+            Until(() => Find<SfKanban>(Launcher.PageOnScreen).TapCard(day), () => Launcher.PageOnScreen.BindingContext is WorkoutLogPageModel);
+            var log = Model<WorkoutLogPageModel>();
+            Assert.Equal(logKey, log.WorkoutLog.Key);
+
+            Until(() => log.CompleteClick.Execute(null), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is CompleteWorkoutPopupPage);
+            Until(() => Descendants(PopupNavigation.Instance.PopupStack.Last()).OfType<Syncfusion.XForms.Buttons.SfButton>().First(b => b.Text == AppRes.Complete.ToUpper()).SendClicked(),
+                () => Launcher.PageOnScreen?.BindingContext is WorkoutLogReportPageModel && Forms.IsIdle);
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync()); // the report, then the log
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
+            kanban = Model<ProgramLogKanbanPageModel>();
+            Assert.True(Card(kanban.ProgramKanbanModels, 1, 1).IsCompleted);
+            Assert.DoesNotContain(kanban.ProgramKanbanModels, c => c.IsCompleted && c != Card(kanban.ProgramKanbanModels, 1, 1));
+
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
+            var logs = Model<ProgramLogsPageModel>();
+            Answer(true);
+            Tap(logs.OnDeleteClick, Assert.Single(logs.Programs));
+            Assert.Empty(logs.Programs);
+            Assert.Equal(new[] { day.WorkoutScheduleKey }, (await Schedules()).Select(s => s.Key));
         }
 
         [Fact]

@@ -24,13 +24,6 @@ namespace ixvaTec.Tests
 
         static void Set(Element page, string name, string value) => OnMainThread(() => page.FindByName<NumericUpDownEntry>(name).Value = value);
 
-        // Runs the main loop for a while, as the phone does while its user waits.
-        static void Wait(double seconds)
-        {
-            var end = DateTime.UtcNow.AddSeconds(seconds);
-            Forms.RunMainLoop(() => DateTime.UtcNow >= end, TimeSpan.FromSeconds(seconds + 1));
-        }
-
         static void Until(Func<bool> condition, double seconds = 30) => Assert.True(Forms.RunMainLoop(condition, TimeSpan.FromSeconds(seconds)));
 
         // Does something on the main thread, then runs the main loop until what it leads to has come.
@@ -97,31 +90,36 @@ namespace ixvaTec.Tests
             RegisterAndSignIn("j19@example.com");
             var log = StartTracking("Tuesday", "80", rest: "4", tempo: "1").WorkoutLog;
             var play = Play();
-            Until(() => TextToSpeech.Spoken.Contains(AppRes.SpeechNextSet + " Bench press"), 5);
+            Until(() => TextToSpeech.Spoken.Contains(AppRes.SpeechNextSet + " Bench press"));
             var timer = Popup<TimerPopup>();
             var close = Descendants(timer).OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
             Until(() => close.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(close), () => play.LblTimerText != null);
 
             // 10 reps at a one-second tempo count down from 10 s; a pause stops the count, the play goes on with it.
-            Wait(2.2);
-            var running = play.LblTimerText;
-            Assert.InRange(running, "00:06", "00:09");
+            // The timer ticks once a second, so each check waits (with a bound) for what it looks for.
+            int Left() => int.Parse(play.LblTimerText.Trim()[3..]);
+            Until(() => Left() < 9, 10);
             Tap(play.PauseClicked);
             Assert.True(play.IsPaused);
-            Wait(1.1);
-            var paused = play.LblTimerText;
-            Wait(2.2);
-            Assert.Equal(paused, play.LblTimerText);
+            // Paused, the count stands still: the same time shown for 2.5 s, once the tick under way has passed.
+            var (shown, since) = (play.LblTimerText, DateTime.UtcNow);
+            Until(() =>
+            {
+                if (play.LblTimerText != shown)
+                    (shown, since) = (play.LblTimerText, DateTime.UtcNow);
+                return DateTime.UtcNow - since > TimeSpan.FromSeconds(2.5);
+            }, 10);
             Tap(play.PauseClicked);
-            Wait(1.2);
-            Assert.True(string.CompareOrdinal(play.LblTimerText, paused) < 0);
+            var pausedLeft = Left();
+            Until(() => Left() < pausedLeft, 10);
 
             // The set ends and is saved; the 4 s rest counts down aloud, then the second set starts.
             Until(() => play.IsPauseTimerRunning);
             var stored = await new AkavacheDB().Get<WorkoutLog>(log.Key);
             Assert.Equal(new[] { true, false }, stored.workoutLogExerciseMappings[0].WorkoutLogSetMappings.Select(s => s.IsCompleted));
-            Until(() => !play.IsPauseTimerRunning && play.SelectedSetLog?.SetNumber == 2, 15);
-            Assert.Contains("2", TextToSpeech.Spoken);
+            Until(() => !play.IsPauseTimerRunning && play.SelectedSetLog?.SetNumber == 2);
+            // The rest's last seconds are spoken, whichever of them its ticks fall on.
+            Assert.Contains(TextToSpeech.Spoken, s => s is "1" or "2" or "3" or "4" or "5");
             Assert.Contains(AppRes.SpeechSetEnds, TextToSpeech.Spoken);
 
             // Save leaves the play page for the dashboard, as the play page cleared the pages below it; the log stays open.

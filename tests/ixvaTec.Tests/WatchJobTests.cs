@@ -153,7 +153,7 @@ namespace ixvaTec.Tests
             var rest = NotificationManager.FromContext(null).Active[SetsPlayNotification];
             Assert.StartsWith(AppRes.SpeechSetEnds + " Set-", rest.Extras.GetString(Notification.ExtraTitle));
             Assert.Equal(new[] { AppRes.Done, "30" + AppRes.secSign }, rest.Actions.Select(a => a.Title));
-            Assert.InRange(Left(), 50, 60);
+            Assert.True(Until(() => Left() is >= 50 and <= 60));
             rest.Actions[1].ActionIntent.Send();
             Assert.True(Until(() => Left() > 60));
 

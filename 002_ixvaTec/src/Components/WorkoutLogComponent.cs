@@ -127,6 +127,13 @@ namespace ixvaTec.Components
                         WorkoutLog.totalTime = Convert.ToInt32(DateTimeOffset.Now.Subtract(WorkoutLog.DateCreatedLocal).TotalMinutes);
                         await UpdateUserScore(true);
                         await new ixvaTecDB(false).SaveAsync(WorkoutLog, WorkoutLog.Key);
+                        // A log tracked from a program log's board marks its scheduled day done.
+                        var schedule = await new ixvaTecDB(false).Get<WorkoutSchedule>(WorkoutLog.WorkoutScheduleKey);
+                        if (schedule != null)
+                        {
+                            schedule.IsCompleted = true;
+                            await new ixvaTecDB(false).Save(schedule, schedule.Key);
+                        }
                         if (AkavacheDB.CurrentWorkoutLogKey == WorkoutLog.Key)
                             AkavacheDB.CurrentWorkoutLogKey = null;
                         if (IsModal)
