@@ -54,6 +54,9 @@ namespace ixvaTec.Tests
                 typeof(AkavacheDB).GetField(key, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
             Plugin.XFInAppBilling.CrossXFInAppBilling.TestOwnedProducts.Clear();
             Xamarin.Essentials.TextToSpeech.Spoken.Clear();
+            // The popups it left open went with it, unclosed: no Disappearing runs the ended app's code again.
+            var popups = Rg.Plugins.Popup.Services.PopupNavigation.Instance;
+            ((System.Collections.IList)popups.GetType().GetField("stack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(popups)).Clear();
             var home = TestPhone.FreshDataFolder();
             server = ApiServer.Start("http://127.0.0.1:0", Path.Combine(home, "server"));
             Environment.SetEnvironmentVariable("IXVATEC_API_URL", server.Urls.First());
