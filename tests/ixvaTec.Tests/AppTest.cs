@@ -104,9 +104,12 @@ namespace ixvaTec.Tests
         protected static IEnumerable<Element> Descendants(Element element) =>
             ((IElementController)element).LogicalChildren.SelectMany(c => new[] { c }.Concat(Descendants(c)));
 
-        // What the backend stand-in keeps, read from its userdata.json.
-        protected static System.Text.Json.Nodes.JsonNode ServerData() =>
-            System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "server", "userdata.json")));
+        // What the backend stand-in keeps, read from its userdata.json; null before it has kept anything.
+        protected static System.Text.Json.Nodes.JsonNode ServerData()
+        {
+            var file = Path.Combine(Environment.GetEnvironmentVariable("XDG_DATA_HOME"), "server", "userdata.json");
+            return File.Exists(file) ? System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(file)) : null;
+        }
 
         // A tap on a view through its tap gesture.
         protected static void TapOn(View view) => OnMainThread(() => ((TapGestureRecognizer)view.GestureRecognizers[0]).SendTapped(view));

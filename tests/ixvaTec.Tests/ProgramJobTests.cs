@@ -252,8 +252,7 @@ namespace ixvaTec.Tests
             OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync()); // the report, then the log
             OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
             kanban = Model<ProgramLogKanbanPageModel>();
-            Assert.True(Card(kanban.ProgramKanbanModels, 1, 1).IsCompleted);
-            Assert.DoesNotContain(kanban.ProgramKanbanModels, c => c.IsCompleted && c != Card(kanban.ProgramKanbanModels, 1, 1));
+            Assert.Equal(new[] { (1, 1) }, kanban.ProgramKanbanModels.Where(c => c.IsCompleted).Select(c => (c.WeekNo, c.DayNo)));
 
             OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
             var logs = Model<ProgramLogsPageModel>();

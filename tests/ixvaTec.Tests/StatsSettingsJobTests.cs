@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text.Json.Nodes;
 using System.Threading;
 using System.Threading.Tasks;
 using AndroidHost;
@@ -22,14 +20,9 @@ namespace ixvaTec.Tests
     // J29-J34: body stats, progress, supplements, settings, local backup and cloud sync.
     public class StatsSettingsJobTests : AppTest
     {
-        readonly string home;
-
-        public StatsSettingsJobTests() => home = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-
         // Rows the backend stand-in keeps for users, as (type, key) of the given type.
-        string[] ServerRows(string type) => !File.Exists(Path.Combine(home, "server", "userdata.json")) ? new string[0]
-            : JsonNode.Parse(File.ReadAllText(Path.Combine(home, "server", "userdata.json")))["Rows"].AsArray()
-                .Where(r => (string)r["Type"] == type).Select(r => (string)r["Key"]).OrderBy(k => k).ToArray();
+        static string[] ServerRows(string type) => ServerData()?["Rows"].AsArray()
+            .Where(r => (string)r["Type"] == type).Select(r => (string)r["Key"]).OrderBy(k => k).ToArray() ?? new string[0];
 
         static BodyStatsMainPageModel OpenBodyStats() => OpenMenu<BodyStatsMainPageModel>(AppRes.BodyStats);
 
