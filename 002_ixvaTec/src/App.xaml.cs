@@ -632,10 +632,11 @@ namespace ixvaTec
                                 return;
                             }
 
-                            // "startlog" needs a second part. Without one, indexing arrayStr[1]
-                            // throws inside this callback. A key that matches more than one log
-                            // also throws.
-                            var workoutLog = cacheWorkoutLogs.SingleOrDefault(w => w.Key == arrayStr[1]);
+                            // "startlog" needs a second part; a message without one is ignored.
+                            // When more than one log matches the key, the first one is used.
+                            if (arrayStr.Length < 2)
+                                return;
+                            var workoutLog = cacheWorkoutLogs.FirstOrDefault(w => w.Key == arrayStr[1]);
 
                             // A completed log is never reopened. A fresh log is built from its
                             // settings at the current time, stored, and opened in its place.
