@@ -279,11 +279,12 @@ namespace ixvaTec
             IEnumerable<WorkoutLog> cacheLogs = null;
 
             NumericMonthStats = new ObservableCollection<ChartDataPoint>();
+            // The logs of the plotted points, in the same order, so a tapped index finds its log.
+            var chartPointLogs = new List<WorkoutLog>();
             NumericalAxisMax = null;
             if (SelectedChartCategory == AppRes.WeightTotal || SelectedChartCategory == AppRes.WeightTotal + "/" + AppRes.Reps || SelectedChartCategory == AppRes.TotalTime)
             {
-                 // Logs are kept newest first so that GetSelectedWorkoutLog indexes match this
-                 // order; the plotting loop below walks them oldest first.
+                 // Logs are kept newest first; the plotting loop below walks them oldest first.
                  cacheLogs = cacheWorkoutLogs.OrderByDescending(w => w.DateCreatedLocal);
             }
             else
@@ -323,6 +324,7 @@ namespace ixvaTec
                         if (totalWeight > 0)
                         {
                             NumericMonthStats.Add(new ChartDataPoint(workoutLog.DateCreatedLocal.Date, totalWeight));
+                            chartPointLogs.Add(workoutLog);
 
                             // The axis max sits 50 above the highest value, e.g. a 1200 total
                             // gives a max of 1250.
@@ -350,6 +352,7 @@ namespace ixvaTec
                             }
 
                             NumericMonthStats.Add(new ChartDataPoint(workoutLog.DateCreatedLocal.Date, totalTime));
+                            chartPointLogs.Add(workoutLog);
                         }
                     }
                     else
@@ -384,6 +387,7 @@ namespace ixvaTec
                                 }
 
                                 NumericMonthStats.Add(new ChartDataPoint(workoutLog.DateCreatedLocal.Date, weight));
+                                chartPointLogs.Add(workoutLog);
                             }
                         }
                     }
@@ -393,6 +397,8 @@ namespace ixvaTec
                     NumericalAxisInterval = NumericalAxisMax == null ? 0 : Math.Round((double)NumericalAxisMax / 5, 0);
                 }
             }
+
+            WorkoutLogsChart = chartPointLogs;
 
             // These properties have plain auto-setters, so change notices are raised once here
             // after all values are set.
