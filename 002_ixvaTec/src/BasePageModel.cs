@@ -110,12 +110,12 @@ namespace ixvaTec
             var data = allData.ToList();
             if (!String.IsNullOrWhiteSpace(SearchText))
             {
-                // Split with no arguments breaks on any whitespace, so two spaces in a row yield
-                // an empty word, and an empty word matches every name.
-                string[] searchWords = (SearchText.Split());
+                // Split breaks on any whitespace and drops empty entries, so repeated or trailing
+                // spaces yield no empty word; the whole-text match below ignores the outer spaces.
+                string[] searchWords = (SearchText.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
                 // Matches on the whole search text come first; names are compared lower-cased, so
                 // the match ignores case, and an item whose name is null throws.
-                var equalData = data?.Where((i) => i.name.ToLower().Contains(SearchText.ToLower())).OrderBy(e => e.name).ToList();
+                var equalData = data?.Where((i) => i.name.ToLower().Contains(SearchText.Trim().ToLower())).OrderBy(e => e.name).ToList();
                 // Per-word matching only runs for two or more words; a single word is already
                 // covered by the whole-text match above.
                 if (searchWords.Length > 1)
