@@ -388,8 +388,9 @@ namespace ixvaTec
             try
             {
                 var confirmDisconnect = await CoreMethods.DisplayAlert("", $"{AppRes.Stop}?", AppRes.OK, AppRes.Cancel);
-                IsWatchConnected = false;
-                // The connection flag is cleared even when the user cancels. Cancel() is only
+                if (confirmDisconnect)
+                    IsWatchConnected = false;
+                // The connection flag is cleared only when the user confirms. Cancel() is only
                 // called after confirmation because of the short-circuit &&.
                 return (confirmDisconnect && CrossSAServices.SAService.Cancel());
             }
