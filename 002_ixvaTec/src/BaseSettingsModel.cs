@@ -772,7 +772,7 @@ namespace ixvaTec
                     {
                         // A picture supplied by the provider takes precedence over the Firebase
                         // photo.
-                        await UpdateUserLoginAndExit(user.PictureUrl ?? auth.User.PhotoUrl, auth, user.AuthProvider, user);
+                        await UpdateUserLoginAndExit(user.PictureUrl ?? auth.User?.PhotoUrl, auth, user.AuthProvider, user);
                     }
                     else
                     {
