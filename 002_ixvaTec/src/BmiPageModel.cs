@@ -26,7 +26,7 @@ namespace ixvaTec
                 return new Command(async () =>
                 {
                     CalculateBMI();
-                    await CoreMethods.PopPageModel(BodyStat);
+                    await CoreMethods.PopPageModel(BodyStat, true);
                 });
             }
         }

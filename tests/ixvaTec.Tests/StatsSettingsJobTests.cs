@@ -36,7 +36,7 @@ namespace ixvaTec.Tests
 
         static void Enter(BodyStatsMainPageModel stats, string name, double value) => stats.BodyStatList.Single(m => m.Name == name).Value = value;
 
-        // BMI page: height and weight as its sliders bind them, the gender tapped, Calculate; returns the BMI it shows, then closes.
+        // BMI page: height and weight as its sliders bind them, the gender tapped, Calculate, which closes it; returns the BMI.
         static double EnterBmi(BodyStatsMainPageModel stats, double height, double weight, string gender)
         {
             Tap(stats.BmiEditCommand);
@@ -44,10 +44,8 @@ namespace ixvaTec.Tests
             (bmi.BodyStat.height, bmi.BodyStat.Weight, bmi.BodyStat.Bmi) = (height, weight, 0);
             Tap(bmi.GenderSelectionCmd, gender);
             Tap(bmi.CalculateClick);
-            var shown = Model<BmiPageModel>().BodyStat.Bmi;
-            Tap(bmi.CloseCommand);
             Assert.Same(stats, Model<BodyStatsMainPageModel>());
-            return shown;
+            return bmi.BodyStat.Bmi;
         }
 
         // A tap on a view of the page on screen: a toolbar item, or an image through its tap gesture.
