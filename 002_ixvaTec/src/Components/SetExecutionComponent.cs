@@ -48,6 +48,7 @@ namespace ixvaTec.Components
                     if (!Settings.DeviceCulture.Equals(Settings.CurrentCultureInfo) && Settings.CurrentLocale != null)
                         options.Locale = Settings.CurrentLocale;
 
+                    IsReading = true;
                     using (cts = new CancellationTokenSource())
                     {
                         var ttsCancellationToken = cts.Token;
@@ -60,6 +61,10 @@ namespace ixvaTec.Components
                 catch (Exception ex)
                 {
                     ExceptionComponent.Report<object>(ex, nameof(Settings.CurrentLocale), Settings.CurrentLocale);
+                }
+                finally
+                {
+                    IsReading = false;
                 }
             }
             else
