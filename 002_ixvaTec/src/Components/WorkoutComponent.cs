@@ -68,7 +68,7 @@ namespace ixvaTec.Components
                             workoutExerciseMapping.DisplayOrder = i;
                             workoutExerciseMapping.Exerciseid = exercise.id;
                             workoutExerciseMapping.IsSuperSet = false;
-                            // SetCount is always 3 here, even when fewer or more set rows are
+                            // SetCount starts at 3 and is replaced by the number of set rows
                             // built below.
                             workoutExerciseMapping.SetCount = 3;
                         }
@@ -105,6 +105,7 @@ namespace ixvaTec.Components
                             workoutSetMappings.Add(workoutSetMapping);
                         }
 
+                        workoutExerciseMapping.SetCount = workoutSetMappings.Count;
                         workoutExerciseMapping.WorkoutSetMappings = workoutSetMappings;
                         workoutExerciseMappings.Add(workoutExerciseMapping);
                     }
