@@ -169,6 +169,7 @@ namespace ixvaTec.Database.Azure
                             mock: false,
                             body: localUserScore);
                     }
+                    success = true;
                 }
                 catch (Exception ex)
                 {
@@ -180,7 +181,7 @@ namespace ixvaTec.Database.Azure
             else
             {
                 // Being offline or having no verified user counts as success. When online, success
-                // stays false in every path.
+                // is true only when the sync completes without error.
                 success = true;
             }
             return success;
@@ -675,6 +676,7 @@ namespace ixvaTec.Database.Azure
                     {
                         ExceptionComponent.Report(ex);
                         success = false;
+                        serverRows = null;
                     }
                 } while (serverRows?.Count == 10);
             }
@@ -944,7 +946,7 @@ namespace ixvaTec.Database.Azure
             }
 
             // get the Sync frequency.
-            syncFreq = (await db.Get<SyncInfo>("SyncInfo")).SyncFreqId;
+            syncFreq = (await db.Get<SyncInfo>("SyncInfo"))?.SyncFreqId ?? syncFreq;
 
             // Returns false when the frequency is Off or lower, or when the device is offline.
             // With Wifi chosen, a WiFi connection profile is required. Any other frequency above
