@@ -84,8 +84,8 @@ namespace ixvaTec
         {
             base.ViewIsAppearing(sender, e);
             GetPlaces();
-            // Null when LocationTypeId matches neither Gym nor Home; Save then throws reading
-            // SelectedPlace.id.
+            // Null when LocationTypeId matches neither Gym nor Home; Save then keeps the stored
+            // LocationTypeId.
             this.SelectedPlace = Places.FirstOrDefault(p => p.id == WorkoutLog.LocationTypeId);
             RaisePropertyChanged("SelectedPlace");
 
@@ -168,7 +168,8 @@ namespace ixvaTec
                 if (WorkoutLog != null)
                 {
                     WorkoutLog.name = WorkoutName;
-                    WorkoutLog.LocationTypeId = SelectedPlace.id;
+                    if (SelectedPlace != null)
+                        WorkoutLog.LocationTypeId = SelectedPlace.id;
                     WorkoutLog.DateCreated = WorkoutDate;
                     WorkoutLog.MoodId = MoodId;
                     // Week number is recalculated because the start date may have moved.
