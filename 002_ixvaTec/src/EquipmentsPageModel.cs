@@ -184,6 +184,8 @@ namespace ixvaTec
                 // base of 2 becomes 3 for big muscles and 1 for small ones. A base of 3 or more
                 // gives big muscles one extra, plus one more if sets were left over, and small
                 // muscles one fewer. With a base of 1, every category keeps 1.
+                totalExercisePerCategory = totalExercisePerCategoryTmp;
+
                 if (bigMuscleExerciseCount > 0)
                 {
                     if (totalExercisePerCategoryTmp >= 3)
@@ -335,7 +337,7 @@ namespace ixvaTec
                                 mechanicType = new MechanicType { id = 2, name = "Isolation" };
                             }
 
-                            newEx = exercises.Where(i => i.Equipments != null && i.Equipments.Any(e => equipmentIds.Contains(e.id)) && i.MechanicTypeId == mechanicType.id && i.LevelId <= levelId).OrderByDescending(e => e.LevelId).ThenBy(e => e.status).OrderByDescending(e => e.Equipments[0].ExecutionPriority).ToList();
+                            newEx = exercises.Where(i => i.Equipments != null && (equipmentIds.Contains(0) || i.Equipments.Any(e => equipmentIds.Contains(e.id))) && i.MechanicTypeId == mechanicType.id && i.LevelId <= levelId).OrderByDescending(e => e.LevelId).ThenBy(e => e.status).OrderByDescending(e => e.Equipments[0].ExecutionPriority).ToList();
                         }
                     }
                 }
