@@ -63,7 +63,7 @@ namespace ixvaTec
                         var similarWorkoutLogSetMappings =
                            similarWorkoutLogExerciseMappings
                            .Where(logExercise => logExercise.WorkoutLogExerciseMapping.Exerciseid == currentWorkoutLogExerciseMapping.Exerciseid)
-                           .Select(logExercise => new { workoutlogSet = logExercise.WorkoutLogExerciseMapping.WorkoutLogSetMappings.FirstOrDefault(x => x.IsCompleted == true), logExercise.DateCreatedLocal }).ToList();
+                           .SelectMany(logExercise => logExercise.WorkoutLogExerciseMapping.WorkoutLogSetMappings.Where(x => x.IsCompleted == true).Select(set => new { workoutlogSet = set, logExercise.DateCreatedLocal })).ToList();
 
                         if (similarWorkoutLogSetMappings.Count > 0)
                         {
