@@ -41,9 +41,9 @@ namespace ixvaTec
             if (ViewModel == null)
                 ViewModel = (BaseExerciseSearchPageModel)BindingContext;
 
-            // A bound of zero or less is never copied to the view model, so moving a thumb to 0
-            // keeps the previous value there.
-            if (e.Start > 0)
+            // A lower bound below zero, or an upper bound of zero or less, is never copied to the
+            // view model, so such a value keeps the previous one there.
+            if (e.Start >= 0)
                 ViewModel.RatingFrom = e.Start;
             if (e.End > 0)
                 ViewModel.RatingTo = e.End;
