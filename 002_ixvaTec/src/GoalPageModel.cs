@@ -56,8 +56,11 @@ namespace ixvaTec
                 WizardModal = wzModel;
             }
 
+            if (WizardModal == null)
+                return;
+
             // GenderId 1 selects the male images; any other value, including 0 on a fresh model,
-            // selects the female ones. If the cache read returned null, this line throws.
+            // selects the female ones. If the cache read returned null, the images stay unset.
             BuildMuscleImage = WizardModal.GenderId == 1 ? "buildmuscleman.jpg" : "buildmusclewoman.jpg";
             LoseFatImage = WizardModal.GenderId == 1 ? "loseweightman.jpg" : "loseweightwoman.jpg";
         }
