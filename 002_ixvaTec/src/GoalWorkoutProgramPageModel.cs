@@ -286,12 +286,13 @@ namespace ixvaTec
 
             if (!string.IsNullOrWhiteSpace(SearchText))
             {
-                // Split with no arguments breaks on whitespace, so runs of spaces give empty
-                // terms, and an empty term matches every name.
-                string[] seeds = SearchText.Split();
+                // Split breaks on whitespace and drops the empty terms that runs of spaces would
+                // give, since an empty term matches every name; the whole-text match ignores the
+                // outer spaces.
+                string[] seeds = SearchText.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 
                 // Matching ignores case by lowering both sides, and a null name would throw here.
-                var result = BaseItems?.Where(i => i.name.ToLower().Contains(SearchText.ToLower()))
+                var result = BaseItems?.Where(i => i.name.ToLower().Contains(SearchText.Trim().ToLower()))
                      .OrderBy(e => e.name).ToList();
 
                 if (seeds.Length > 1)
