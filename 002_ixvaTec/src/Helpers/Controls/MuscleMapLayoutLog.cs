@@ -90,6 +90,7 @@ namespace ixvaTec.Helpers.Controls
         {
             // A fresh grid and fresh layouts are built on every call, so images from an earlier
             // list never carry over.
+            var version = ++_setUiVersion;
             this.mainSL = new Grid() { BackgroundColor = Color.Transparent };
             try
             {
@@ -143,6 +144,8 @@ namespace ixvaTec.Helpers.Controls
                         {
                             var dBase = new ixvaTecDB();
                             var exercise = await dBase.GetExerciseAsync(workoutExerciseBase.Exerciseid);
+                            if (version != _setUiVersion)
+                                return;
                             if (exercise != null )
                             {
                                 var muscles = exercise?.Muscles?.Count;
@@ -208,6 +211,7 @@ namespace ixvaTec.Helpers.Controls
         private AbsoluteLayout absoluteLayoutFront;
         private AbsoluteLayout absoluteLayoutBack;
         private Grid mainSL;
+        private int _setUiVersion;
         /// <summary>
         /// Stretches the image over the whole front or back layout so each overlay lines up with
         /// the outline beneath it.
