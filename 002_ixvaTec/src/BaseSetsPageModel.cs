@@ -22,11 +22,12 @@ namespace ixvaTec
         public List<WeightUnit> WeightUnits { get; set; }
 
         /// <summary>
-        /// Prompts for a rest time in seconds and returns the entered value as an int.
+        /// Prompts for a rest time in seconds and returns the entered value as an int; -1 when the
+        /// prompt is cancelled.
         /// </summary>
         public async Task<int> GetRestTime()
         {
-            return await PromptFitnessDialogs.ShowAsync<int>(AppRes.RestTime, AppRes.Cancel, AppRes.Save, AppRes.secSign);
+            return await PromptFitnessDialogs.ShowAsync<int>(AppRes.RestTime, AppRes.Cancel, AppRes.Save, AppRes.secSign, -1);
         }
         public Command SettingsCommand
         {

@@ -331,7 +331,10 @@ namespace ixvaTec
 
         public Command RestTimeCommand => new Command<WorkoutLogSetMapping>(async (WorkoutLogSetMapping selected) =>
         {
-            selected.RestTimeInSecs = await GetRestTime();
+            var restTime = await GetRestTime();
+            if (restTime < 0)
+                return;
+            selected.RestTimeInSecs = restTime;
             using (var cacheDb = new AkavacheDB())
             {
                 await cacheDb.Save(this.WorkoutLog, this.WorkoutLog.Key, true);

@@ -61,7 +61,10 @@ namespace ixvaTec
                 {
                     // Only the chosen set is changed, but the whole workout is saved under its
                     // key.
-                    selected.RestTimeInSecs = await GetRestTime();
+                    var restTime = await GetRestTime();
+                    if (restTime < 0)
+                        return;
+                    selected.RestTimeInSecs = restTime;
                     using (AkavacheDB database = new AkavacheDB())
                     {
                         await database.Save<Workout>(this.Workout, this.Workout.Key);

@@ -14,10 +14,11 @@ namespace ixvaTec.Helpers.Controls
         /// parsed as int and converted with Convert.ChangeType.
         /// </summary>
         public static async Task<T> ShowAsync<T>(
-        string title, string cancelText, string okText, string formatString = null)
+        string title, string cancelText, string okText, string formatString = null, T cancelValue = default)
         {
-            // Stays default when an error is reported; text that fails to parse gives 0.
-            T measure = default;
+            // Stays cancelValue on cancel or when an error is reported; text that fails to parse
+            // gives 0.
+            T measure = cancelValue;
             try
             {
                 var isDecimal = typeof(T) == typeof(decimal);
@@ -27,8 +28,7 @@ namespace ixvaTec.Helpers.Controls
 
                 EventHandler<string> callback = (sender, e) =>
                 {
-                    // A null reply does not release the wait, so the call keeps waiting until a
-                    // non-null value arrives.
+                    // A null reply leaves the measure at cancelValue and still releases the wait.
                     if (e != null)
                     {
                         if (isDecimal)
@@ -43,11 +43,11 @@ namespace ixvaTec.Helpers.Controls
                             int.TryParse(e.ToString(), out input);
                             measure = (T)Convert.ChangeType(input, typeof(T));
                         }
-                        waitHandle.Set();
                     }
+                    waitHandle.Set();
                 };
                 // Unsubscribing on close stops a reused page from writing into a finished call.
-                popupPage.Disappearing += delegate { popupPage.CallbackEvent -= callback; };
+                popupPage.Disappearing += delegate { popupPage.CallbackEvent -= callback; waitHandle.Set(); };
 
                 await PopupEssentials.PromptDialogs.PushNewPopup(popupPage);
 
