@@ -13,6 +13,13 @@ namespace ixvaTec.Helpers.Controls
         public ToolBarItemBindable()
         {
             InitVisibility();
+            PropertyChanged += (sender, e) =>
+            {
+                if (e.PropertyName == "Parent")
+                {
+                    InitVisibility();
+                }
+            };
         }
 
         // For the init value to be set
@@ -39,8 +46,8 @@ namespace ixvaTec.Helpers.Controls
             try
             {
                 var itemToChange = bindable as ToolBarItemBindable;
-                // Items not yet on a page are skipped; the stored value takes effect at the next
-                // change after attaching.
+                // Items not yet on a page are skipped; the stored value is applied when the item
+                // is attached.
                 if (itemToChange != null && itemToChange.Parent == null)
                 {
                     return;
