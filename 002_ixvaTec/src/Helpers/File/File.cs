@@ -142,7 +142,7 @@ namespace ixvaTec.Helpers.File
             //Assign the PDF page headers
             pdfDocument.Template.Top = header;
             //Create the footer template
-            PdfPageTemplateElement footer = CreateFooter(new RectangleF(clientsize.Height - 20, clientsize.Width - 20, 20, 20), clientsize);
+            PdfPageTemplateElement footer = CreateFooter(new RectangleF(0, 0, clientsize.Width, 20), clientsize);
             //Assign the PDF page footers
             pdfDocument.Template.Bottom = footer;
         }
@@ -162,7 +162,7 @@ namespace ixvaTec.Helpers.File
             // The composite field takes the footer bounds so its text stays inside the footer
             // template.
             compositeField.Bounds = footer.Bounds;
-            compositeField.Draw(footer.Graphics, new PointF(clientsize.Height - 10, clientsize.Width / 2));
+            compositeField.Draw(footer.Graphics, new PointF(clientsize.Width / 2, 0));
 
             return footer;
         }
@@ -248,7 +248,7 @@ namespace ixvaTec.Helpers.File
                         // Each name is prefixed with a comma, and the first comma is stripped
                         // below. For example, ",Barbell,Bench" becomes "Barbell,Bench".
                         workoutexercise.exercise.Equipments.ForEach(s => equipmentsstring += "," + s.name);
-                        row.Cells[2].Value = workoutexercise.exercise.ExerciseCategory.name + " / " + (equipmentsstring.Length > 0 ? equipmentsstring.Remove(0, 1) : "");
+                        row.Cells[2].Value = workoutexercise.exercise.ExerciseCategory?.name + " / " + (equipmentsstring.Length > 0 ? equipmentsstring.Remove(0, 1) : "");
 
                         PdfGrid pdfSetGrid = new PdfGrid();
                         pdfSetGrid.Style = new PdfGridStyle() { Font = font };
@@ -362,7 +362,7 @@ namespace ixvaTec.Helpers.File
                         row.Cells[1].Value = workoutexercise.exercise.name;
                         string equipmentsstring = "";
                         workoutexercise.exercise.Equipments.ForEach(s => equipmentsstring += "," + s.name);
-                        row.Cells[2].Value = workoutexercise.exercise.ExerciseCategory.name + " / " + (equipmentsstring.Length > 0 ? equipmentsstring.Remove(0, 1) : "");
+                        row.Cells[2].Value = workoutexercise.exercise.ExerciseCategory?.name + " / " + (equipmentsstring.Length > 0 ? equipmentsstring.Remove(0, 1) : "");
 
                         PdfGrid pdfSetGrid = new PdfGrid();
                         pdfSetGrid.Style = new PdfGridStyle() { Font = font };
