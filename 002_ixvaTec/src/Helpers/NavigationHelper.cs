@@ -10,7 +10,7 @@ namespace ixvaTec.Helpers
     {
         /// <summary>
         /// Pushes P as a modal page, passing obj as its data. The push happens only when the stack
-        /// is empty or the top page's binding context is already a P; otherwise the call does
+        /// is empty or the top page's binding context is not already a P; otherwise the call does
         /// nothing.
         /// </summary>
         public static async Task PushModalPageAsync<P, T>(IPageModelCoreMethods CoreMethods, T obj, bool animate = true) where P : FreshBasePageModel
@@ -18,7 +18,7 @@ namespace ixvaTec.Helpers
             var navigation = Application.Current.MainPage.Navigation;
 
             if (navigation.NavigationStack.Count == 0 ||
-                navigation.NavigationStack.Last().BindingContext is P)
+                !(navigation.NavigationStack.Last().BindingContext is P))
             {
                 await CoreMethods.PushPageModel<P>(obj, true, animate);
             }
