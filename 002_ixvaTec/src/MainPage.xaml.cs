@@ -120,7 +120,7 @@ namespace ixvaTec
                             foreach (var model in models)
                             {
                                 model.BindingContext = null;
-                                Navigation.RemovePage(model);
+                                await Navigation.PopModalAsync(false);
                             }
                         }
 
