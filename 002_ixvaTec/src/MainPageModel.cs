@@ -583,13 +583,18 @@ namespace ixvaTec
                     {
                         // Shows only the first five logs in the sorted order, while
                         // cacheWorkoutLogs keeps the full list for deletions. When there are no
-                        // logs, the old WorkoutLogs stays as it was.
+                        // logs, WorkoutLogs is replaced with an empty collection.
                         var workoutLogs = cacheWorkoutLogs.Take(5).ToList();
                         if (workoutLogs.Any())
                         {
                             WorkoutLogs = new ObservableCollection<WorkoutLog>(workoutLogs);
                             RaisePropertyChanged(nameof(WorkoutLogs));
                         }
+                    }
+                    else
+                    {
+                        WorkoutLogs = new ObservableCollection<WorkoutLog>();
+                        RaisePropertyChanged(nameof(WorkoutLogs));
                     }
                 }
             }
