@@ -859,8 +859,8 @@ namespace ixvaTec
 
             this.StopForegroundService();
             App.IsInSetsPlay = false;
-            // Leaving the page with disconnectWatch false keeps the app-wide watch flag set.
-            App.IsSaWatchConnected = !disconnectWatch;
+            // Leaving the page with disconnectWatch false leaves the app-wide watch flag as it was.
+            App.IsSaWatchConnected = App.IsSaWatchConnected && !disconnectWatch;
         }
 
         public override async Task<bool> DeleteData<T>(T deletedItem)
