@@ -251,8 +251,9 @@ namespace ixvaTec
             {
                 this.AllPrograms.Remove(DeletedItem);
                 this.RaisePropertyChanged("AllPrograms");
+                return true;
             }
-            return true;
+            return false;
         }
     }
 }
