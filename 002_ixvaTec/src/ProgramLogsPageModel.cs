@@ -291,8 +291,7 @@ namespace ixvaTec
                     ProgramLog deletedProgramLog = DeletedItem as ProgramLog;
                     if (await cachedb.Delete<ProgramLog>(deletedProgramLog.Key))
                     {
-                        var allProgramLogs = await cachedb.GetAllProgramLogs();
-                        allProgramLogs.Remove(deletedProgramLog);
+                        AllProgramLogs?.Remove(deletedProgramLog);
                         Programs.Remove(deletedProgramLog);
                         RaisePropertyChanged(nameof(Programs));
                         TotalCount = Programs.Count();
