@@ -151,6 +151,8 @@ namespace ixvaTec
             // its own data.
             if (!DataLoaded)
                 await GetInitialData();
+            else
+                DataLoaded = false;
         }
         #endregion
 
@@ -167,8 +169,8 @@ namespace ixvaTec
                     using (var db = new ixvaTecDB())
                     {
                         allNotifications = await db.GetAll<WorkoutSchedule>();
-                        // With a programLogKey, nothing is deleted and success stays false. Even
-                        // so, every stored notification id is cancelled in both cases.
+                        // With a programLogKey, nothing is deleted and success stays false, and no
+                        // notification is cancelled.
                         if(programLogKey==null)
                         success = await db.DeleteAll<WorkoutSchedule>();
                     }
@@ -176,6 +178,7 @@ namespace ixvaTec
                     {
                         // Cancelling is wrapped on its own so a notification failure doesn't turn
                         // a completed database delete into a reported failure.
+                        if (programLogKey == null)
                         CrossNotifications.Current.CancelAll(allNotifications.Where(s => s.NotificationId.HasValue).Select(s => s.NotificationId.Value).ToList());
                     }
                     catch (Exception ex)
@@ -731,6 +734,7 @@ namespace ixvaTec
                     location = AppRes.Gym,
                     notes = notificationMessage,
                     WorkoutKey = scheduledWorkout.Workout.Key,
+                    isCustomWorkout = !scheduledWorkout.Workout.IsReadOnly,
                     ProgramLogKey=AkavacheDB.CurrentProgramLogKey,
                     DayNo=scheduledWorkout.DayNo,
                     WeekNo=weekNo,
