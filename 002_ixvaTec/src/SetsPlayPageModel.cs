@@ -1113,15 +1113,17 @@ namespace ixvaTec
                         return true;
                     }
 
-                    // The lift time is the planned seconds minus the displayed seconds. For
-                    // example, a 42 s plan stopped with 12 s left on a countdown gives 30. If the
-                    // conversion throws, the time is recorded as 0.
+                    // On a countdown the lift time is the planned seconds minus the displayed
+                    // seconds. For example, a 42 s plan stopped with 12 s left gives 30. In
+                    // count-up mode it is the displayed seconds. If the conversion throws, the
+                    // time is recorded as 0.
                     int clearTime = 0;
                     try
                     {
-                        // In count-up mode TimeSpan holds the elapsed time, so this difference is
-                        // not the time spent lifting.
-                        clearTime = totalSecs - Convert.ToInt32(TimeSpan.TotalSeconds);
+                        // In count-up mode TimeSpan already holds the elapsed time.
+                        clearTime = WorkoutLog.IsNonStop && ActiveWorkoutLogSetMapping?.SetTypeId != 3
+                            ? totalSecs - Convert.ToInt32(TimeSpan.TotalSeconds)
+                            : Convert.ToInt32(TimeSpan.TotalSeconds);
                     }
                     catch (Exception)
                     {
