@@ -1,8 +1,10 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using Fitness.Shared.Components;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -49,7 +51,8 @@ namespace ixvaTec
 			base.OnAppearing();
 			await img.Animate( new HeartAnimation() );
 			await Task.Delay( 2000 );
-			await Navigation.RemovePopupPageAsync( this );
+			if( PopupNavigation.Instance.PopupStack.Contains( this ) )
+				await Navigation.RemovePopupPageAsync( this );
 		}
     }
 }
