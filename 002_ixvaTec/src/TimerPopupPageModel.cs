@@ -75,9 +75,10 @@ namespace ixvaTec
                             try
                             {
                                 NextWorkoutLogSetMapping = mapping?.WorkoutLogSetMappings.FirstOrDefault(s => s.SetNumber == SetNumber);
+                                WorkoutLogSetMapping previousSet = null;
                                 if (setNumber > 1)
                                 {
-                                    var previousSet = mapping?.WorkoutLogSetMappings.SingleOrDefault(s => s.SetNumber == SetNumber - 1);
+                                    previousSet = mapping?.WorkoutLogSetMappings.SingleOrDefault(s => s.SetNumber == SetNumber - 1);
                                     // The weight is carried over from the previous set even if one
                                     // was already entered; with no previous set, the weight
                                     // becomes 0.
@@ -88,14 +89,14 @@ namespace ixvaTec
                                 if (NextWorkoutLogSetMapping != null)
                                 {
                                     var suggestion = AppRes.NextSet + " " + NextWorkoutLogSetMapping.AmountExec + " " + NextWorkoutLogSetMapping.SetTypeExec.name;
-                                    // Fewer reps than the current set advise more weight and more
+                                    // Fewer reps than the previous set advise more weight and more
                                     // reps advise less; equal counts add no advice. For example, 8
                                     // against 10 gives IncreaseWeight.
-                                    if (NextWorkoutLogSetMapping?.AmountExec < set.AmountExec)
+                                    if (NextWorkoutLogSetMapping.AmountExec < previousSet?.AmountExec)
                                     {
                                         suggestion = suggestion + " " + AppRes.IncreaseWeight;
                                     }
-                                    else if (NextWorkoutLogSetMapping?.AmountExec > set.AmountExec)
+                                    else if (NextWorkoutLogSetMapping.AmountExec > previousSet?.AmountExec)
                                     {
                                         suggestion = suggestion + " " + AppRes.DecreaseWeight;
                                     }
