@@ -210,11 +210,9 @@ namespace ixvaTec
                         if (DateTime.Now.Year * 12 + DateTime.Now.Month > vm.StartDate.Year * 12 + vm.StartDate.Month)
                         {
                             vm.StartDate = vm.StartDate.AddMonths(+1);
-                            // EndDate is moved by AddMonths on its own rather than recomputed from
-                            // StartDate. Month ends can drift this way: 31 Jan minus one month
-                            // gives 28/29 Feb, and adding a month back gives 28/29 Mar instead of
-                            // 31 Mar.
-                            vm.EndDate = vm.EndDate.AddMonths(+1);
+                            // EndDate is recomputed from StartDate as the first of the next month
+                            // minus one day, so the month end always matches the month's length.
+                            vm.EndDate = vm.StartDate.AddMonths(1).AddDays(-1);
                             lblDateRange.Text = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(vm.StartDate.Month) ?? "";
                         }
                         break;
@@ -255,7 +253,7 @@ namespace ixvaTec
                         break;
                     case 2:  //selectedIndex=2 => Label show month
                         vm.StartDate = vm.StartDate.AddMonths(-1);
-                        vm.EndDate = vm.EndDate.AddMonths(-1);
+                        vm.EndDate = vm.StartDate.AddMonths(1).AddDays(-1);
                         lblDateRange.Text = CultureInfo.CurrentCulture.DateTimeFormat.GetMonthName(vm.StartDate.Month) ?? "";
                         break;
                     case 3:  //selectedIndex=3 => Label show year
