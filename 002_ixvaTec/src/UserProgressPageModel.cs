@@ -149,9 +149,8 @@ namespace ixvaTec
             {
                 if (FilteredWorkoutLogs?.Count > 0)
                 {
-                    // The window is widened by one day on each side, so logs from the day before
-                    // StartDate and the day after EndDate are also counted.
-                    FilteredWorkoutLogs = FilteredWorkoutLogs.Where(w => StartDate.Date.AddDays(-1) <= w.DateCreatedLocal.Date && EndDate.Date.AddDays(1) >= w.DateCreatedLocal.Date).OrderByDescending(w => w.DateCreatedLocal).ToList();
+                    // Only logs from StartDate through EndDate, both inclusive, are counted.
+                    FilteredWorkoutLogs = FilteredWorkoutLogs.Where(w => StartDate.Date <= w.DateCreatedLocal.Date && EndDate.Date >= w.DateCreatedLocal.Date).OrderByDescending(w => w.DateCreatedLocal).ToList();
                     TotalWorkouts = FilteredWorkoutLogs?.Count() ?? 0;
                     RaisePropertyChanged(nameof(TotalWorkouts));
                     if (FilteredWorkoutLogs?.Count > 0)
@@ -355,9 +354,8 @@ namespace ixvaTec
         {
             try
             {
-                // Resetting here clears the running total that GetListStats started, so each call
-                // begins from zero before the ChartBy check below.
-                totallift = 0;
+                // The running total that GetListStats started carries across calls; the ChartBy
+                // check below decides how each group adds to it.
                 var reps = 0;
                 var sets = 0;
                 bool isWeightExist = true;
@@ -390,7 +388,7 @@ namespace ixvaTec
                 else
                     totallift = lifttotal;
 
-                var lifttext = totallift.GetWeightFormat();
+                var lifttext = lifttotal.GetWeightFormat();
 
                 var reportModel = new ReportModel
                 {
@@ -424,10 +422,10 @@ namespace ixvaTec
                             // Estimated one-rep max is weight * 36 / (37 - reps), converted to kg
                             // first; 100 kg for 10 reps gives 3600 / 27 = 133. At 37 reps the
                             // divisor is zero.
-                            total = setMappings?.Count > 0 ? setMappings.Where(s => s.IsCompleted).Max(s => Math.Round(((s.WeightUnitId == 1 ? s.Weight : s.Weight * 0.453592) * 36) / (37 - s.AmountExec), 0, MidpointRounding.ToEven)) : 0;
+                            total = setMappings?.Count > 0 ? setMappings.Where(s => s.IsCompleted).Max(s => (double?)Math.Round(((s.WeightUnitId == 1 ? s.Weight : s.Weight * 0.453592) * 36) / (37 - s.AmountExec), 0, MidpointRounding.ToEven)) : 0;
                         }
                         else
-                            total = setMappings?.Count > 0 ? setMappings.Where(s => s.IsCompleted).Max(s => Math.Round(((s.WeightUnitId == 2 ? s.Weight : s.Weight * 2.20462) * 36) / (37 - s.AmountExec), 0, MidpointRounding.ToEven)) : 0;
+                            total = setMappings?.Count > 0 ? setMappings.Where(s => s.IsCompleted).Max(s => (double?)Math.Round(((s.WeightUnitId == 2 ? s.Weight : s.Weight * 2.20462) * 36) / (37 - s.AmountExec), 0, MidpointRounding.ToEven)) : 0;
                     }
                     break;
                 case (int)ChartFilter.BestSet:
@@ -436,11 +434,11 @@ namespace ixvaTec
                         if (AkavacheDB.UserPreferences?.UnitSystemId == 1)
                         {
                             total = setMappings?.Count > 0 ? setMappings.Where(s => s.IsCompleted)?.
-                            Max(s => s.WeightUnitId == 1 ? s.Weight : s.Weight * 0.453592) : 0;
+                            Max(s => (double?)(s.WeightUnitId == 1 ? s.Weight : s.Weight * 0.453592)) : 0;
                         }
                         else
                             total = setMappings?.Count > 0 ? setMappings.Where(s => s.IsCompleted)?.
-                             Max(s => s.WeightUnitId == 2 ? s.Weight : s.Weight * 2.20462) : 0;
+                             Max(s => (double?)(s.WeightUnitId == 2 ? s.Weight : s.Weight * 2.20462)) : 0;
                     }
                     break;
                 case (int)ChartFilter.TotalTime:
