@@ -24,6 +24,7 @@ namespace ixvaTec
         }
 
         public bool IsModal { get; set; }
+        private bool _exitButtonAdded;
         public override void Init(object initData)
         {
             if (initData != null)
@@ -46,13 +47,13 @@ namespace ixvaTec
             try
             {
 
-                if (IsModalAndHasPreviousNavigationStack())
+                if (!_exitButtonAdded && IsModalAndHasPreviousNavigationStack())
                 {
 
-                    // ViewIsAppearing runs on every appearance, so each return to this page adds
-                    // another Close item.
+                    // ViewIsAppearing runs on every appearance, so the Close item is added only once.
                     var exitButton = new ToolbarItem(AppRes.Close, "", () => { CoreMethods.PopModalNavigationService(); });
                     ToolbarItems.Add(exitButton);
+                    _exitButtonAdded = true;
                 }
             }
             catch (Exception ex) { ExceptionComponent.Report(ex, $"ToolbarItems:", ToolbarItems); }
