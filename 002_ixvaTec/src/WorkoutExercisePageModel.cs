@@ -417,10 +417,10 @@ namespace ixvaTec {
         private WorkoutExerciseMapping GetExerciseWorkoutExerciseMapping (int displayOrder, Exercise exercise, bool isSuperSet, bool isCurrent, (int SetNumber, int SetType) SetOrTime, bool isTimeOnly, int restTimeInSecs) {
             var workoutExerciseMapping = new List<WorkoutSetMapping> ();
             var setCount = SetOrTime.SetNumber;
-            // Both time (2) and until failure (3) produce a single set here, with the entered
-            // number in AmountExec. Only reps expands to one set per count. Example: reps with 4
+            // Time (2) produces a single set here, with the entered number in AmountExec. Reps and
+            // until failure expand to one set per count. Example: reps with 4
             // gives sets 1..4 with AmountExec 10.
-            if (SetOrTime.SetType > 1) {
+            if (SetOrTime.SetType == 2) {
                 var set = new WorkoutSetMapping {
                     SetTypeId = SetOrTime.SetType,
                     AmountExec = setCount,
