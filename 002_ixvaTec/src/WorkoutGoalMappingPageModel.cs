@@ -120,11 +120,14 @@ namespace ixvaTec
         async Task GetWorkouts(int? goalId = null, int? placeId = null)
         {
             var Filters = new SelectedFilters();
-            // Only a positive goal id pushes filters; a null or 0 id pushes the template page
-            // unfiltered, dropping any placeId.
-            if (goalId != null && goalId > 0)
+            // A positive goal id or a place id pushes filters; otherwise the template page
+            // is pushed unfiltered.
+            if ((goalId != null && goalId > 0) || placeId != null)
             {
-                Filters.GoalId = goalId.Value;
+                if (goalId != null && goalId > 0)
+                {
+                    Filters.GoalId = goalId.Value;
+                }
                 if (placeId != null)
                 {
                     Filters.Place = new Place() { id = placeId.Value };
@@ -138,8 +141,8 @@ namespace ixvaTec
 
         public Command HomeWorkoutsCommand => new Command(async () =>
         {
-            // Home has place id 2 in the place lists; with no goal id this call ends in the
-            // unfiltered push.
+            // Home has place id 2 in the place lists; this call pushes the templates
+            // filtered by that place.
             int? _placeId = 2;
             await GetWorkouts(placeId: _placeId);
         });

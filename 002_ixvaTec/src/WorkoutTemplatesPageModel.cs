@@ -97,6 +97,8 @@ namespace ixvaTec
             try
             {
                 await GetDataAndFilters(true, true, SelectedFilters);
+                // GetData lists the goal's templates unfiltered; a place passed in is applied here.
+                if (SelectedFilters?.Place != null) await FindAsync();
             }
             catch (System.Exception ex)
             {
@@ -118,7 +120,7 @@ namespace ixvaTec
                     {
                         AssignButton = true;
                         //Prefilter by selected goal 
-                        if (SelectedFilters?.GoalId != null)
+                        if (SelectedFilters?.GoalId > 0)
                         {
                             // With a goal chosen, program-only templates are dropped as well as
                             // those lacking that goal.
