@@ -238,6 +238,7 @@ namespace ixvaTec
                 if (!Settings.IsOnline())
                 {
                     NotificationComponent.ShowToast(AppRes.NoInternet, false, "#000000");
+                    IsBusy = false;
                     return;
                 }
                 if (Settings.IsLoggedIn)
@@ -282,9 +283,9 @@ namespace ixvaTec
             {
                 InfoText = AppRes.InfoWorkoutListPage;
                 IsLabelVisible = !IsOthers;
-                // No results clear the list so the empty-state text shows, and TotalCount becomes
-                // 0.
-                WorkoutTemplates = null;
+                // No results clear the user's own list so the empty-state text shows. Pages of
+                // the other-users list already shown are kept.
+                if (!IsOthers) WorkoutTemplates = null;
                 LoadMoreOption = LoadMoreOption.None;
             }
             #endregion
