@@ -71,7 +71,10 @@ namespace ixvaTec
                 foreach (var item in focusModalPages)
                 {
                     item.BindingContext = null;
-                    Navigation.RemovePage(item);
+                    if (Navigation.ModalStack.LastOrDefault() == item)
+                    {
+                        Navigation.PopModalAsync(false);
+                    }
                 }
             }
         }
