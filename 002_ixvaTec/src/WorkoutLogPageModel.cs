@@ -601,6 +601,7 @@ namespace ixvaTec
                     TotalExercises = WorkoutLog.workoutLogExerciseMappings.Count();
                     TotalSets = 0;
                     TotalReps = 0;
+                    TotalLiftTime = 0;
 
                     foreach (WorkoutLogExerciseMapping exMapping in WorkoutLog.workoutLogExerciseMappings)
                     {
@@ -615,9 +616,8 @@ namespace ixvaTec
                             {
                                 foreach (WorkoutLogSetMapping set in exMapping.WorkoutLogSetMappings)
                                 {
-                                    // TotalLiftTime is added to, not reset, before this loop, so
-                                    // its starting value carries into the sum; it is divided by 60
-                                    // after the loop.
+                                    // TotalLiftTime is reset before this loop and summed in
+                                    // seconds; it is divided by 60 after the loop.
                                     TotalLiftTime = TotalLiftTime + set.TotalLiftTime;
                                     // Only sets of type 1 add to the rep total; every set still
                                     // counts toward sets, lift time and calories.
