@@ -398,7 +398,6 @@ namespace ixvaTec
                     var message = $"{time}|{TotalExercises.ToString()}|{TotalWeightLifted}|{TotalCaloriesBurnt}";
                     CrossSAServices.SendMessage($"6|{message}");
                 }
-                App.IsSaWatchConnected = false;
             }
             catch (Exception ex)
             {
