@@ -289,13 +289,13 @@ namespace ixvaTec
                     if (!string.IsNullOrWhiteSpace(ProgramLogkey))
                     {
                         // A program log key narrows the list to logs whose ProgramLogKey contains
-                        // it. The full-text results are then appended, so a log found both ways
-                        // appears twice.
+                        // it. The full-text search then runs over that subset.
                         logs = AllWorkoutLogs.Where(p => p.ProgramLogKey.Contains(ProgramLogkey)).ToList();
                     }
-                    // The full-text search runs over AllWorkoutLogs, not over the program subset
-                    // above, so it can add logs from other programs.
-                    var fullContainlog = FullTextSearch(AllWorkoutLogs).ToList();
+                    // The full-text search runs over the program subset when a key is set,
+                    // otherwise over AllWorkoutLogs.
+                    var fullContainlog = FullTextSearch(string.IsNullOrWhiteSpace(ProgramLogkey) ? AllWorkoutLogs : logs).ToList();
+                    logs.Clear();
                     if (fullContainlog?.Count > 0)
                     {
                         logs.AddRange(fullContainlog);
