@@ -167,7 +167,7 @@ namespace ixvaTec
 
         private void btnHelp_Clicked(object sender, EventArgs e)
         {
-            btnAdd.IsVisible = true;
+            btnAdd.IsVisible = vm?.Workout?.IsOthers != true;
             btnTrack.IsVisible = true;
         }
 
