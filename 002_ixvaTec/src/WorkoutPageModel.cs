@@ -112,8 +112,8 @@ namespace ixvaTec
                         {
                             var prompt_Workout_Description = ixvaTec.ResDics.PopupStyles.GetPromptSettings(this.Workout.description ?? AppRes.EnterDescription);
                             string workoutdescription = await PopupEssentials.PromptDialogs.ShowAsync<string>(AppRes.Description, AppRes.Cancel, AppRes.Save, prompt_Workout_Description);
-                            // The prompt result is stored and saved as returned, including when
-                            // the dialog is cancelled.
+                            // An empty result means the dialog was cancelled, so nothing is stored.
+                            if (string.IsNullOrEmpty(workoutdescription)) return;
                             this.Workout.description = this.WorkoutDescription = workoutdescription;
                             AkavacheDB akavacheDB = new AkavacheDB();
                             await akavacheDB.SaveAsync(this.Workout, this.Workout.Key);
