@@ -38,6 +38,7 @@ namespace ixvaTec
             }
             catch (Exception ex)
             {
+                lockWorkout = false;
                 ex.Report(nameof(e.RowData), e.RowData);
             }
         }
