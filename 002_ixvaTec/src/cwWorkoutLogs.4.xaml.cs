@@ -12,7 +12,7 @@ namespace ixvaTec
             InitializeComponent();
             // Resolving through FreshMvvm lets the container supply the view model; set after
             // InitializeComponent so bindings attach to built controls.
-            BindingContext = FreshPageModelResolver.ResolvePageModel<cwWorkoutLogsViewModel>();
+            BindingContext = FreshPageModelResolver.ResolvePageModel<cwWorkoutLogsViewModel>().BindingContext;
         }
     }
 }
