@@ -58,7 +58,7 @@ namespace myServices
 						CreateForegroundService();
 					}
 				}
-				else if (intent.Action.Equals("ixvaTec.action.STOP_SERVICE") && ixvaTec.App.IsForegroundServiceRunning)
+				else if (intent.Action.Equals("ixvaTec.action.STOP_SERVICE"))
 				{
 					ixvaTec.App.IsForegroundServiceRunning = false;
 					// Before API 24 only the boolean overload of StopForeground exists.
