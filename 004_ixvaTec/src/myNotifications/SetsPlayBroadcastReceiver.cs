@@ -132,7 +132,7 @@ namespace myNotifications
 							}
 							// Only the first 10 characters of the workout name are kept, e.g.
 							// "Full Body Blast" becomes "Full Body ".
-							var message = $"{Fitness.Shared.Resx.AppRes.Week} {schedule.WeekNo} {Fitness.Shared.Resx.AppRes.Day} {schedule.DayNo} {new string(schedule.workout.name.Take(10).ToArray())}";
+							var message = $"{Fitness.Shared.Resx.AppRes.Week} {schedule.WeekNo} {Fitness.Shared.Resx.AppRes.Day} {schedule.DayNo} {new string((schedule.workout?.name ?? string.Empty).Take(10).ToArray())}";
 							var notification = new Notification
 							{
 								Id = schedule.NotificationId ?? notificationId,
