@@ -33,6 +33,7 @@ namespace Fitness.Shared.Components
             try
             {
                 // A weight below 1 is taken as unset and replaced by a 70 kg default.
+                bool isDefaultWeight = weight < 1;
                 if (weight < 1)
                 {
                     weight = 70;
@@ -40,11 +41,14 @@ namespace Fitness.Shared.Components
                 }
 
                 // && binds tighter than ||, so the stored preference alone also triggers
-                // conversion. Weight goes from pounds to kg and height from feet to cm.
+                // conversion. A stored weight goes from pounds to kg and height from feet to cm.
                 if (bodyStats != null && bodyStats.UnitSystemId == 2 ||
                     AkavacheDB.UserPreferences?.UnitSystemId == 2)
                 {
-                    weight /= 2.205;
+                    if (!isDefaultWeight)
+                    {
+                        weight /= 2.205;
+                    }
                     height *= 30.48;
                 }
 
