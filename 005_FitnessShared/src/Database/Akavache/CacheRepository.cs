@@ -69,15 +69,16 @@ namespace Fitness.Shared.Database.Akavache {
                 return false;
             } catch (ArgumentNullException ex) {
                 // An ArgumentNullException is taken as an uninitialized cache: initialize and
-                // retry once; the method then returns true whatever the retry returned.
+                // retry once; the method then returns what the retry returned.
                 if (attempt == 0) {
                     BlobCache.ApplicationName = "ixvaTec";
                     BlobCache.EnsureInitialized();
                     attempt++;
                     
-                    await Insert(row, key);
+                    return await Insert(row, key, isUserAccount);
                 } else {
                     ExceptionComponent.Report(ex, key, row);
+                    return false;
                 }
             } catch (Exception ex) {
                 ExceptionComponent.Report(ex, key, row);
@@ -148,10 +149,10 @@ namespace Fitness.Shared.Database.Akavache {
 
             T result = await Get<T>(key, false);
             if (result != null) {
-                // The check is against List<T> of T itself, so a T that is a list of something
-                // else falls to the else branch and is returned even if empty.
-                if (result is List<T>) {
-                    if (result is List<T> lstValue && lstValue?.Count > 0) {
+                // A T that is a collection is returned only when it is not empty; otherwise
+                // the value is refreshed from the API.
+                if (result is System.Collections.ICollection) {
+                    if (result is System.Collections.ICollection lstValue && lstValue?.Count > 0) {
                         return result;
                     }
                 } else {
