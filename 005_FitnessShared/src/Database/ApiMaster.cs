@@ -556,8 +556,8 @@ namespace Fitness.Shared.Database
                     }
 
                     // The client is disposed when this block ends, but the returned response stays
-                    // usable because its content stream belongs to the response.
-                    response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead, ct);
+                    // usable because its content is buffered before the send completes.
+                    response = await client.SendAsync(request, HttpCompletionOption.ResponseContentRead, ct);
                 }
             }
             catch (OperationCanceledException)
