@@ -30,10 +30,23 @@ namespace XFNumericUpDownEntry
         }
 
         /// <summary>
-        /// A plain property read only in the constructor. Nothing passes a later change on to
-        /// numericEntry.
+        /// Read in the constructor; a later non-null value is passed on to numericEntry by the
+        /// setter.
         /// </summary>
-        public int? MaxDecimalDigits { get; set; }
+        private int? maxDecimalDigits;
+
+        public int? MaxDecimalDigits
+        {
+            get { return maxDecimalDigits; }
+            set
+            {
+                maxDecimalDigits = value;
+                if ( value != null )
+                {
+                    numericEntry.MaxDecimalDigits = ( int ) value;
+                }
+            }
+        }
 
         /// <summary>
         /// Whole-number amount that the plus and minus buttons add or subtract.
@@ -57,7 +70,7 @@ namespace XFNumericUpDownEntry
             // Unparseable or empty text makes the tap do nothing.
             if ( double.TryParse ( valueStr , System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowThousands | System.Globalization.NumberStyles.AllowDecimalPoint , Settings.CurrentCultureInfo , out number ) )
             {
-                Value = ( number + StepValue ).ToString ( );
+                Value = ( MaxValue != null ? Math.Min ( number + StepValue , ( double ) MaxValue ) : number + StepValue ).ToString ( );
             }
         }
 
@@ -76,7 +89,7 @@ namespace XFNumericUpDownEntry
 
             if ( double.TryParse ( valueStr , System.Globalization.NumberStyles.AllowLeadingSign | System.Globalization.NumberStyles.AllowThousands | System.Globalization.NumberStyles.AllowDecimalPoint , Settings.CurrentCultureInfo , out number ) )
             {
-                Value = ( number - StepValue ).ToString ( );
+                Value = ( MinValue != null ? Math.Max ( number - StepValue , ( double ) MinValue ) : number - StepValue ).ToString ( );
             }
 
         }
@@ -102,7 +115,7 @@ namespace XFNumericUpDownEntry
                 returnType: typeof ( string ),
                 declaringType: typeof ( NumericUpDownEntry ),
                 defaultValue: string.Empty ,
-                defaultBindingMode: BindingMode.OneWay,
+                defaultBindingMode: BindingMode.TwoWay,
                 propertyChanged: ValuePropertyChanged );
 
         public string Value
