@@ -16,12 +16,12 @@ namespace PopupEssentials.Models
         public Color? BackgroundColor { get; set; }
         public Color? TextColor { get; set; }
         // Returns the value if it's been set or null.
-        public int? FontSize { get => this._fontSize; }
-        public LayoutOptions? HorizontalOptions { get => this._horizontalOptions; }
-        public LayoutOptions? VerticalOptions { get => this._verticalOptions; }
+        public int? FontSize { get => this._fontSize; set => this._fontSize = value; }
+        public LayoutOptions? HorizontalOptions { get => this._horizontalOptions; set => this._horizontalOptions = value; }
+        public LayoutOptions? VerticalOptions { get => this._verticalOptions; set => this._verticalOptions = value; }
         public int? Height { get; set; }
         public string FontFamily { get; set; }
-        public FontAttributes? FontAttributes { get => this._fontAttributes; }
+        public FontAttributes? FontAttributes { get => this._fontAttributes; set => this._fontAttributes = value; }
     }
 
 
