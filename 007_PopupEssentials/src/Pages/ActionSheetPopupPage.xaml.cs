@@ -145,7 +145,7 @@ namespace PopupEssentials.Pages
                     new Setter
                     {
                         Property = View.HorizontalOptionsProperty,
-                        Value =  actionSheetSettings.ButtonVerticalOptions
+                        Value =  actionSheetSettings.ButtonHorizontalOptions
                     },
                     new Setter
                     {
