@@ -250,6 +250,7 @@ namespace ixvaTec
             if (await db.DeleteObjfromCache<Program>(DeletedItem.Key))
             {
                 this.AllPrograms.Remove(DeletedItem);
+                this.ListPrograms?.Remove(DeletedItem);
                 this.RaisePropertyChanged("AllPrograms");
                 return true;
             }

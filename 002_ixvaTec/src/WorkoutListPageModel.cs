@@ -319,6 +319,7 @@ namespace ixvaTec
                     if (await db.DeleteObjfromCache<Workout>(deletedWorkout.Key))
                     {
                         WorkoutTemplates.Remove(deletedWorkout);
+                        AllWorkoutTemplates?.Remove(deletedWorkout);
                         RaisePropertyChanged(nameof(WorkoutTemplates));
                         TotalCount = WorkoutTemplates == null ? 0 : WorkoutTemplates.Count(); RaisePropertyChanged(nameof(TotalCount));
                         // The server delete runs in the background, so the dialog closes without
