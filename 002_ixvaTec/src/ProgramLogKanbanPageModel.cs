@@ -145,6 +145,7 @@ namespace ixvaTec
                             location = AppRes.Gym,
                             notes = body,
                             WorkoutKey = workout.Workout.Key,
+                            isCustomWorkout = !workout.Workout.IsReadOnly,
                             ProgramLogKey = ProgramLog.Key,
                             DayNo = SelectedWorkoutKanbanModel.DayNo,
                             WeekNo = SelectedWorkoutKanbanModel.WeekNo,
