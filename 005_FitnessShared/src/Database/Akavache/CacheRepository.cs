@@ -176,7 +176,7 @@ namespace Fitness.Shared.Database.Akavache {
             if (response == null)
                 return newObj;
 
-            if (response is List<T> lstValue && lstValue?.Count <= 0)
+            if (response is System.Collections.ICollection lstValue && lstValue?.Count <= 0)
                 return newObj;
 
             newObj = (T)response;
