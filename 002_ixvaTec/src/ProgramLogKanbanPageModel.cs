@@ -567,6 +567,8 @@ namespace ixvaTec
                     && w.workoutLogExerciseMappings.Any(e => e.exercise.name == SelectedChartCategory))
                     .ToList();
             }
+            // Oldest first, as plotted, so a tapped point's index finds its log.
+            WorkoutLogsChart = WorkoutLogsChart.OrderBy(w => w.DateCreatedLocal).ToList();
             if (WorkoutLogsChart?.Count > 0)
             {
     
