@@ -100,6 +100,12 @@ namespace ixvaTec.Tests
         {
             RegisterAndSignIn("j24filters@example.com");
             var list = OpenMenu<ProgramTemplateListPageModel>(AppRes.TemplatePrograms);
+            list.SearchText = "two  week";
+            Tap(list.SearchClick);
+            Assert.Equal(new[] { "Two-week starter" }, list.AllPrograms.Select(p => p.name));
+            list.SearchText = "starter ";
+            Tap(list.SearchClick);
+            Assert.Equal(new[] { "Two-week starter" }, list.AllPrograms.Select(p => p.name));
             list.SearchText = "starter";
             Tap(list.SearchClick);
             Assert.Equal(new[] { "Two-week starter" }, list.AllPrograms.Select(p => p.name));
@@ -164,6 +170,12 @@ namespace ixvaTec.Tests
         public async Task J27_ProgramLog_KanbanOfScheduledDays_MovingADayMovesItsReminder_DeletingOneCancelsIt_TrackAndCharts()
         {
             RegisterAndSignIn("j27@example.com");
+            Tap(OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs).NewWorkoutCommand);
+            var form = TopPopup<NewWorkoutPageModel>();
+            OnMainThread(() => (form.Name, form.SelectedTotalTime, form.SelectedLevel) = ("Arms", form.TotalTimes[5], form.Levels[1]));
+            Tap(form.SaveClick);
+            OnMainThread(() => PopupNavigation.Instance.PopAllAsync());
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
             var start = DateTime.Today.AddDays(2);
             StartTemplateProgram(start);
             OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
@@ -193,6 +205,12 @@ namespace ixvaTec.Tests
             Assert.DoesNotContain(await Schedules(), s => s.Key == deleted.WorkoutScheduleKey);
             Assert.Null(ReminderOf(deletedReminder));
             Assert.Equal(3, kanban.ProgramKanbanModels.Count(c => c.WorkoutId > 0));
+
+            Answer(AppRes.IxvaTecs);
+            OnMainThread(() => Find<SfKanban>(Launcher.PageOnScreen).TapCard(Card(kanban.ProgramKanbanModels, 2, 3)));
+            var mine = Model<WorkoutListPageModel>();
+            OnMainThread(() => mine.SelectedItem = mine.WorkoutTemplates.Single());
+            Assert.Contains(kanban.ProgramKanbanModels, c => (c.WeekNo, c.DayNo, c.Title) == (2, 3, AppRes.Day + " 3-Arms"));
 
             var tracked = Card(kanban.ProgramKanbanModels, 1, 1);
             Answer(AppRes.TrackNow.ToUpper());
@@ -259,6 +277,8 @@ namespace ixvaTec.Tests
             Answer(true);
             Tap(logs.OnDeleteClick, Assert.Single(logs.Programs));
             Assert.Empty(logs.Programs);
+            OnMainThread(() => Descendants(Launcher.PageOnScreen).OfType<SearchBar>().Single().Text = "starter");
+            Assert.Empty(logs.Programs);
             Assert.Equal(new[] { day.WorkoutScheduleKey }, (await Schedules()).Select(s => s.Key));
         }
 
@@ -310,6 +330,9 @@ namespace ixvaTec.Tests
             var snoozed = Assert.Single(await Schedules());
             Assert.InRange(snoozed.StartTime.LocalDateTime, snoozedAt.AddHours(1), DateTime.Now.AddHours(1));
             Assert.Equal(snoozed.StartTime.LocalDateTime, ReminderOf(id).Value, TimeSpan.FromMilliseconds(1));
+            OpenMenu<ProgramLogsPageModel>(AppRes.ProgramLogs);
+            Assert.Same(schedule, OpenMenu<SchedulePageModel>(AppRes.Schedule));
+            Assert.Equal(snoozed.StartTime.LocalDateTime, schedule.WorkoutSchedules.OfType<CustomAppointment>().Single(a => a.Key == booked.Key).StartTime);
 
             Assert.True(Launcher.Close(Timeout));
             Assert.True(Launcher.Start(Timeout));
