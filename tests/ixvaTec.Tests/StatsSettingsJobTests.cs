@@ -64,15 +64,15 @@ namespace ixvaTec.Tests
         static async Task<List<WorkoutLog>> SaveLogs()
         {
             var exercise = (await new AkavacheDB().Get<List<Exercise>>("CacheExercises")).OrderBy(e => e.id).First();
-            WorkoutLog Log(string name, int daysAgo, int unit, double weight, int sets) => new WorkoutLog
+            WorkoutLog Log(string name, int hour, int unit, double weight, int sets) => new WorkoutLog
             {
-                name = name, Key = name, DateCreated = DateTime.Now.Date.AddDays(-daysAgo).AddHours(9), totalTime = 30, Score = 5,
+                name = name, Key = name, DateCreated = DateTime.Now.Date.AddHours(hour), totalTime = 30, Score = 5,
                 workoutLogExerciseMappings = new List<WorkoutLogExerciseMapping> { new WorkoutLogExerciseMapping {
                     Exerciseid = exercise.id, exercise = exercise, SetCount = sets,
                     WorkoutLogSetMappings = Enumerable.Range(1, sets).Select(n => new WorkoutLogSetMapping {
                         SetTypeId = 1, AmountExec = 10, Weight = weight, WeightUnitId = unit, SetNumber = n, IsCompleted = true }).ToList() } }
             };
-            var logs = new List<WorkoutLog> { Log("Legs", 1, 1, 50, 3), Log("Arms", 0, 2, 100, 1) };
+            var logs = new List<WorkoutLog> { Log("Legs", 8, 1, 50, 3), Log("Arms", 9, 2, 100, 1) };
             foreach (var log in logs)
                 Assert.True(await new AkavacheDB().Save(log, log.Key));
             return logs;
@@ -149,7 +149,7 @@ namespace ixvaTec.Tests
         public async Task J30_Progress_TotalsTheUsersLogs_AndChartsAnExercise_InTheChosenUnits()
         {
             RegisterAndSignIn("j30@example.com");
-            await SaveLogs();
+            var logs = await SaveLogs();
             SetUnits(1);
             Tap(OpenMenu<WorkoutLogsPageModel>(AppRes.WorkoutLogs).ShowProgress);
             var progress = Model<UserProgressPageModel>();
@@ -162,6 +162,32 @@ namespace ixvaTec.Tests
             Tap(progress.GetChartCommand);
             Assert.Equal(2, progress.ReportModels.Count);
             Assert.Equal(1953.59.ToString("N2"), progress.TotalWeight);    // 1500 kg + 10 x 100 lbs
+
+            // A log of the last day of last month is not this month's; a log of two exercises adds both to the total weight.
+            var (lastMonth, both) = (logs[0], logs[1]);
+            (lastMonth.Key, lastMonth.DateCreated) = ("LastMonth", DateTime.Now.Date.AddDays(-DateTime.Now.Day).AddHours(9));
+            var squat = (await new AkavacheDB().Get<List<Exercise>>("CacheExercises")).OrderBy(e => e.id).Skip(1).First();
+            both.Key = "Both";
+            both.workoutLogExerciseMappings.Add(new WorkoutLogExerciseMapping { Exerciseid = squat.id, exercise = squat, SetCount = 1,
+                WorkoutLogSetMappings = { new WorkoutLogSetMapping { SetTypeId = 1, AmountExec = 10, Weight = 20, WeightUnitId = 1, SetNumber = 1, IsCompleted = true } } });
+            foreach (var log in new[] { lastMonth, both })
+                Assert.True(await new AkavacheDB().Save(log, log.Key));
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
+            Tap(Model<WorkoutLogsPageModel>().ShowProgress);
+            progress = Model<UserProgressPageModel>();
+            Until(() => progress.ReportModels?.Count == 2);
+            Assert.Equal((3, 90), (progress.TotalWorkouts, progress.TotalTime));
+            Assert.Equal(2607.18.ToString("N2"), progress.TotalWeight);    // 1500 kg + 2 x 10 x 100 lbs + 10 x 20 kg
+
+            // Month by month back through a year: each range ends on its month's last day.
+            var prev = Descendants(Launcher.PageOnScreen).OfType<FFImageLoading.Svg.Forms.SvgCachedImage>()
+                .Single(i => ((UriImageSource)i.Source).Uri.OriginalString.Contains("left.svg"));
+            for (var month = 1; month <= 12; month++)
+            {
+                TapOn(prev);
+                var start = DateTime.Now.Date.AddDays(1 - DateTime.Now.Day).AddMonths(-month);
+                Assert.Equal((start, start.AddMonths(1).AddDays(-1)), (progress.StartDate.Date, progress.EndDate.Date));
+            }
         }
 
         [Fact]

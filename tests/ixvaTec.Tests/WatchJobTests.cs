@@ -98,6 +98,12 @@ namespace ixvaTec.Tests
             Assert.Equal(new[] { "Home upper body", "Full body starter" }, logs.Select(l => (string)l["n"]));
             Assert.All(logs, l => Assert.False((bool)l["c"]));
 
+            // A "startlog" without its key opens nothing; the app stays up and answers the next message.
+            FromWatch(watch, "startlog");
+            FromWatch(watch, "logs");
+            Assert.True(Until(() => Texts(watch).Count(t => t.StartsWith("13|")) == 2));
+            Assert.Equal(second.Key, Model<WorkoutLogPageModel>().WorkoutLog.Key);
+
             FromWatch(watch, "startlog|" + first.Key);
             Assert.True(Until(() => Launcher.PageOnScreen.BindingContext is WorkoutLogPageModel m && m.WorkoutLog.Key == first.Key));
             Tap(Model<WorkoutLogPageModel>().ShowSetsCommand);
@@ -121,6 +127,8 @@ namespace ixvaTec.Tests
             Assert.False(App.IsSaWatchConnected);
             Assert.Null(watch.Socket);
             Tap(sets.SaveClick);
+            Assert.False(Launcher.PageOnScreen.BindingContext is SetsPlayPageModel);
+            Assert.False(App.IsSaWatchConnected);
         }
 
         [Fact]
