@@ -136,6 +136,18 @@ namespace ixvaTec.Tests
             Choose(AppRes.StartWorkout, () => Launcher.PageOnScreen?.BindingContext is SetsManualTrackingPageModel);
             var manual = Model<SetsManualTrackingPageModel>();
             Until(() => manual.SelectedSetLog?.SetNumber == 1);
+
+            // The set's rest time: Cancel in its prompt ends the tap and leaves it as it was; Save sets the number typed.
+            var first = manual.SelectedSetLog;
+            var rest = first.RestTimeInSecs;
+            Until(() => manual.RestTimeCommand.Execute(first), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is PromptPopupPage);
+            Until(() => Popup<PromptPopupPage>().FindByName<Button>("btnCancel").SendClicked(), () => Forms.IsIdle);
+            Assert.Equal(rest, first.RestTimeInSecs);
+            Until(() => manual.RestTimeCommand.Execute(first), () => PopupNavigation.Instance.PopupStack.LastOrDefault() is PromptPopupPage);
+            var prompt = Popup<PromptPopupPage>();
+            Until(() => { prompt.FindByName<NumericUpDownEntry>("sfNumericValue").Value = "45"; prompt.FindByName<Button>("btnSave").SendClicked(); }, () => Forms.IsIdle);
+            Assert.Equal(45, first.RestTimeInSecs);
+
             (manual.SelectedSetLog.AmountExec, manual.SelectedSetLog.Weight) = (12, 50);
             Until(() => manual.SaveSetClick.Execute(null), () => PopupNavigation.Instance.PopupStack.OfType<TimerPopup>().Any());
             Assert.Equal(2, manual.SelectedSetLog.SetNumber);
@@ -174,9 +186,13 @@ namespace ixvaTec.Tests
             var page = StartTracking("Friday", "68");
             Choose(null);
             var key = page.WorkoutLog.Key;
+            // Its sets done with these lift times (s): the four kept below take 239 s, shown as 3 minutes on every refresh.
+            var liftTimes = new Queue<int>(new[] { 50, 45, 55, 89, 600 });
+            page.WorkoutLog.workoutLogExerciseMappings.OrderBy(m => m.DisplayOrder).SelectMany(m => m.WorkoutLogSetMappings).ToList().ForEach(s => s.TotalLiftTime = liftTimes.Dequeue());
             Forms.DialogAnswers.Enqueue(true);
             Tap(page.OnDeleteClick, page.WorkoutLog.workoutLogExerciseMappings.Single(m => m.DisplayOrder == 3));
             Assert.Equal(2, (await new AkavacheDB().Get<WorkoutLog>(key)).workoutLogExerciseMappings.Count);
+            Assert.Equal(3, page.TotalLiftTime);
 
             Tap(page.EditWorkoutLogCommand);
             var edit = Model<EditWorkoutLogPageModel>();
@@ -185,11 +201,13 @@ namespace ixvaTec.Tests
             Assert.Same(page, Model<WorkoutLogPageModel>());
             var stored = await new AkavacheDB().Get<WorkoutLog>(key);
             Assert.Equal(("Friday legs", "felt strong"), (stored.name, stored.description));
+            Assert.Equal((3, 3), (page.TotalLiftTime, stored.TotalLiftTime));
 
             Tap(page.OrderExercisesClick);
             Tap(Model<ReorderWorkoutLogExercisesPageModel>().CloseCommand);
             Assert.Same(page, Model<WorkoutLogPageModel>());
             Assert.Equal("Friday legs", page.WorkoutLog.name);
+            Assert.Equal(3, page.TotalLiftTime);
         }
 
         [Fact]
@@ -243,6 +261,19 @@ namespace ixvaTec.Tests
             Assert.Equal(new[] { "Arm day" }, logs.WorkoutLogs.Select(l => l.name));
             Assert.Null(await new AkavacheDB().Get<WorkoutLog>(done.Key));
             Assert.NotNull(await new AkavacheDB().Get<WorkoutLog>(open.Key));
+
+            // Back on the dashboard, it lists the log left; with that one deleted too, it lists none and hides its logs section.
+            OpenMenu<WorkoutLogPageModel>(AppRes.Dashboard); // its tab still has the open log's page on top
+            OnMainThread(() => Launcher.Menu.Detail.Navigation.PopToRootAsync());
+            var dashboard = Model<MainPageModel>();
+            Assert.Equal(new[] { "Arm day" }, dashboard.WorkoutLogs.Select(l => l.name));
+            Assert.Same(logs, OpenMenu<WorkoutLogsPageModel>(AppRes.WorkoutLogs));
+            Forms.DialogAnswers.Enqueue(true);
+            Tap(logs.OnDeleteClick, logs.WorkoutLogs.Single());
+            Assert.Empty(logs.WorkoutLogs);
+            Assert.Same(dashboard, OpenMenu<MainPageModel>(AppRes.Dashboard));
+            Assert.Empty(dashboard.WorkoutLogs);
+            Assert.False(dashboard.IsWorkoutLogsVisible);
         }
 
         [Fact]

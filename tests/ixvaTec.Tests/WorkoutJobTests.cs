@@ -7,6 +7,8 @@ using AndroidHost;
 using Fitness.Shared.Database.Model;
 using Fitness.Shared.Resx;
 using Plugin.XFInAppBilling;
+using PopupEssentials.Pages;
+using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 using Syncfusion.ListView.XForms;
@@ -183,11 +185,19 @@ namespace ixvaTec.Tests
             Tap(workout.OnDeleteClick, workout.WorkoutExercises.Single(m => m.Exerciseid == 105));
             Assert.Equal(new[] { (104, 1), (102, 2), (103, 2) }, workout.WorkoutExercises.Select(m => (m.Exerciseid, m.DisplayOrder)));
 
+            // A description typed in its prompt and saved; the prompt opened again and cancelled leaves it.
+            Answer<PromptStringPopupPage>(prompt => { prompt.FindByName<Entry>("EntryInput").Text = "Chest first"; prompt.FindByName<Button>("BtnSave").SendClicked(); });
+            Tap(workout.WorkoutDescCmd);
+            Assert.Equal("Chest first", workout.WorkoutDescription);
+            Answer<PromptStringPopupPage>(prompt => prompt.FindByName<Button>("BtnCancel").SendClicked());
+            Tap(workout.WorkoutDescCmd);
+            Assert.Equal("Chest first", workout.WorkoutDescription);
+
             Assert.True(Launcher.Close(Timeout));
             Assert.True(Launcher.Start(Timeout));
             var mine = OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs);
             var kept = Assert.Single(mine.WorkoutTemplates);
-            Assert.Equal(("Push day B", 2, 45, 2), (kept.name, kept.LocationTypeId, kept.totalTime, kept.LevelId));
+            Assert.Equal(("Push day B", 2, 45, 2, "Chest first"), (kept.name, kept.LocationTypeId, kept.totalTime, kept.LevelId, kept.description));
             Assert.Equal(new[] { (104, 1, 3), (102, 2, 2), (103, 2, 2) }, kept.workoutExerciseMappings.OrderBy(m => m.DisplayOrder).Select(m => (m.Exerciseid, m.DisplayOrder, m.WorkoutSetMappings.Count)));
             Assert.Equal(new int?[] { 0, 60 }, kept.workoutExerciseMappings.Where(m => m.DisplayOrder == 2).Select(m => m.WorkoutSetMappings[0].RestTimeInSecs));
             Assert.Equal(kept.Key, (await new ixvaTec.Database.ixvaTecDB().GetAllLocalWorkouts()).Single().Key);
@@ -375,18 +385,21 @@ namespace ixvaTec.Tests
             element as T ?? element.LogicalChildren.Select(Find<T>).FirstOrDefault(found => found != null);
 
         // Answers the next number popup (PromptPopupPage) once it shows, as the user does: a number, then Save.
-        static void AnswerPrompt(int number) => Task.Run(async () =>
+        static void AnswerPrompt(int number) => Answer<PromptPopupPage>(prompt =>
         {
-            PromptPopupPage prompt;
-            for (var until = DateTime.UtcNow + Timeout; (prompt = PopupNavigation.Instance.PopupStack.OfType<PromptPopupPage>().LastOrDefault()) == null; await Task.Delay(20))
+            prompt.FindByName<XFNumericUpDownEntry.NumericUpDownEntry>("sfNumericValue").Value = number.ToString();
+            prompt.FindByName<Button>("btnSave").SendClicked();
+        });
+
+        // Answers the next popup of type T once it shows, as the user does.
+        static void Answer<T>(Action<T> answer) where T : PopupPage => Task.Run(async () =>
+        {
+            T prompt;
+            for (var until = DateTime.UtcNow + Timeout; (prompt = PopupNavigation.Instance.PopupStack.OfType<T>().LastOrDefault()) == null; await Task.Delay(20))
                 if (DateTime.UtcNow > until)
                     return;
             await Task.Delay(100);
-            Device.BeginInvokeOnMainThread(() =>
-            {
-                prompt.FindByName<XFNumericUpDownEntry.NumericUpDownEntry>("sfNumericValue").Value = number.ToString();
-                prompt.FindByName<Button>("btnSave").SendClicked();
-            });
+            Device.BeginInvokeOnMainThread(() => answer(prompt));
         });
     }
 }
