@@ -1,4 +1,4 @@
-// Names the head's files use without importing them (gaps/android.md H2-H5).
+// Names the head's files use without importing them.
 global using Binder = Android.OS.Binder;
 global using ExportAttribute = Java.Interop.ExportAttribute;
 global using SsdkUnsupportedException = Com.Samsung.Android.Sdk.SsdkUnsupportedException;

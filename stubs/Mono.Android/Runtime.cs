@@ -159,7 +159,7 @@ namespace Java.Interop
     }
 
     // Takes the place of the JniArgumentValue* parameter of the real methods, so that the generated getters, which are
-    // not unsafe, can still pass null (gaps/android.md H6).
+    // not unsafe, can still pass null.
     public sealed unsafe class JniArgumentValues
     {
         internal readonly JniArgumentValue* Values;
