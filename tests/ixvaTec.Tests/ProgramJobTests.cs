@@ -18,7 +18,7 @@ using Xunit;
 
 namespace ixvaTec.Tests
 {
-    // J24-J28: programs, program logs and the schedule, with the reminders the head sets on the phone.
+    // Programs, program logs and the schedule, with the reminders the head sets on the phone.
     public class ProgramJobTests : AppTest
     {
         static AlarmManager Alarms => (AlarmManager)Android.App.Application.Context.GetSystemService(Context.AlarmService);

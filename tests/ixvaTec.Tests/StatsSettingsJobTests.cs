@@ -17,7 +17,7 @@ using Forms = Xamarin.Forms.Forms;
 
 namespace ixvaTec.Tests
 {
-    // J29-J34: body stats, progress, supplements, settings, local backup and cloud sync.
+    // Body stats, progress, supplements, settings, local backup and cloud sync.
     public class StatsSettingsJobTests : AppTest
     {
         // Rows the backend stand-in keeps for users, as (type, key) of the given type.

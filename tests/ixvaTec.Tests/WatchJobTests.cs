@@ -21,7 +21,7 @@ using Xunit;
 
 namespace ixvaTec.Tests
 {
-    // J39 (the watch companion) and J40 (the background sets-play service), on the Samsung, Wear OS and Android stand-ins.
+    // The watch companion and the background sets-play service, on the Samsung, Wear OS and Android stand-ins.
     public class WatchJobTests : AppTest
     {
         const int SetsPlayNotification = 1234;

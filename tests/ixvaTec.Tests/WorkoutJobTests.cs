@@ -16,7 +16,7 @@ using Xunit;
 
 namespace ixvaTec.Tests
 {
-    // Workouts (J11-J17): templates, the wizard, my workouts, other users' workouts and the PDF export.
+    // Workouts: templates, the wizard, my workouts, other users' workouts and the PDF export.
     public class WorkoutJobTests : AppTest
     {
         [Fact]
