@@ -66,7 +66,7 @@ namespace ixvaTec.Tests
         static Intent Splash() => new Intent(Android.App.Application.Context, typeof(SplashActivity));
 
         [Fact]
-        public void J2_Onboarding_FiveSlides_ThenTheLoginPage()
+        public void Onboarding_FiveSlides_ThenTheLoginPage()
         {
             Assert.True(Launcher.Start(Timeout));
             var intro = Model<OnBoardingPageModel>();
@@ -84,7 +84,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J3_Register_WrongPasswordRefused_Reset_Guest_ThenSignInFromTheDrawer()
+        public async Task Register_WrongPasswordRefused_Reset_Guest_ThenSignInFromTheDrawer()
         {
             Assert.True(Launcher.Start(Timeout));
             Tap(Model<OnBoardingPageModel>().LeftButtonCmd);
@@ -125,7 +125,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J4_Profile_Rename_ChangePassword_LogOut_SignInAgain_DeleteTheAccount()
+        public async Task Profile_Rename_ChangePassword_LogOut_SignInAgain_DeleteTheAccount()
         {
             RegisterAndSignIn("j4@example.com");
             TapDrawerHeader();
@@ -173,7 +173,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J5_Dashboard_GoalsHighlightsProgramsLastLogsAndTodaysSchedule()
+        public async Task Dashboard_GoalsHighlightsProgramsLastLogsAndTodaysSchedule()
         {
             RegisterAndSignIn("j5@example.com");
             var db = new AkavacheDB();
@@ -196,7 +196,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J35_BuyPro_UnpaidUnlocksNothing_TheServerRefusesVerification_OnlyAnOwnedWorkoutUnlocks()
+        public async Task BuyPro_UnpaidUnlocksNothing_TheServerRefusesVerification_OnlyAnOwnedWorkoutUnlocks()
         {
             RegisterAndSignIn("j35@example.com");
             Tap(Model<MainPageModel>().ShowMoreWorkouts);
@@ -227,7 +227,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J36_Purchases_LicenceRefused_StaysFree_RestoreListsAnOwnedWorkout()
+        public void Purchases_LicenceRefused_StaysFree_RestoreListsAnOwnedWorkout()
         {
             RegisterAndSignIn("j36@example.com");
             var before = Settings.IaplastVerification;
@@ -247,7 +247,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J37_Share_Follow_Feedback_OncePerDayForFreeUsers_RateUs()
+        public async Task Share_Follow_Feedback_OncePerDayForFreeUsers_RateUs()
         {
             RegisterAndSignIn("j37@example.com");
             var dashboard = Model<MainPageModel>();
@@ -282,7 +282,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J37_AGuestsFeedback_IsKeptByTheBackend()
+        public void AGuestsFeedback_IsKeptByTheBackend()
         {
             Assert.True(Launcher.Start(Timeout));
             Tap(Model<OnBoardingPageModel>().LeftButtonCmd);
@@ -295,7 +295,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J38_AWorkoutLink_TheReminderExtras_AndAPushOpenTheirPages()
+        public async Task AWorkoutLink_TheReminderExtras_AndAPushOpenTheirPages()
         {
             RegisterAndSignIn("j38@example.com");
             await new AkavacheDB().Save(new Workout { Key = "My legs", name = "My legs", workoutExerciseMappings = new List<WorkoutExerciseMapping>() }, "My legs");

@@ -30,7 +30,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J6_TheCategoriesComeFromTheCatalogue_BigMusclesFirst_AndACategoryListsItsExercises()
+        public void TheCategoriesComeFromTheCatalogue_BigMusclesFirst_AndACategoryListsItsExercises()
         {
             RegisterAndSignIn("j6@example.com");
             var categories = OpenMenu<ExerciseCategoryPageModel>(AppRes.Exercises);
@@ -45,7 +45,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J7_SearchRanksByMatchedWords_ShortTextIsRefused_AndFavouritesAreKeptAcrossARestart()
+        public async Task SearchRanksByMatchedWords_ShortTextIsRefused_AndFavouritesAreKeptAcrossARestart()
         {
             var search = OpenSearch("j7@example.com");
             Assert.Equal(new[] { "Bench press", "Dumbbell curl", "Push-up", "Running", "Squat" }, Names(search.Exercises));
@@ -74,7 +74,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J8_DetailShowsStepsTipsMuscles_ChartsTheUsersLogs_AndHandsTheYouTubeSearchToTheWebPage()
+        public async Task DetailShowsStepsTipsMuscles_ChartsTheUsersLogs_AndHandsTheYouTubeSearchToTheWebPage()
         {
             var db = new AkavacheDB();
             var set = (Func<double, int, WorkoutLogSetMapping>)((w, r) => new WorkoutLogSetMapping { Weight = w, AmountExec = r });
@@ -112,7 +112,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J8_TheDetailsHeaderImageAndRatingWork_AndCloseAndDeleteCloseThePageTheWayItWasOpened()
+        public async Task TheDetailsHeaderImageAndRatingWork_AndCloseAndDeleteCloseThePageTheWayItWasOpened()
         {
             var db = new AkavacheDB();
             Assert.True(await db.SaveAsync(new Exercise { id = 10000, Key = "10000", name = "Cable fly", IsCustom = true, ExerciseCategoryid = 1 }, "10000"));
@@ -170,7 +170,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J9_TheMuscleMapListsTheExercisesOfTheChosenMuscle()
+        public void TheMuscleMapListsTheExercisesOfTheChosenMuscle()
         {
             RegisterAndSignIn("j9@example.com");
             var map = OpenMenu<MuscleExerciseMapPageModel>(AppRes.MuscleMap);
@@ -193,7 +193,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J10_ACustomExerciseIsCreated_FoundInSearchAndDetail_Edited_AndDeletedOnlyWhenConfirmed()
+        public async Task ACustomExerciseIsCreated_FoundInSearchAndDetail_Edited_AndDeletedOnlyWhenConfirmed()
         {
             RegisterAndSignIn("j10@example.com");
             var categories = OpenMenu<ExerciseCategoryPageModel>(AppRes.Exercises);

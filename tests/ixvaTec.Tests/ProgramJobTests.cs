@@ -75,7 +75,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J24_TemplatePrograms_ThePlanRepeatsTheWeek_AndADayIsTracked()
+        public void TemplatePrograms_ThePlanRepeatsTheWeek_AndADayIsTracked()
         {
             RegisterAndSignIn("j24@example.com");
             var list = OpenMenu<ProgramTemplateListPageModel>(AppRes.TemplatePrograms);
@@ -96,7 +96,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J24_TemplateProgramFilters_NarrowTheSearchAndEachOther()
+        public void TemplateProgramFilters_NarrowTheSearchAndEachOther()
         {
             RegisterAndSignIn("j24filters@example.com");
             var list = OpenMenu<ProgramTemplateListPageModel>(AppRes.TemplatePrograms);
@@ -119,7 +119,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J25_CustomProgram_WorkoutsAreAddedMovedAndRemovedOnTheWeeklyKanban()
+        public async Task CustomProgram_WorkoutsAreAddedMovedAndRemovedOnTheWeeklyKanban()
         {
             RegisterAndSignIn("j25@example.com");
             var kanban = NewCustomProgram("Push pull");
@@ -149,7 +149,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J26_StartingAProgram_CreatesItsLog_AndSchedulesEveryWorkoutDayWithAReminder_DatedFromTheStartDate()
+        public async Task StartingAProgram_CreatesItsLog_AndSchedulesEveryWorkoutDayWithAReminder_DatedFromTheStartDate()
         {
             RegisterAndSignIn("j26@example.com");
             var start = DateTime.Today.AddDays(3);
@@ -167,7 +167,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J27_ProgramLog_KanbanOfScheduledDays_MovingADayMovesItsReminder_DeletingOneCancelsIt_TrackAndCharts()
+        public async Task ProgramLog_KanbanOfScheduledDays_MovingADayMovesItsReminder_DeletingOneCancelsIt_TrackAndCharts()
         {
             RegisterAndSignIn("j27@example.com");
             Tap(OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs).NewWorkoutCommand);
@@ -251,7 +251,7 @@ namespace ixvaTec.Tests
             Assert.True(Forms.RunMainLoop(() => { action?.Invoke(); action = null; return condition(); }, Timeout));
 
         [Fact]
-        public async Task J27_ATrackedDay_KeepsItsLog_DetailsOpensIt_OnceCompletedItIsDone_AndOutlivesItsProgramLog()
+        public async Task ATrackedDay_KeepsItsLog_DetailsOpensIt_OnceCompletedItIsDone_AndOutlivesItsProgramLog()
         {
             RegisterAndSignIn("j27log@example.com");
             var logKey = TrackDay(StartAndOpenProgramLog(), 1, 1);
@@ -283,7 +283,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J27_BothTotalCharts_OpenWithALogOfNothingDone()
+        public void BothTotalCharts_OpenWithALogOfNothingDone()
         {
             RegisterAndSignIn("j27charts@example.com");
             TrackDay(StartAndOpenProgramLog(), 1, 1);
@@ -297,7 +297,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J28_Schedule_AWorkoutWithAReminder_TheAlarmPostsIt_SnoozeMovesIt_KeptAfterARestart_DeleteCancelsIt()
+        public async Task Schedule_AWorkoutWithAReminder_TheAlarmPostsIt_SnoozeMovesIt_KeptAfterARestart_DeleteCancelsIt()
         {
             RegisterAndSignIn("j28@example.com");
             var schedule = OpenMenu<SchedulePageModel>(AppRes.Schedule);

@@ -22,7 +22,7 @@ namespace ixvaTec.Tests
     public class StartTests : AppTest
     {
         [Fact]
-        public async Task J1_AfterSigningIn_TheNextStartShowsTheDashboardWithTheMenu_AndTheSeedCatalogueIsCached()
+        public async Task AfterSigningIn_TheNextStartShowsTheDashboardWithTheMenu_AndTheSeedCatalogueIsCached()
         {
             RegisterAndSignIn("j1@example.com");
             Assert.True(Launcher.Close(Timeout));

@@ -79,7 +79,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J29_BodyStats_MeasuresBmiAndBodyFat_AreSavedOncePerDay_AndListedInTheHistory()
+        public async Task BodyStats_MeasuresBmiAndBodyFat_AreSavedOncePerDay_AndListedInTheHistory()
         {
             RegisterAndSignIn("j29@example.com");
             SetUnits(1);
@@ -107,7 +107,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J29_BodyFat_IsShownAfterATapOnItsToolbarItemBesideSave()
+        public void BodyFat_IsShownAfterATapOnItsToolbarItemBesideSave()
         {
             RegisterAndSignIn("j29fat@example.com");
             SetUnits(1);
@@ -146,7 +146,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J30_Progress_TotalsTheUsersLogs_AndChartsAnExercise_InTheChosenUnits()
+        public async Task Progress_TotalsTheUsersLogs_AndChartsAnExercise_InTheChosenUnits()
         {
             RegisterAndSignIn("j30@example.com");
             var logs = await SaveLogs();
@@ -204,7 +204,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J31_Supplements_ListBestRatedFirst_SearchNameThenOtherFields_AndFilterByRating()
+        public void Supplements_ListBestRatedFirst_SearchNameThenOtherFields_AndFilterByRating()
         {
             RegisterAndSignIn("j31@example.com");
             var supplements = OpenMenu<SupplementsPageModel>(AppRes.Supplements);
@@ -225,7 +225,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J32_Settings_UnitsLanguageColourSyncAndWorkoutPreferences_AreKeptAfterARestart()
+        public async Task Settings_UnitsLanguageColourSyncAndWorkoutPreferences_AreKeptAfterARestart()
         {
             RegisterAndSignIn("j32@example.com");
             var settings = SetUnits(2);
@@ -264,7 +264,7 @@ namespace ixvaTec.Tests
         static Task<User> UserComponentPrefs() => new AkavacheDB().Get<User>("UserPreferences");
 
         [Fact]
-        public async Task J33_LocalBackup_WritesEncryptedFilesThroughIFile_AndRestoreBesideItBringsBackTheSameData()
+        public async Task LocalBackup_WritesEncryptedFilesThroughIFile_AndRestoreBesideItBringsBackTheSameData()
         {
             RegisterAndSignIn("j33@example.com");
             var stats = OpenBodyStats();
@@ -299,7 +299,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J34_CloudSync_PushesTheUsersData_SendsDeletions_AndAFreshPhonePullsItBack()
+        public async Task CloudSync_PushesTheUsersData_SendsDeletions_AndAFreshPhonePullsItBack()
         {
             RegisterAndSignIn("j34@example.com");
             var stats = OpenBodyStats();

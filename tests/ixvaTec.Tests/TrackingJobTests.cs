@@ -57,7 +57,7 @@ namespace ixvaTec.Tests
         static void Choose(string action, Func<bool> until = null) => Until(() => ((ICommand)((ActionSheetPopupPageModel)Popup<ActionSheetPopupPage>().BindingContext).ActionCompleted).Execute(action), until ?? (() => Forms.IsIdle));
 
         [Fact]
-        public async Task J18_TrackingATemplate_CreatesTheLogAndOpensIt()
+        public async Task TrackingATemplate_CreatesTheLogAndOpensIt()
         {
             RegisterAndSignIn("j18@example.com");
             var page = StartTracking("Monday  ", "72.5");
@@ -85,7 +85,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J19_SetsPlay_CountsDownTheSet_PausesIt_SavesIt_ThenRestsToTheNextSet()
+        public async Task SetsPlay_CountsDownTheSet_PausesIt_SavesIt_ThenRestsToTheNextSet()
         {
             RegisterAndSignIn("j19@example.com");
             var log = StartTracking("Tuesday", "80", rest: "4", tempo: "1").WorkoutLog;
@@ -129,7 +129,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J20_ManualSets_SaveAmountsAndWeights_AndCarryTheWeightOn()
+        public async Task ManualSets_SaveAmountsAndWeights_AndCarryTheWeightOn()
         {
             RegisterAndSignIn("j20@example.com");
             var log = StartTracking("Wednesday", "70", nonStop: false).WorkoutLog;
@@ -160,7 +160,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J22_Completing_ClosesTheLog_ScoresItsDoneSets_AndShowsTheReport()
+        public async Task Completing_ClosesTheLog_ScoresItsDoneSets_AndShowsTheReport()
         {
             RegisterAndSignIn("j22@example.com");
             var page = StartTracking("Thursday", "75");
@@ -180,7 +180,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J21_ManagingALog_DeletesAnExercise_EditsItsDetails_AndComesBackFromReordering()
+        public async Task ManagingALog_DeletesAnExercise_EditsItsDetails_AndComesBackFromReordering()
         {
             RegisterAndSignIn("j21@example.com");
             var page = StartTracking("Friday", "68");
@@ -211,7 +211,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J21_TheLogsExercisePicker_CancelsBack_AndClosesOnceAnExerciseIsAdded()
+        public void TheLogsExercisePicker_CancelsBack_AndClosesOnceAnExerciseIsAdded()
         {
             RegisterAndSignIn("j21add@example.com");
             var page = StartTracking("Saturday", "70");
@@ -246,7 +246,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J23_LogHistory_ListsNewestFirst_FiltersUnfinished_AndDeletes()
+        public async Task LogHistory_ListsNewestFirst_FiltersUnfinished_AndDeletes()
         {
             var (done, open) = TrackTwo("j23@example.com");
             var logs = OpenMenu<WorkoutLogsPageModel>(AppRes.WorkoutLogs);

@@ -80,7 +80,7 @@ namespace ixvaTec.Tests
         static List<string> WearTexts() => MessageClient.Sent.Select(m => Encoding.UTF8.GetString(m.Data)).ToList();
 
         [Fact]
-        public async Task J39_GalaxyWatch_ListsTheLogs_StartsOne_AndSavesTheSetItSends()
+        public async Task GalaxyWatch_ListsTheLogs_StartsOne_AndSavesTheSetItSends()
         {
             RegisterAndSignIn("watch@example.com");
             var watch = SAAgentV2.ConnectPeer();
@@ -132,7 +132,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J40_SetsPlayRunsInTheForeground_AndTheNotificationsButtonsChangeTheSets()
+        public void SetsPlayRunsInTheForeground_AndTheNotificationsButtonsChangeTheSets()
         {
             RegisterAndSignIn("sets@example.com");
             TrackTemplate(0, AppRes.StartWorkout);

@@ -20,7 +20,7 @@ namespace ixvaTec.Tests
     public class WorkoutJobTests : AppTest
     {
         [Fact]
-        public void J11_TemplateWorkouts_ByGoalPlaceLevelAndGender_AndTheGoalHub()
+        public void TemplateWorkouts_ByGoalPlaceLevelAndGender_AndTheGoalHub()
         {
             RegisterAndSignIn("j11@example.com");
             var goals = OpenMenu<WorkoutGoalMappingPageModel>(AppRes.TemplateWorkouts);
@@ -50,7 +50,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J12_ATemplateShowsItsExercisesAndTotals_AndAPaidOneStaysLockedForAFreeUser()
+        public void ATemplateShowsItsExercisesAndTotals_AndAPaidOneStaysLockedForAFreeUser()
         {
             RegisterAndSignIn("j12@example.com");
             var templates = OpenTemplates();
@@ -97,7 +97,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J13_TheWizardTurnsTheAnswersIntoAWorkoutSavedAmongMyWorkouts()
+        public async Task TheWizardTurnsTheAnswersIntoAWorkoutSavedAmongMyWorkouts()
         {
             RegisterAndSignIn("j13@example.com");
             Tap(OpenMenu<MainPageModel>(AppRes.Dashboard).CreateWorkout);
@@ -125,7 +125,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J14_BuildACustomWorkout_AndItIsKeptAfterARestart()
+        public async Task BuildACustomWorkout_AndItIsKeptAfterARestart()
         {
             RegisterAndSignIn("j14@example.com");
             var list = OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs);
@@ -245,7 +245,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J15_MyWorkouts_ListsThemNewestFirst_AndDeletesOne()
+        public async Task MyWorkouts_ListsThemNewestFirst_AndDeletesOne()
         {
             RegisterAndSignIn("j15@example.com");
             var list = OpenMenu<WorkoutListPageModel>(AppRes.IxvaTecs);
@@ -271,7 +271,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public async Task J16_OtherUsersSharedWorkouts_AndACopyIntoMyWorkouts()
+        public async Task OtherUsersSharedWorkouts_AndACopyIntoMyWorkouts()
         {
             using (var http = new System.Net.Http.HttpClient())
             {
@@ -308,7 +308,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J16_OthersWorkouts_SignInFromTheirLoginButton_ReturnsToTheListSignedIn()
+        public void OthersWorkouts_SignInFromTheirLoginButton_ReturnsToTheListSignedIn()
         {
             Assert.True(Launcher.Start(Timeout));
             Tap(Model<OnBoardingPageModel>().LeftButtonCmd);
@@ -330,7 +330,7 @@ namespace ixvaTec.Tests
         }
 
         [Fact]
-        public void J17_AWorkoutExportsAsAPdf_WrittenByTheHead_AndHandedToAViewer()
+        public void AWorkoutExportsAsAPdf_WrittenByTheHead_AndHandedToAViewer()
         {
             RegisterAndSignIn("j17@example.com");
             var templates = OpenTemplates();
