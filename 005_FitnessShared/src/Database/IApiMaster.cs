@@ -23,7 +23,7 @@ namespace Fitness.Shared.Database
         Task<bool> SyncCoreDataWithAuthAsync<T>(string apiRoute, T body, string accessToken, string verb,
             CancellationToken ct = default(CancellationToken));
 
-        Task<T> CoreDataWithAuthAsync<T>(string apiRoute, string accessToken, string verb, bool mock = false,
+        Task<T> CoreDataWithAuthAsync<T>(string apiRoute, string accessToken, string verb, bool isServerless = false,
             T body = default(T), CancellationToken ct = default(CancellationToken));
     }
 }

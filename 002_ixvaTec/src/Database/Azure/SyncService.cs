@@ -128,7 +128,7 @@ namespace ixvaTec.Database.Azure
                             : "UserScores",
                         accessToken: App.CurrentUser.FirebaseAuth.FirebaseToken,
                         verb: "get",
-                        mock: false,
+                        isServerless: false,
                         body: localUserScore) ?? null;
 
                     // If the remote user score exists and is not older than the local one, keep it locally; otherwise send the local one
@@ -153,7 +153,7 @@ namespace ixvaTec.Database.Azure
                                     : "UserScores",
                                 accessToken: App.CurrentUser.FirebaseAuth.FirebaseToken,
                                 verb: "post",
-                                mock: false,
+                                isServerless: false,
                                 body: localUserScore);
                         }
                     }
@@ -166,7 +166,7 @@ namespace ixvaTec.Database.Azure
                                 : "UserScores",
                             accessToken: App.CurrentUser.FirebaseAuth.FirebaseToken,
                             verb: "post",
-                            mock: false,
+                            isServerless: false,
                             body: localUserScore);
                     }
                     success = true;
@@ -373,7 +373,7 @@ namespace ixvaTec.Database.Azure
                     apiRoute: apiRoute,
                     accessToken: App.CurrentUser.FirebaseAuth.FirebaseToken,
                     verb: "get",
-                    mock: false, ct: ct);
+                    isServerless: false, ct: ct);
 
                 // fill in our local cache on the device for offline use.
                 var results = await UpdateLocalCache<T, S>(localCacheObjs, db, serverRows);
@@ -497,7 +497,7 @@ namespace ixvaTec.Database.Azure
                     apiRoute: controller,
                     accessToken: App.CurrentUser.FirebaseAuth.FirebaseToken,
                     verb: "get",
-                    mock: false);
+                    isServerless: false);
 
                 if (serverRows?.Count > 0)
                 {
@@ -553,7 +553,7 @@ namespace ixvaTec.Database.Azure
                     apiRoute: route,
                     accessToken: App.CurrentUser.FirebaseAuth.FirebaseToken,
                     verb: "get",
-                    mock: true);
+                    isServerless: true);
 
                 return result;
 
@@ -664,7 +664,7 @@ namespace ixvaTec.Database.Azure
                             apiRoute: apiRoute,
                             accessToken: App.CurrentUser.FirebaseAuth.FirebaseToken,
                             verb: "get",
-                            mock: false, ct: ct);
+                            isServerless: false, ct: ct);
 
                         // fill in our local cache on the device for offline use.
                         await UpdateLocalCache<T, S>(localCacheObjs, db, serverRows);
@@ -881,7 +881,7 @@ namespace ixvaTec.Database.Azure
                                 : "UserLicenses",
                             accessToken: App.CurrentUser.FirebaseAuth.FirebaseToken,
                             verb: requestType,
-                            mock: false,
+                            isServerless: false,
                             body: userLicense);
 
                         if (user != null)
