@@ -5,7 +5,7 @@ namespace ixvaTec
 {
     public partial class FilterExercisesPopupPage : global::Rg.Plugins.Popup.Pages.PopupPage
     {
-		private sealed partial class ys
+		private sealed partial class EquipmentItemTemplate
 		{
 			internal object[] parentValues;
 			internal object root;

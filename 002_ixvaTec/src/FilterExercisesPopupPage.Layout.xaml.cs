@@ -176,7 +176,7 @@ namespace ixvaTec
             PcrEquipments.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedEquipment", BindingMode.TwoWay));
             PcrEquipments.Watermark = Translate("All");
             var equipmentTemplate = new DataTemplate();
-            var equipmentTemplateLoader = new ys
+            var equipmentTemplateLoader = new EquipmentItemTemplate
             {
                 parentValues = new object[] { equipmentTemplate, PcrEquipments, slFilters, scrollView, SlFiltersMain, GridMain, this },
                 root = this

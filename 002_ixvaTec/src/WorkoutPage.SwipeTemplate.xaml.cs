@@ -1,8 +1,8 @@
 namespace ixvaTec {
 	public partial class WorkoutPage {
-		object LoadSwipeWorkoutTemplate() => new ajm { parentValues = new object[] { Children[0], this }, root = this }.LoadDataTemplate();
+		object LoadSwipeWorkoutTemplate() => new SwipeWorkoutTemplate { parentValues = new object[] { Children[0], this }, root = this }.LoadDataTemplate();
 
-		private sealed partial class ajm {
+		private sealed partial class SwipeWorkoutTemplate {
 			internal object[] parentValues;
 			internal WorkoutPage root;
 

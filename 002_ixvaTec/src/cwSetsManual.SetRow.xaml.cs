@@ -10,7 +10,7 @@ namespace ixvaTec
   [XamlFilePath("Pages\\ContentViews\\cwSetsManual.xaml")]
   public partial class cwSetsManual : ContentView
   {
-    private sealed partial class xs
+    private sealed partial class SetRowTemplate
     {
       internal object[] parentValues;
       internal cwSetsManual root;

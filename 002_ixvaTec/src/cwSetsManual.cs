@@ -88,7 +88,7 @@ namespace ixvaTec
 
             listSets.HeaderTemplate = new DataTemplate(CreateSetEditorView);
             listSets.LayoutManager = new LinearLayout();
-            listSets.ItemTemplate = new DataTemplate(new xs { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
+            listSets.ItemTemplate = new DataTemplate(new SetRowTemplate { parentValues = new object[] { this }, root = this }.LoadDataTemplate);
             MainLayout.Children.Add(listSets);
 
             btnAdd = new XFNumericUpDownEntry.Shared.ImageButton();
