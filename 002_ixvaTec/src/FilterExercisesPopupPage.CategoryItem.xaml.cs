@@ -16,7 +16,7 @@ namespace ixvaTec
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private Label Header;
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private XFNumericUpDownEntry.Shared.ImageButton BtnBackupAzure;
+		private XFNumericUpDownEntry.Shared.ImageButton BtnReset;
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private Label TotalExercises;
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
@@ -28,7 +28,7 @@ namespace ixvaTec
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private SfComboBox PcrEquipments;
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
-		private SfComboBox pcrFoce;
+		private SfComboBox pcrForce;
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
 		private SfComboBox pcrMechanic;
 		[GeneratedCode("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]

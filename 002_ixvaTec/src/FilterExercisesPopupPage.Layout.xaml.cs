@@ -99,18 +99,18 @@ namespace ixvaTec
             Grid.SetColumn(Header, 0);
             HeaderLayout.Children.Add(Header);
 
-            BtnBackupAzure = new XFNumericUpDownEntry.Shared.ImageButton();
-            Grid.SetRow(BtnBackupAzure, 0);
-            Grid.SetColumn(BtnBackupAzure, 1);
-            BtnBackupAzure.Margin = new Thickness(10);
-            BtnBackupAzure.SetBinding(XFNumericUpDownEntry.Shared.ImageButton.CommandProperty, new Binding("ResetCommand"));
-            BtnBackupAzure.HorizontalOptions = LayoutOptions.EndAndExpand;
-            BtnBackupAzure.InputTransparent = false;
-            BtnBackupAzure.ItemTapped += Reset_Tapped;
-            BtnBackupAzure.SetValue(CachedImage.SourceProperty,
+            BtnReset = new XFNumericUpDownEntry.Shared.ImageButton();
+            Grid.SetRow(BtnReset, 0);
+            Grid.SetColumn(BtnReset, 1);
+            BtnReset.Margin = new Thickness(10);
+            BtnReset.SetBinding(XFNumericUpDownEntry.Shared.ImageButton.CommandProperty, new Binding("ResetCommand"));
+            BtnReset.HorizontalOptions = LayoutOptions.EndAndExpand;
+            BtnReset.InputTransparent = false;
+            BtnReset.ItemTapped += Reset_Tapped;
+            BtnReset.SetValue(CachedImage.SourceProperty,
                 new FFImageLoading.Forms.ImageSourceConverter().ConvertFromInvariantString("resource://Fitness.Shared.Images.Icons.reset.svg?assembly=Fitness.Shared"));
-            BtnBackupAzure.Style = (Style)StaticResource("InfoIconStyle");
-            HeaderLayout.Children.Add(BtnBackupAzure);
+            BtnReset.Style = (Style)StaticResource("InfoIconStyle");
+            HeaderLayout.Children.Add(BtnReset);
 
             TotalExercises = new Label();
             Grid.SetRow(TotalExercises, 1);
@@ -187,12 +187,12 @@ namespace ixvaTec
 
             slFilters.Children.Add(new Label { Text = Translate("ForceType") });
 
-            pcrFoce = new SfComboBox();
-            pcrFoce.SetBinding(SfComboBox.DataSourceProperty, new Binding("Forces"));
-            pcrFoce.DisplayMemberPath = "name";
-            pcrFoce.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedForce", BindingMode.TwoWay));
-            pcrFoce.Watermark = Translate("All");
-            slFilters.Children.Add(pcrFoce);
+            pcrForce = new SfComboBox();
+            pcrForce.SetBinding(SfComboBox.DataSourceProperty, new Binding("Forces"));
+            pcrForce.DisplayMemberPath = "name";
+            pcrForce.SetBinding(SfComboBox.SelectedItemProperty, new Binding("SelectedForce", BindingMode.TwoWay));
+            pcrForce.Watermark = Translate("All");
+            slFilters.Children.Add(pcrForce);
 
             slFilters.Children.Add(new Label { Text = Translate("MechanicType") });
 
