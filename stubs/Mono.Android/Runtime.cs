@@ -155,7 +155,7 @@ namespace Java.Interop
     {
         internal readonly long Value;
         public JniArgumentValue(int value) => Value = value;
-        public JniArgumentValue(IntPtr value) => Value = (long)value;
+        public JniArgumentValue(IntPtr value) => Value = value;
     }
 
     // Takes the place of the JniArgumentValue* parameter of the real methods, so that the generated getters, which are

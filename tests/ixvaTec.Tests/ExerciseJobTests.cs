@@ -266,7 +266,7 @@ namespace ixvaTec.Tests
             Tap(search.FilterExercisesCmd);
             var popup = Assert.IsType<FilterExercisesPopupPage>(PopupNavigation.Instance.PopupStack.Last());
             var combos = Descendants(popup).OfType<SfComboBox>().ToArray(); // category, equipment, force, mechanic
-            void Pick(int combo, string name) => OnMainThread(() => combos[combo].SelectedItem = ((System.Collections.IEnumerable)combos[combo].DataSource).Cast<BaseStatic>().Single(i => i.name == name));
+            void Pick(int combo, string name) => OnMainThread(() => combos[combo].SelectedItem = combos[combo].DataSource.Cast<BaseStatic>().Single(i => i.name == name));
             var reset = Descendants(popup).OfType<XFNumericUpDownEntry.Shared.ImageButton>().Single();
 
             Pick(0, "Chest");
