@@ -112,14 +112,16 @@ namespace PopupEssentials
             actionSheetPopupPage.Disappearing += (sender, e) =>
             {
                 ((ActionSheetPopupPageModel)actionSheetPopupPage.BindingContext).CallBackEvent -= PageModel_CallBackEvent;
+                // Closing without a choice completes the wait too, with null.
+                taskCompletionSource.TrySetResult(null);
             };
 
             await PushNewPopup(actionSheetPopupPage);
 
             ((ActionSheetPopupPageModel)actionSheetPopupPage.BindingContext).CallBackEvent += PageModel_CallBackEvent;
 
-            // Stays pending until the page model raises CallBackEvent; TrySetResult keeps a second
-            // callback from throwing.
+            // Stays pending until the page model raises CallBackEvent or the sheet closes;
+            // TrySetResult keeps a second result from throwing.
             return await taskCompletionSource?.Task;
 
             void PageModel_CallBackEvent(object sender, string e)

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using PopupEssentials;
+using PopupEssentials.Models;
 using PopupEssentials.Pages;
 using PopupEssentials.Settings;
 using Rg.Plugins.Popup.Services;
@@ -64,6 +66,17 @@ namespace ixvaTec.Tests
             page.FindByName<Button>("BtnCancel").SendClicked();
             Assert.Equal("", await answer);
             Assert.Empty(PopupNavigation.Instance.PopupStack);
+        }
+
+        [Fact]
+        public async Task ActionSheet_DismissedWithoutAChoice_AnswersNull()
+        {
+            var answer = PromptDialogs.DisplayActionSheet(new List<Actions> { new Actions { Name = "Remove" } });
+            Assert.IsType<ActionSheetPopupPage>(PopupNavigation.Instance.PopupStack.Last());
+            // A tap on the dimmed background closes the sheet.
+            await PopupNavigation.Instance.PopAsync();
+            Assert.Same(answer, await Task.WhenAny(answer, Task.Delay(5000)));
+            Assert.Null(await answer);
         }
     }
 }
