@@ -394,6 +394,8 @@ namespace ixvaTec
                         await RestoreGeneric<BodyStats>("bodystats");
                         //Restore ProgramLogs
                         await RestoreGeneric<ProgramLog>("programlogs");
+                        //Restore Custom Exercises
+                        await RestoreGeneric<Exercise>("customexercises");
 
                         //Restore Programs
                         await Restore<Program>("programs");

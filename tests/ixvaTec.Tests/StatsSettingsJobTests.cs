@@ -272,6 +272,7 @@ namespace ixvaTec.Tests
             Tap(stats.SaveClick);
             var older = new BodyStats { name = "BodyStat_older", Key = "BodyStat_older", DateCreated = DateTime.Now.AddDays(-3), waist = 91, neck = 39 };
             await new AkavacheDB().Save(older, older.Key);
+            await new AkavacheDB().Save(new Exercise { id = 10000, Key = "10000", name = "Cable curl", IsCustom = true }, "10000");
             var logs = await SaveLogs();
             var before = (await new ixvaTecDB().GetBodyStats()).Select(b => (b.Key, b.waist)).OrderBy(b => b.Key).ToArray();
             Assert.Equal(2, before.Length);
@@ -290,12 +291,14 @@ namespace ixvaTec.Tests
                 await new AkavacheDB().Delete<BodyStats>(b.Key);
             foreach (var log in logs)
                 await new AkavacheDB().Delete<WorkoutLog>(log.Key);
+            await new AkavacheDB().Delete<Exercise>("10000");
             Assert.Empty(await new ixvaTecDB().GetBodyStats() ?? new List<BodyStats>());
 
             Forms.DialogAnswers.Enqueue(true);
             TapImage("btnRestore");
             Assert.Equal(before, (await new ixvaTecDB().GetBodyStats()).Select(b => (b.Key, b.waist)).OrderBy(b => b.Key).ToArray());
             Assert.Equal(new[] { "Arms", "Legs" }, (await new ixvaTecDB().GetAllWorkoutLogs()).Select(l => l.Key).OrderBy(k => k));
+            Assert.Equal("Cable curl", Assert.Single(await new ixvaTecDB().GetExercisesAsync(true)).name);
         }
 
         [Fact]
