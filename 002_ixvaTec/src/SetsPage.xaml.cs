@@ -180,9 +180,9 @@ namespace ixvaTec
                 // thread after the scroll state changes. Android skips this step.
                 if (Device.RuntimePlatform != "Android") Device.BeginInvokeOnMainThread(() => listSets.SelectedItem = e.OldItems);
                 // The add button shows only once the last visible row reaches the item count, e.g.
-                // first index 8 plus 5 visible against 13 items. This keeps the floating button
-                // from covering rows while scrolling.
-                if ((e.FirstVisibleIndex + e.VisibleItemsCount) >= listSets.ItemCount) btnAdd.IsVisible = true;
+                // first index 8 plus 5 visible against 13 items, and never on a read-only workout.
+                // This keeps the floating button from covering rows while scrolling.
+                if ((e.FirstVisibleIndex + e.VisibleItemsCount) >= listSets.ItemCount) btnAdd.IsVisible = !vm.IsReadOnly;
                 else btnAdd.IsVisible = false;
             });
         }
