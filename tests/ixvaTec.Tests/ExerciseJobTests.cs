@@ -257,6 +257,21 @@ namespace ixvaTec.Tests
             Assert.DoesNotContain(AkavacheDB.CacheExercises, e => e.id == 10000);
             Tap(search.FindExercises);
             Assert.Empty(search.Exercises);
+
+            // A catalogue refresh from the backend (a new language in Settings) keeps the custom exercise.
+            var settings = OpenMenu<SettingsPageModel>(AppRes.Settings);
+            Forms.DialogAnswers.Enqueue(true);
+            Forms.DialogAnswers.Enqueue(true);
+            OnMainThread(() => settings.SelectedLanguage = settings.Languages.Single(l => l.Code == "de"));
+            Assert.Equal(AppRes.AppLanguageInfo, Forms.LastAlert.Message);
+            Assert.Same(search, OpenMenu<ExerciseSearchPageModel>(AppRes.Exercises));
+            OnMainThread(() => Launcher.PageOnScreen.Navigation.PopAsync());
+            Tap(Model<ExercisePageModel>().SearchClick);
+            search = Model<ExerciseSearchPageModel>();
+            Until(() => !search.IsLoading && search.Exercises?.Count > 0);
+            search.SearchText = "wall";
+            Tap(search.FindExercises);
+            Assert.Equal(new[] { "Wall sit" }, Names(search.Exercises));
         }
 
         [Fact]
@@ -333,7 +348,8 @@ namespace ixvaTec.Tests
             Assert.Equal((101, 5), (mine.EntityId, mine.Rating));
             var shared = Assert.Single((await db.Get<List<EntityRating>>("CacheEntityRatings")).Where(r => r.EntityId == 101));
             Assert.Equal((14, 3), (shared.Rating, shared.TotalUsers));
-            Assert.Equal(3, AkavacheDB.CacheExercises.Single(e => e.id == 101).TotalUsers);
+            var rated = AkavacheDB.CacheExercises.Single(e => e.id == 101);
+            Assert.Equal((3, 14 / 3.0), (rated.TotalUsers, rated.Rating));
             // Posted with Basic auth, which goes to the service API.
             Until(() => ServerData()["Ratings"].AsArray().Count == 2);
             Assert.Equal(new[] { (101, 4), (101, 5) }, ServerData()["Ratings"].AsArray().Select(r => ((int)r["EntityId"], (int)r["Rating"])));

@@ -238,7 +238,7 @@ namespace ixvaTec.Database
 
         public async Task<double> NewRatedExercise(int exerciseId, int rate, Page page)
         {
-            int rating = 0;
+            double rating = 0;
             try
             {
                 var userExercisesRated = await this.Get<List<EntityRating>>("UserExercisesRated");
@@ -299,7 +299,7 @@ namespace ixvaTec.Database
                         // Single throws if the rated exercise is not in the cache; the outer catch
                         // then reports it and 0 is returned.
                         var exe = AkavacheDB.CacheExercises.Single(e => e.id == currentUserRating.EntityId);
-                        rating = cacheEntityRating.Rating / cacheEntityRating.TotalUsers;
+                        rating = (double)cacheEntityRating.Rating / cacheEntityRating.TotalUsers;
 
                         exe.TotalUsers = cacheEntityRating.TotalUsers;
                         exe.Rating = (double)rating;
@@ -870,6 +870,8 @@ namespace ixvaTec.Database
                     // ToList stores a new list, so later AddRange calls on the cache do not change
                     // the list returned by the fetch.
                     AkavacheDB.CacheExercises = cachedEx.ToList();
+                    // A backend refresh keeps the custom exercises that GetExercisesAsync appends.
+                    if (azureSync) AkavacheDB.CacheExercises.AddRange(await GetCustomExercises() ?? new List<Exercise>());
                 }
                     else if(!azureSync)
                 {
