@@ -302,7 +302,7 @@ namespace ixvaTec.Database
                         rating = (double)cacheEntityRating.Rating / cacheEntityRating.TotalUsers;
 
                         exe.TotalUsers = cacheEntityRating.TotalUsers;
-                        exe.Rating = (double)rating;
+                        exe.Rating = rating;
                     }
 
                     _ = await api.PostDataAsync<EntityRating>("NewRating", currentUserRating, default(System.Threading.CancellationToken), "Basic", "<API_BASIC_AUTH_TOKEN>");
